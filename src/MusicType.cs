@@ -1,0 +1,10 @@
+using UnityEngine;
+
+[System.Serializable]
+public enum MusicType
+{
+	menu,
+	exploration,
+	battle,
+	home,
+}

@@ -1,0 +1,4 @@
+using UnityEngine;
+
+[System.Serializable]
+public enum RigLevel{deck,first,second,third,fourth}

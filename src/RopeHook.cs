@@ -1,0 +1,11 @@
+using UnityEngine;
+
+[System.Serializable]
+public enum RopeHook {
+	center,
+	top,
+	bottom,
+	right,
+	left,
+    num
+}

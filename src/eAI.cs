@@ -1,0 +1,11 @@
+using UnityEngine;
+
+[System.Serializable]
+public enum eAI {
+	attack,
+	escape,
+	stay,
+	cargo,
+	sailAway,
+	follow
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+[System.Serializable]
+public enum eBackFromMulti
+{
+	Victory,
+	Defeat,
+	Disconnected,
+	Exit,
+	BackFromSessionMenu,
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+[System.Serializable]
+public enum eFlagType {
+	regular,
+	damaged,
+	triangle,
+	doubleTriangle
+}

@@ -1,0 +1,4 @@
+using UnityEngine;
+
+[System.Serializable]
+public enum eLineText { name, type, hull, sails, crew, guns, cargo }

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+[System.Serializable]
+public enum eLoc {
+	mission,
+	town,
+	@base,
+	multiplayer,
+	treasureIsland
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+[System.Serializable]
+public enum eSailState {
+	none,
+	front,
+	full,
+	back
+}

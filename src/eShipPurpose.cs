@@ -1,0 +1,9 @@
+using UnityEngine;
+
+[System.Serializable]
+public enum eShipPurpose {
+	cargo,
+	civil,
+	military,
+	premium
+}

@@ -1,0 +1,4 @@
+using UnityEngine;
+
+[System.Serializable]
+public enum hpType { hull, sail, crew, bow, expl , doubleHull }
