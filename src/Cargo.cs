@@ -4,6 +4,8 @@ using UnityEngine;
 [System.Serializable]
 public class Cargo
 {
+	// Entries 14-20 (gunpowder..jewelry) repeat those of spices, rum, cotton, spices, tobacco, sugar and
+	// tobacco in every table below; the last entry stands at eCargo.num.
 	[System.NonSerialized]
 	public static int[] weight = new int[]
 	{
@@ -21,6 +23,7 @@ public class Cargo
 		50, 
 		50, 
 		40, 
+		50, 30, 60, 50, 40, 50, 40, 
 		1
 	};
 
@@ -41,6 +44,7 @@ public class Cargo
 		14, 
 		20, 
 		21, 
+		20, 12, 13, 20, 21, 14, 21, 
 		1
 	};
 
@@ -61,6 +65,7 @@ public class Cargo
 		22, 
 		31, 
 		33, 
+		31, 20, 21, 31, 33, 22, 33, 
 		1
 	};
 
@@ -81,6 +86,7 @@ public class Cargo
 		13, 
 		21, 
 		22, 
+		21, 11, 12, 21, 22, 13, 22, 
 		1
 	};
 
@@ -101,6 +107,7 @@ public class Cargo
 		16, 
 		24, 
 		25, 
+		24, 15, 15, 24, 25, 16, 25, 
 		1
 	};
 
@@ -121,6 +128,7 @@ public class Cargo
 		29, 
 		36, 
 		38, 
+		36, 24, 27, 36, 38, 29, 38, 
 		1
 	};
 
@@ -141,6 +149,7 @@ public class Cargo
 		50, 
 		40, 
 		30, 
+		40, 45, 60, 40, 30, 50, 30, 
 		1
 	};
 
@@ -173,9 +182,9 @@ public class Cargo
 	public static Material GetIcon (eCargo type)
 	{
 		if (icon == null) {
-			// Only 14 icons are loaded and cached once, so type 14 has no icon slot.
-			icon = new Material[14];
-			for (eCargo c = eCargo.ball; (int)c < 14; c++)
+			// The icons are loaded and cached once; eCargo.num has no icon slot.
+			icon = new Material[(int)eCargo.num];
+			for (eCargo c = eCargo.ball; c < eCargo.num; c++)
 				icon [(int)c] = Resources.Load ("cargo/" + c) as Material;
 		}
 		return icon [(int)type];

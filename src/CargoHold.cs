@@ -2,7 +2,7 @@ using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 /// <summary>
-/// A ship's hold: a capacity in weight units and a count for each of the 14 cargo types, indexed by
+/// A ship's hold: a capacity in weight units and a count for each eCargo type, indexed by
 /// the eCargo value. The same class also stocks port shops and draws the cargo icon grid.
 /// </summary>
 [System.Serializable]
@@ -17,13 +17,13 @@ public class CargoHold
     private ObscuredInt[] hold;
 
     /// <summary>
-    /// Grid column and row for each cargo slot: slots 0-6 form the top row and slots 7-13 the
-    /// second.
+    /// Grid column and row for each cargo slot: slots 0-6 form the top row, 7-13 the second and
+    /// 14-20 the third.
     /// </summary>
     [System.NonSerialized]
-    public static int[] posx = new int[] { 0, 1, 2, 3, 4, 5, 6, 0, 1, 2, 3, 4, 5, 6 };
+    public static int[] posx = new int[] { 0, 1, 2, 3, 4, 5, 6, 0, 1, 2, 3, 4, 5, 6, 0, 1, 2, 3, 4, 5, 6 };
     [System.NonSerialized]
-    public static int[] posy = new int[] { 0, 0, 0, 0, 0, 0, 0, 1, 1, 1, 1, 1, 1, 1 };
+    public static int[] posy = new int[] { 0, 0, 0, 0, 0, 0, 0, 1, 1, 1, 1, 1, 1, 1, 2, 2, 2, 2, 2, 2, 2 };
 
     private GameObject[] buttons;
     private bool shop = false;
@@ -44,13 +44,13 @@ public class CargoHold
     private static int lastArea = -1;
 
     /// <summary>
-    /// Resets all 14 counts to zero. Until this or LoadFromStringTable runs, hold is null and most
+    /// Resets all counts to zero. Until this or LoadFromStringTable runs, hold is null and most
     /// methods treat the hold as empty.
     /// </summary>
     public virtual void Init(int isize)
     {
         size = isize;
-        hold = new ObscuredInt[14];
+        hold = new ObscuredInt[(int)eCargo.num];
         for (int c = 0; c < hold.Length; c++) hold[c] = 0;
     }
 
@@ -110,7 +110,7 @@ public class CargoHold
     }
 
     /// <summary>
-    /// The format is the size followed by the 14 counts, each with a trailing comma, for example
+    /// The format is the size followed by the eCargo.num counts, each with a trailing comma, for example
     /// "300,10,0,...,0,". LoadFromStringTable reads the values back in the same order.
     /// </summary>
     public virtual string GetSaveString()
@@ -122,13 +122,13 @@ public class CargoHold
     }
 
     /// <summary>
-    /// i is the index of the size entry; the counts are read from the 14 entries after it.
+    /// i is the index of the size entry; the counts are read from the eCargo.num entries after it.
     /// </summary>
     public virtual void LoadFromStringTable(string[] s, int i)
     {
         size = int.Parse(s[i]);
-        hold = new ObscuredInt[14];
-        for (int q = 0; q < 14; q++)
+        hold = new ObscuredInt[(int)eCargo.num];
+        for (int q = 0; q < (int)eCargo.num; q++)
         {
             SetHold(q, int.Parse(s[i + 1]));
             i++;
@@ -153,14 +153,14 @@ public class CargoHold
     public virtual int GetTotalWeight()
     {
         int sum = 0;
-        for (int c = 0; c < 14; c++) sum += hold[c] * Cargo.weight[c];
+        for (int c = 0; c < (int)eCargo.num; c++) sum += hold[c] * Cargo.weight[c];
         return sum;
     }
 
     public virtual int GetTotalSellCargoValue()
     {
         int sum = 0;
-        for (int c = 0; c < 14; c++) sum += hold[c] * Cargo.SellPrice(c);
+        for (int c = 0; c < (int)eCargo.num; c++) sum += hold[c] * Cargo.SellPrice(c);
         return sum;
     }
 
@@ -283,7 +283,7 @@ public class CargoHold
     public virtual string CargoText()
     {
         string s = string.Empty;
-        for (eCargo c = eCargo.ball; (int)c < 14; c++)
+        for (eCargo c = eCargo.ball; (int)c < (int)eCargo.num; c++)
             if (GetHold((int)c) > 0)
                 s += c + " " + hold[(int)c] + ", ";
         return s;
@@ -342,7 +342,7 @@ public class CargoHold
             if (loc.size == eLocSize.big) mod = 2;
             if (loc.size == eLocSize.capital) mod = 3;
             Init((int)(50000 * mod));
-            for (int c = 0; c < 14; c++)
+            for (int c = 0; c < (int)eCargo.num; c++)
             {
                 // Expensive and event-expensive goods are not stocked. Other goods get a base
                 // count plus a day-dependent offset from 0 to 6, so stock changes from day to day,

@@ -141,8 +141,8 @@ public class Location : MonoBehaviour
 			int area = this.area + Player.day;
 			if (area % 2 == 1)
 			{
-				// Odd sums always give cargo 14; even sums pick from the price-change range.
-				cargo = 14;
+				// Odd sums always give cargo num; even sums pick from the price-change range.
+				cargo = (int)eCargo.num;
 			}
 			else
 			{

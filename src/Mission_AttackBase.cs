@@ -45,7 +45,7 @@ public class Mission_AttackBase : MonoBehaviour
 
 		// Each step repeats its message every half second until the player does the action, with
 		// subTask set to the current step.
-		MUI_data.Set(8, false);
+		MUI_data.Set((eCheck)8, false);
 		string text = Trl.Get("tTutorialAttack1");
 
 		bool loop = true;

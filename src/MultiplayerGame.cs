@@ -510,20 +510,20 @@ public class MultiplayerGame : MonoBehaviour {
             UnityEngine.Debug.LogError("Game (destroyedSession != session)");
         this.session = null;
         switch (cause) {
-        case HomeNet.SessionDestroyCause.Disconnect:
-        case HomeNet.SessionDestroyCause.SwitchingToMasterServer:
+        case HomeNet.SessionDestroyCause.user_call:
+        case HomeNet.SessionDestroyCause.user_exit_game:
             break;
-        case HomeNet.SessionDestroyCause.JoinSessionFailedTimeout:
+        case HomeNet.SessionDestroyCause.failed_connection:
             UnityEngine.Debug.LogError("JoinSessionFailedTimeout shouldn't be received here");
             break;
-        case HomeNet.SessionDestroyCause.JoinSessionFailedMaxPlayersInSession:
+        case HomeNet.SessionDestroyCause.kick_out:
             UnityEngine.Debug.LogError("JoinSessionFailedMaxPlayersInSession shouldn't be received here");            
             break;
-        case HomeNet.SessionDestroyCause.HostMigrationFailed:
-        case HomeNet.SessionDestroyCause.HostMigrationRestoreFailed:
+        case HomeNet.SessionDestroyCause.lost_connection:
+        case HomeNet.SessionDestroyCause.max_players_count:
             // MultiplierGame is not destroyed (DontDestroyOnLoad)            
             if (levelLoaded && !this.IsServer() && !insideShutdown && !IsLocalPlayerVictoryOrDefeat())
-                Mission_UI.MessageBox(Trl.Get("tNetDisconnedtedFromServerInGame"), false, this.OnClosedDisconnectedMessage);
+                Mission_UI.MessageBox(Trl.Get("tNetDisconnedtedFromServerInGame"), false, new CallableAction<bool>(this.OnClosedDisconnectedMessage));
             break;
         }
     }
@@ -574,7 +574,7 @@ public class MultiplayerGame : MonoBehaviour {
     }    
     private void Event_customLog(HomeNet.DebugLevel level, string log) {
         if (DevConsole.IsLogging()) {
-            if (level <= HomeNet.DebugLevel.Warning)
+            if (level <= HomeNet.DebugLevel.WARNING)
                 DevConsole.Log(log);
         }
     }

@@ -53,7 +53,7 @@ public class MultiplayerLeaderboardsScreen : MonoBehaviour
 		UpdateLeaderboardType();
 		// Only the pending request is kept; OnDisable cancels it so a late reply cannot write to a
 		// hidden screen.
-		request = MultiplayerWWW.GetScoreLeaderboard(currLeaderboardType, true, CallbackGetScoreLeaderboard, CallbackGetScoreLeaderboardError);
+		request = MultiplayerWWW.GetScoreLeaderboard(currLeaderboardType, true, new CallableAction<int, LeaderboardScore[]>(CallbackGetScoreLeaderboard), new CallableAction<MultiplayerWWWErrorCode>(CallbackGetScoreLeaderboardError));
 	}
 
 	public virtual void OnDisable()
@@ -82,7 +82,7 @@ public class MultiplayerLeaderboardsScreen : MonoBehaviour
 			currLeaderboardType = 0;
 		
 		UpdateLeaderboardType();
-		request = MultiplayerWWW.GetScoreLeaderboard(currLeaderboardType, true, CallbackGetScoreLeaderboard, CallbackGetScoreLeaderboardError);
+		request = MultiplayerWWW.GetScoreLeaderboard(currLeaderboardType, true, new CallableAction<int, LeaderboardScore[]>(CallbackGetScoreLeaderboard), new CallableAction<MultiplayerWWWErrorCode>(CallbackGetScoreLeaderboardError));
 	}
 
 	public virtual void OnPrevLeaderboard()
@@ -95,7 +95,7 @@ public class MultiplayerLeaderboardsScreen : MonoBehaviour
 			currLeaderboardType = ShipData.GetMaxTier();
 	
 		UpdateLeaderboardType();
-		request = MultiplayerWWW.GetScoreLeaderboard(currLeaderboardType, true, CallbackGetScoreLeaderboard, CallbackGetScoreLeaderboardError);
+		request = MultiplayerWWW.GetScoreLeaderboard(currLeaderboardType, true, new CallableAction<int, LeaderboardScore[]>(CallbackGetScoreLeaderboard), new CallableAction<MultiplayerWWWErrorCode>(CallbackGetScoreLeaderboardError));
 	}
 
 	public virtual void UpdateLeaderboardType()

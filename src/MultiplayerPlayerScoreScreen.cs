@@ -25,7 +25,7 @@ public class MultiplayerPlayerScoreScreen : MonoBehaviour
 			gamesCntValues[i].text = string.Empty;
 		}
 		
-		request = MultiplayerWWW.GetPlayerScore(CallbackGetPlayerScore, CallbackGetPlayerScoreError);
+		request = MultiplayerWWW.GetPlayerScore(new CallableAction<int[], int[], int[]>(CallbackGetPlayerScore), new CallableAction<MultiplayerWWWErrorCode>(CallbackGetPlayerScoreError));
 	}
 	
 	public virtual void OnDisable()

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using HomeNet;
+using Crosstales.BadWord;
 
 public class MultiplayerSession : MonoBehaviour
 {

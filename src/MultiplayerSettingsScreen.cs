@@ -73,7 +73,7 @@ public class MultiplayerSettingsScreen : MonoBehaviour {
 				nameBeforeInfo = playerNameInput.text;
 				session.ShowInfoPlayerNameMessage(Trl.Get("tNetInaapropriatePlayerNameMessage"));
 			}else{
-				request = MultiplayerWWW.ChangePlayerName(playerNameInput.text, this.CallbackChangePlayerName, this.CallbackChangePlayerNameError);
+				request = MultiplayerWWW.ChangePlayerName(playerNameInput.text, new CallableAction<bool>(this.CallbackChangePlayerName), new CallableAction<MultiplayerWWWErrorCode>(this.CallbackChangePlayerNameError));
 			}
 		}			
 	}

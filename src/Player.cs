@@ -3496,4 +3496,20 @@ public partial class Player : MonoBehaviour
                 SaveMultiplayerChanges();
         }
     }
+
+    public static bool HasRemovedAds()
+    {
+        return special != null && special.HasRemovedAds();
+    }
+
+    /// <summary>
+    /// True when the name carries a save UID made by GenerateSaveUID ("#!" and digits).
+    /// </summary>
+    public static bool HaveSaveUIDInNetName(string netName)
+    {
+        if (netName == null)
+            return false;
+        int i = netName.IndexOf("#!");
+        return i >= 0 && i + 2 < netName.Length && char.IsDigit(netName[i + 2]);
+    }
 }

@@ -136,8 +136,6 @@ using System.Collections.Generic;
 		List<eShipType> ships = new List<eShipType>();
 		for(int j=0;j<(int)eShipType.num;j++)
 		{
-			if(j == (int)eShipType.none) continue;
-
 			// AI ships come from the average tier or one tier above.
 			if(ShipData.tier[j] >= AItier && ShipData.tier[j] <= AItier+1) 
 				ships.Add((eShipType)j);

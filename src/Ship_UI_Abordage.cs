@@ -78,9 +78,9 @@ public virtual void Awake() {
   }
 
 public virtual void AbordageTakeAll() {
-  // Copies the first 14 cargo types (indices 0 to 13) from the other hold into ours, then clears
+  // Copies every cargo type from the other hold into ours, then clears
   // the other hold.
-  for (int i = 0; i < 14; i++) myShip.manifest.hold.Add((eCargo)i, aShip.manifest.hold.GetCount((eCargo)i));
+  for (int i = 0; i < (int)eCargo.num; i++) myShip.manifest.hold.Add((eCargo)i, aShip.manifest.hold.GetCount((eCargo)i));
   aShip.manifest.hold.Clear();
   aShip.manifest.hold.ResetButtons();
   myShip.manifest.hold.ResetButtons();

@@ -227,7 +227,7 @@ public class Ship_UI_Building : MonoBehaviour
 	
 	virtual public void OnDemolish() {
 		string str = Trl.GetFormat("tDemolishConfirmMsg", BData.GetName(type));
-		Mission_UI.MessageBoxNoTranslate (str, true, OnDemolishConfirmMsg, false, false);
+		Mission_UI.MessageBoxNoTranslate (str, true, new CallableAction<bool>(OnDemolishConfirmMsg), false, false);
 	}
 	
 	virtual public void OnDemolishConfirmMsg(bool result) {

@@ -35,11 +35,11 @@ public class TaskManager : MonoBehaviour
 
     public  void  Update() {
 
-        // Runs every frame, not throttled: it marks the repair subtask as soon as both the hull
-        // and the mast are above 95%.
+        // Runs every frame, not throttled: it marks the repair subtask as soon as both hull sides
+        // and the sails are above 95%.
         if (Player.task == 4)
             if (ShipControl.GetShip())
-                if (ShipControl.GetShip().HullCondition() > 0.95f && ShipControl.GetShip().progMast.HullCondition() > 0.95f)
+                if (Mathf.Min(ShipControl.GetShip().HullCondition(true), ShipControl.GetShip().HullCondition(false)) > 0.95f && ShipControl.GetShip().SailCondition() > 0.95f)
                     Player.subTask = 1;
 
         //Почему-то на 20-й задаче на старте игры пишется,
@@ -91,7 +91,7 @@ public class TaskManager : MonoBehaviour
                         Manifest man = Player.AddShip(304);//Шлюп Сайлуса
                         man.hull -= 10;
                         man.hullLeft -= 15;
-                        Player.SpawnNewShip(man);
+                        Player.SpawnNewShip(man, false);
                         man.activeShip = true;
                         man.myName = Trl.Get("tFirstShipName");
                         // Removal comes after SpawnNewShip, so the player always has a ship.
@@ -103,7 +103,7 @@ public class TaskManager : MonoBehaviour
                 //отремонтируйте корабль
                 case 4:
                     if (ShipControl.GetShip())
-                        if (ShipControl.GetShip().HullCondition() > 0.95f && ShipControl.GetShip().progMast.HullCondition() > 0.95f)
+                        if (Mathf.Min(ShipControl.GetShip().HullCondition(true), ShipControl.GetShip().HullCondition(false)) > 0.95f && ShipControl.GetShip().SailCondition() > 0.95f)
                     {
                         Player.GenerateSecondMission();
                         NextTask();

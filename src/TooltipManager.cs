@@ -100,4 +100,15 @@ public partial class TooltipManager : MonoBehaviour
         tooltipObject.transform.position = pos;
     }
 
+	/// <summary>
+	/// The tooltip of the UI object under the pointer (MUI_Input), null if none; remembers the hit point.
+	/// </summary>
+	public TooltipText GetTooltipUnderMouse()
+	{
+		GameObject go = MUI_Input.MUIObject;
+		if (!go)
+			return null;
+		hitTargetPoint = MUI_Input.hitPointMUI;
+		return (TooltipText)go.GetComponent(typeof(TooltipText));
+	}
 }

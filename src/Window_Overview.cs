@@ -79,7 +79,7 @@ public class Window_Overview : MonoBehaviour
 						cargoIdx = 0;
 						for (; cargoIdx < 6; cargoIdx++)
 						{
-							production[cargoIdx] += BData.ProdAmountOfType(man[j], (eCargo)cargoIdx);
+							production[cargoIdx] += BData.ProdAmountOfType(man[j], cargoIdx);
 						}
 					}
 				}

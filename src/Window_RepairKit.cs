@@ -86,7 +86,7 @@ public class Window_RepairKit : MonoBehaviour
 		Ship ship = ShipControl.GetShip();
 		if (ship.manifest.hull >= 1 && ship.manifest.hullLeft >= 1 && Player.special.GetRepairKitCount() >= 1 && (!(bool)MultiplayerGame.instance || ship.usedRepairKits < MultiplayerConfig.maxUsedRepairKits))
 		{
-			float condition = ship.HullCondition(front: true) + ship.HullCondition(front: false) + ship.SailConditionFront() + ship.SailConditionBack();
+			float condition = ship.HullCondition(right: true) + ship.HullCondition(right: false) + ship.SailConditionFront() + ship.SailConditionBack();
 			// Four conditions that are each at most 1 would sum to 4; below 3.95 means enough
 			// damage to be worth a kit.
 			if (condition < 3.95f)
@@ -98,10 +98,10 @@ public class Window_RepairKit : MonoBehaviour
 					MultiplayerGame.instance.OnUsedRepairKit(ship);
 				}
 				// 1000 per part restores each part completely, as the kit is meant to.
-				ship.RepairHull(front: true, 1000f);
-				ship.RepairHull(front: false, 1000f);
-				ship.RepairSail(front: true, 1000f);
-				ship.RepairSail(front: false, 1000f);
+				ship.RepairHull(left: true, 1000f);
+				ship.RepairHull(left: false, 1000f);
+				ship.RepairSail(back: true, 1000f);
+				ship.RepairSail(back: false, 1000f);
 				ShowText();
 			}
 		}
@@ -113,8 +113,8 @@ public class Window_RepairKit : MonoBehaviour
 		// all required.
 		if ((bool)ship && Player.upgrade.Has(19) && m.hold.GetCount(eCargo.wood) >= 1 && ship.manifest.hull >= 1 && ship.manifest.hullLeft >= 1 && (!(bool)MultiplayerGame.instance || ship.usedWoodCraft < MultiplayerConfig.maxUsedRepairWoodCraft))
 		{
-			float frontCondition = ship.HullCondition(front: true);
-			float backCondition = ship.HullCondition(front: false);
+			float frontCondition = ship.HullCondition(right: true);
+			float backCondition = ship.HullCondition(right: false);
 			if (frontCondition < 1f || backCondition < 1f)
 			{
 				// The counter and the multiplayer report happen before the wood is taken; each use
@@ -129,15 +129,15 @@ public class Window_RepairKit : MonoBehaviour
 				// the back, and a step may do nothing.
 				for (int i = 0; i < 5; i++)
 				{
-					frontCondition = ship.HullCondition(front: true);
-					backCondition = ship.HullCondition(front: false);
+					frontCondition = ship.HullCondition(right: true);
+					backCondition = ship.HullCondition(right: false);
 					if (!(frontCondition > backCondition) && !(frontCondition >= 1f))
 					{
-						ship.RepairHull(front: false, 1f);
+						ship.RepairHull(left: false, 1f);
 					}
 					else if (!(backCondition >= frontCondition) && !(backCondition >= 1f))
 					{
-						ship.RepairHull(front: true, 1f);
+						ship.RepairHull(left: true, 1f);
 					}
 				}
 				ShowText();
@@ -166,11 +166,11 @@ public class Window_RepairKit : MonoBehaviour
 					// Same rule as hull repair: ties go to the back, and full sails get no step.
 					if (!(frontCondition > backCondition) && !(frontCondition >= 1f))
 					{
-						ship.RepairSail(front: false, 1f);
+						ship.RepairSail(back: false, 1f);
 					}
 					else if (!(backCondition >= frontCondition) && !(backCondition >= 1f))
 					{
-						ship.RepairSail(front: true, 1f);
+						ship.RepairSail(back: true, 1f);
 					}
 				}
 				ShowText();

@@ -8,4 +8,5 @@ public enum eBackFromMulti
 	Disconnected,
 	Exit,
 	BackFromSessionMenu,
+	VictoryWithoutAnyReward,
 }

@@ -16,5 +16,12 @@ public enum eCargo {
 	sugar,
 	spices,
 	tobacco,		//WIC ONLY
+	gunpowder,
+	barrelRum,		// barrelRum..jewelry: the civil goods GetRandomCivilCargo picks uniformly
+	cloth,
+	tea,
+	chocolate,
+	tools,
+	jewelry,
     num
 }

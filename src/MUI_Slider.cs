@@ -1,0 +1,36 @@
+using UnityEngine;
+using System;
+
+/// <summary>
+/// Slider with a value from 0 to 1; moving it calls the value-changed callback.
+/// </summary>
+[System.Serializable]
+public class MUI_Slider : MonoBehaviour
+{
+	public float val;
+
+	Action<MUI_Slider, float> valChanged;
+
+	/// <summary>
+	/// Sets the value shown without calling the callback.
+	/// </summary>
+	public virtual void SetCustomVal(float v)
+	{
+		val = Mathf.Clamp01(v);
+	}
+
+	public virtual void SetValChangedCallback(Action<MUI_Slider, float> callback)
+	{
+		valChanged = callback;
+	}
+
+	/// <summary>
+	/// The player moves the slider.
+	/// </summary>
+	public virtual void SetVal(float v)
+	{
+		val = Mathf.Clamp01(v);
+		if (valChanged != null)
+			valChanged(this, val);
+	}
+}

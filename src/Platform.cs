@@ -1,0 +1,29 @@
+using System;
+
+/// <summary>
+/// Build configuration: a desktop (Steam) build for the operating system it runs on, with keyboard
+/// and mouse, and the shop selling for gold instead of in-app purchases.
+/// </summary>
+public static class Platform
+{
+	public static bool google = false;
+	public static bool amazonAppstore = false;
+	public static bool amazonUnderground = false;
+	public static bool androidAppsClub = false;
+	public static bool iOS = false;
+	public static bool winPhone = false;
+	public static bool winStore = false;
+	public static bool winStandalone = OperatingSystem.IsWindows();
+	public static bool macOsStandalone = OperatingSystem.IsMacOS();
+	public static bool linuxStandalone = !OperatingSystem.IsWindows() && !OperatingSystem.IsMacOS();
+	public static bool steam = true;
+
+	public static bool keyboardAvailable = true;
+	public static bool mouseAvailable = true;
+
+	public static bool noIAPshop = true;
+
+	public static bool testScreenshotsActive = false;
+	public static bool testScreenshotsNoTripHours = false;
+	public static bool testVersionWithoutSaves = false;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+[System.Serializable]
+public enum eJob {
+	none,
+	passenger,
+	escort,
+	cargo,
+	smuggle,
+	attackTown
+}

@@ -1,0 +1,17 @@
+// stand-in for the HomeNet networking library (in-process)
+namespace HomeNet
+{
+	public class NetJoinSessionParams
+	{
+		public NetSessionInfo sessionInfo;
+		public bool getPublicAddress;
+		public bool openUPnP;
+		public string localPlayerName;
+		public uint localPlayerAccountUID;
+
+		public NetJoinSessionParams(NetSessionInfo info)
+		{
+			sessionInfo = info;
+		}
+	}
+}

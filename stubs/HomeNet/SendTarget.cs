@@ -1,0 +1,12 @@
+// stand-in for the HomeNet networking library (in-process)
+namespace HomeNet
+{
+	// Everybody: every other player of the session. ClientOnly: every player, the sender included.
+	// Sender: the session's host (the sender itself when the host sends).
+	public enum SendTarget
+	{
+		Everybody,
+		ClientOnly,
+		Sender
+	}
+}

@@ -1,0 +1,14 @@
+// stand-in for the HomeNet networking library (in-process)
+namespace HomeNet
+{
+	public enum SessionDestroyCause
+	{
+		unknown,
+		user_call,
+		user_exit_game,
+		failed_connection,
+		kick_out,
+		lost_connection,
+		max_players_count
+	}
+}

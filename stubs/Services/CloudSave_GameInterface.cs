@@ -1,0 +1,44 @@
+// Stands in for the cloud-save client package's game hooks: the base class the game's CloudSave_Game fills in.
+using UnityEngine;
+
+public abstract class CloudSave_GameInterface : MonoBehaviour
+{
+	public enum CompareSaveResult
+	{
+		Draw,
+		FirstBigger,
+		SecondBigger,
+		TwoDifferentCharacters,
+	}
+
+	public enum SoundType
+	{
+		OK,
+	}
+
+	public static CloudSave_GameInterface instance;
+
+	public virtual void Awake()
+	{
+		instance = this;
+	}
+
+	public abstract string GetTextsLanguageID();
+	public abstract string GetGameID();
+	public abstract string GetGameVersion();
+	public abstract void BackToMainMenuScene();
+	public abstract string GetSaveName();
+	public abstract GameObject GetCloudStatusLineObject();
+	public abstract bool CanSendChangedLocalSaveInCurrentLevel();
+	public abstract bool ShowCloudSavesConflictMessageBox();
+	public abstract void PlaySound(SoundType sndType);
+	public abstract void OnShowCloudScreens();
+	public abstract bool IsShowImportFromOldCloudButton();
+	public abstract void OnImportFromOldCloud();
+	public abstract bool IsShowFirstTimeLoginImportOldCloudMessage();
+	public abstract string ExportGameSave();
+	public abstract void ImportGameSave(string cloudSave);
+	public abstract string GetSavePreviewLabels();
+	public abstract string GetSavePreview(string save);
+	public abstract CompareSaveResult CompareSave(string save1, string save2);
+}

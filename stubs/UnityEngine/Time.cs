@@ -1,0 +1,29 @@
+// Stand-in for the Unity engine API: UnityEngine.Time, advanced by Engine.Frame.
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static int frameCount { get; private set; }
+		public static float timeScale { get; set; } = 1f;
+
+		internal static void Advance(float dt)
+		{
+			frameCount++;
+			unscaledDeltaTime = dt;
+			unscaledTime += dt;
+			deltaTime = dt * timeScale;
+			time += deltaTime;
+		}
+
+		internal static void Reset()
+		{
+			time = deltaTime = unscaledTime = unscaledDeltaTime = 0f;
+			frameCount = 0;
+			timeScale = 1f;
+		}
+	}
+}
