@@ -307,6 +307,7 @@ namespace UnityEngine
 				Rigidbody rb = go.GetComponent<Rigidbody>();
 				if (rb != null) rb.Step(Time.deltaTime);
 			}
+			Physics.Contacts();
 		}
 
 		// ---- level loading ----
