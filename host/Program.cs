@@ -1,0 +1,146 @@
+// The start's host: it does the engine's part and no more. It runs the engine stand-in, loads the first
+// scene, runs frames, prints the texts that active TextMesh objects carry when they change, and turns typed
+// lines into a user's input.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using UnityEngine;
+
+public static class Program
+{
+	const int FramesPerStep = 30;
+	static readonly Dictionary<TextMesh, string> shown = new Dictionary<TextMesh, string>();
+
+	public static int Main(string[] args)
+	{
+		Boot();
+		string line;
+		while ((line = Console.ReadLine()) != null)
+			if (!Do(line))
+				return 0;
+		Engine.Quit();
+		return 0;
+	}
+
+	// Registers the game's scenes and loads the first one.
+	public static void Boot()
+	{
+		shown.Clear();
+		GameStart.Register();
+		Application.LoadLevel("mainmenu");
+		Run(FramesPerStep);
+	}
+
+	// One typed line; false once the user quits.
+	public static bool Do(string line)
+	{
+		line = line.Trim();
+		if (line.Length == 0 || line.StartsWith("#"))
+			return true;
+		Console.WriteLine("> " + line);
+		string[] w = line.Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
+		switch (w[0])
+		{
+		case "quit":
+			Engine.Quit();
+			return false;
+		case "wait":
+			Run(w.Length > 1 ? int.Parse(w[1]) : FramesPerStep);
+			return true;
+		case "show":
+			shown.Clear();
+			break;
+		case "click":
+			// The button's SendMessage to its target: "click <object> [Method] [value]"; Method is Click by default.
+			GameObject target = Find(w.Length > 1 ? w[1] : "");
+			if (target)
+			{
+				if (w.Length > 3)
+					target.SendMessage(w[2], Value(w[3]));
+				else
+					target.SendMessage(w.Length > 2 ? w[2] : "Click");
+			}
+			break;
+		case "type":
+			GameObject field = Find(w.Length > 1 ? w[1] : "");
+			MUI_InputText input = field ? (MUI_InputText)field.GetComponent(typeof(MUI_InputText)) : null;
+			if (input)
+				input.text = line.Substring(line.IndexOf(w[1]) + w[1].Length).Trim();
+			else
+				Console.WriteLine("no input field " + (w.Length > 1 ? w[1] : ""));
+			break;
+		case "key":
+			Input.SetKeyDown((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true));
+			break;
+		case "list":
+			foreach (GameObject go in Engine.AllGameObjects)
+				if (go.activeInHierarchy && (w.Length < 2 || Path(go).IndexOf(w[1], StringComparison.OrdinalIgnoreCase) >= 0))
+					Console.WriteLine("  " + Path(go));
+			return true;
+		default:
+			Console.WriteLine("commands: click <object> [Method] [value] | type <object> <text> | key <KeyCode> | wait [frames] | list [part] | show | quit");
+			return true;
+		}
+		Run(FramesPerStep);
+		return true;
+	}
+
+	static void Run(int frames)
+	{
+		for (int i = 0; i < frames; i++)
+			Engine.Frame();
+		foreach (GameObject go in Engine.AllGameObjects)
+		{
+			if (!go.activeInHierarchy)
+				continue;
+			TextMesh tm = (TextMesh)go.GetComponent(typeof(TextMesh));
+			string old;
+			if (tm && !string.IsNullOrEmpty(tm.text) && (!shown.TryGetValue(tm, out old) || old != tm.text))
+			{
+				shown[tm] = tm.text;
+				Console.WriteLine("[" + Path(go) + "] " + tm.text.Replace("\n", " / "));
+			}
+		}
+	}
+
+	// An active object by its path ("Map/Locations/Location_101"), its name, or the end of its path.
+	public static GameObject Find(string name)
+	{
+		GameObject byEnd = null;
+		foreach (GameObject go in Engine.AllGameObjects)
+		{
+			if (!go.activeInHierarchy)
+				continue;
+			string path = Path(go);
+			if (path == name)
+				return go;
+			if (!byEnd && (go.name == name || path.EndsWith("/" + name)))
+				byEnd = go;
+		}
+		if (!byEnd)
+			Console.WriteLine("no active object " + name);
+		return byEnd;
+	}
+
+	static string Path(GameObject go)
+	{
+		string path = go.name;
+		for (Transform t = go.transform.parent; t; t = t.parent)
+			path = t.gameObject.name + "/" + path;
+		return path;
+	}
+
+	static object Value(string s)
+	{
+		int i;
+		float f;
+		bool b;
+		if (int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out i))
+			return i;
+		if (float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out f))
+			return f;
+		if (bool.TryParse(s, out b))
+			return b;
+		return s;
+	}
+}
