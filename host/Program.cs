@@ -42,6 +42,9 @@ public static class Program
 		switch (w[0])
 		{
 		case "quit":
+			// Saves as the game does on its exit to the main menu (in port only), then quits.
+			if (Player.initialized && !MultiplayerGame.instance)
+				Player.SaveOnExitToMainMenu();
 			Engine.Quit();
 			return false;
 		case "wait":
@@ -61,6 +64,16 @@ public static class Program
 					target.SendMessage(w.Length > 2 ? w[2] : "Click");
 			}
 			break;
+		case "dblclick":
+			// A double click: two clicks of the object 5 frames (1/6 s) apart.
+			GameObject twice = Find(w.Length > 1 ? w[1] : "");
+			if (twice)
+			{
+				twice.SendMessage("Click");
+				Run(5);
+				twice.SendMessage("Click");
+			}
+			break;
 		case "type":
 			GameObject field = Find(w.Length > 1 ? w[1] : "");
 			MUI_InputText input = field ? (MUI_InputText)field.GetComponent(typeof(MUI_InputText)) : null;
@@ -78,7 +91,7 @@ public static class Program
 					Console.WriteLine("  " + Path(go));
 			return true;
 		default:
-			Console.WriteLine("commands: click <object> [Method] [value] | type <object> <text> | key <KeyCode> | wait [frames] | list [part] | show | quit");
+			Console.WriteLine("commands: click <object> [Method] [value] | dblclick <object> | type <object> <text> | key <KeyCode> | wait [frames] | list [part] | show | quit");
 			return true;
 		}
 		Run(FramesPerStep);
@@ -103,15 +116,25 @@ public static class Program
 		}
 	}
 
-	// An active object by its path ("Map/Locations/Location_101"), its name, or the end of its path.
+	// An active object by its path ("Map/Locations/Location_101"), its name, or the end of its path;
+	// "name#n" is the n-th (from 0) of the active objects of that name, e.g. one of a list's copied lines.
 	public static GameObject Find(string name)
 	{
 		GameObject byEnd = null;
+		int hash = name.LastIndexOf('#'), nth = -1;
+		if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth))
+			name = name.Substring(0, hash);
 		foreach (GameObject go in Engine.AllGameObjects)
 		{
 			if (!go.activeInHierarchy)
 				continue;
 			string path = Path(go);
+			if (nth >= 0)
+			{
+				if ((go.name == name || path.EndsWith("/" + name)) && nth-- == 0)
+					return go;
+				continue;
+			}
 			if (path == name)
 				return go;
 			if (!byEnd && (go.name == name || path.EndsWith("/" + name)))

@@ -42,7 +42,8 @@ public class CannonBattery : MonoBehaviour
 
 	public static GameObject[] GetAmmoPrefabs()
 	{
-		if (ammoPrefabs == null)
+		// Loaded again once the engine has dropped its assets (a test's new start).
+		if (ammoPrefabs == null || !ammoPrefabs[0])
 		{
 			ammoPrefabs = new GameObject[4];
 			for (int i = 0; i < 4; i++)

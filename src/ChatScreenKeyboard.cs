@@ -40,7 +40,7 @@ public class ChatScreenKeyboard : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The send key: sends the typed line (when not blank) and clears it.
+	/// The send key: sends the typed line (when not blank), its bad words masked, and clears it.
 	/// </summary>
 	public virtual void OnSend()
 	{
@@ -48,7 +48,7 @@ public class ChatScreenKeyboard : MonoBehaviour
 			return;
 		string t = input.text.Trim();
 		if (t.Length > 0)
-			SendChat(t);
+			SendChat(MultiplayerSession.FilterBadWordChat(t));
 		input.text = string.Empty;
 	}
 

@@ -11,10 +11,10 @@ public class ChooseFlag : MonoBehaviour
     {
         flag.material = Party.GetFlagMaterial(eParty.player);
 
-        // The first seven flags map to parties 22 and up, and each shows only once that pirate is
+        // Flags 1-7 map to parties 22-28, as in SetFlag, and each shows only once that pirate is
         // no longer alive. Later flags show when the player holds that pirate flag.
-        for (int c = 0; c < 7; c++) flags[c].SetActive(!Party.IsPirateAlive((eParty)(22 + c)));
-        for (int c = 8; c < flags.Length; c++) flags[c].SetActive(Player.pirateFlags.HasFlag(22 + c));
+        for (int c = 1; c < 8; c++) flags[c].SetActive(!Party.IsPirateAlive((eParty)(21 + c)));
+        for (int c = 8; c < flags.Length; c++) flags[c].SetActive(Player.pirateFlags.HasFlag(21 + c));
     }
 
     /// <summary>

@@ -19,7 +19,7 @@ public class ChooseParty : MonoBehaviour
         party = loc.party;
         // Price is the base times (2 - reputation), so 1300 at reputation 0.5 gives 1950. Other
         // parties pay 1000.
-        if (party > 0 && party < eParty.freelancer)
+        if (party > 0 && (int)party < costP.Length)
             cost = (int)(costP[(int)party] * (2 - Player.GetReputation(party)));
         else cost = 1000;
         Print();
@@ -28,8 +28,8 @@ public class ChooseParty : MonoBehaviour
 
         Debug.Log(party);
         // A letter can be bought only in a town, only while the player is a freelancer, and only
-        // from a party below player.
-        buttonBuy.SetActive(loc.type == eLoc.town && Player.homeParty == eParty.freelancer && party > 0 && party < eParty.player);
+        // from a party below freelancer.
+        buttonBuy.SetActive(loc.type == eLoc.town && Player.homeParty == eParty.freelancer && party > 0 && party < eParty.freelancer);
     }
 
     public virtual void Print()

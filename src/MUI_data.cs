@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// UI settings: checkboxes (eCheck) and sliders (eSlider), kept in PlayerPrefs under "MUI_" and the
-/// setting's name; also the UI scale.
+/// UI settings: checkboxes (eCheck) and sliders (eSlider), kept in PlayerPrefs under "MUI_check_" or
+/// "MUI_" and the setting's name; also the UI scale.
 /// </summary>
 public static class MUI_data
 {
@@ -38,9 +38,10 @@ public static class MUI_data
 		1f		// shipyardPriceMul
 	};
 
+	// eCheck and eSlider share names (Music, cRain), so a checkbox's key is marked apart.
 	static string Key(eCheck c)
 	{
-		return "MUI_" + c;
+		return "MUI_check_" + c;
 	}
 
 	static string Key(eSlider s)

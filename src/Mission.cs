@@ -128,7 +128,11 @@ public class Mission
 
 	public virtual void StartMission()
 	{
-		if (type == eMission.multiplayer) return;
+		if (type == eMission.multiplayer)
+		{
+			Mission_UI.Instance().StartCoroutine(WatchMatch());
+			return;
+		}
 		if (type == eMission.town || type == eMission.@base)
 		{
 			Mission_UI.EnableMap();
@@ -182,6 +186,59 @@ public class Mission
 		int weight = cargo.hold.GetTotalWeight();
 		while (cargo.ship && cargo.hold.GetTotalWeight() >= weight) yield return new WaitForSeconds(1);
 		if (Player.task == 0 || Player.task == 6) TaskManager.NextTask();
+	}
+
+	/// <summary>
+	/// A match, checked every second once it has started, for the local player: once its own ships are
+	/// all sunk it has lost its ships (and watches); once its side is the only one with ships left it has
+	/// won, once its side has none left it has lost. The sides are the teams when players fight players,
+	/// else the players against the AI ships; the counts sent are the sides' players (AI ships) at the start.
+	/// </summary>
+	private IEnumerator WatchMatch()
+	{
+		MultiplayerGame game = MultiplayerGame.instance;
+		while (game && !game.IsLocalPlayerVictoryOrDefeat())
+		{
+			yield return new WaitForSeconds(1);
+			MultiplayerPlayer me = game ? game.GetLocalPlayer() : null;
+			if (me == null || !game.IsGameStarted())
+				continue;
+			if (!me.lostShips && !HasLiveShip(me.party))
+				game.OnPlayerLostShips(me.networkNum);
+			bool pve = MultiplayerConfig.IsPlayersInOneTeamGameType(game.GetGameConfig().gameType);
+			bool ownUp = false, othersUp = false;
+			foreach (MultiplayerPlayer p in game.GetPlayers())
+				if (!p.lostShips && HasLiveShip(p.party))
+				{
+					if (pve || p.team == me.team) ownUp = true;
+					else othersUp = true;
+				}
+			int own = 0, others = 0;
+			foreach (MultiplayerPlayer p in game.GetAllPlayersOnStart())
+				if (pve || p.team == me.team) own++;
+				else others++;
+			if (pve)
+			{
+				foreach (Ship s in ShipsManager.GetAllNonNetPlayerShips())
+					othersUp |= s.IsAlive();
+				others = PlayerMulti.GetAIShipsCountForPlayersCount(own);
+			}
+			if (!ownUp)
+				game.OnPlayerDefeat(me.networkNum, others, own);
+			else if (!othersUp)
+				game.OnPlayerVictory(me.networkNum, own, others);
+			else
+				continue;
+			yield break;
+		}
+	}
+
+	private static bool HasLiveShip(eParty party)
+	{
+		foreach (Ship s in ShipsManager.GetAllShipsOfParty(party))
+			if (s.IsAlive())
+				return true;
+		return false;
 	}
 
 	/// <summary>

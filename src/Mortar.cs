@@ -1,9 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// A ship's mortar. It registers with the ship above it, which turns it (Ship.MoveMortar) and
-/// pays the explosive ball (Ship.FireMortar). A shell (prefab "Ball_Mortar") leaves steeply
-/// along the mortar's heading and comes down about 170 ahead, where ShipControl shows the mark.
+/// A ship's mortar, fitted with the ship's upgrade 24. It then registers with the ship above it,
+/// which turns it (Ship.MoveMortar) and pays the explosive ball (Ship.FireMortar). A shell (prefab
+/// "Ball_Mortar") leaves steeply along the mortar's heading and comes down about 170 ahead, where
+/// ShipControl shows the mark.
 /// </summary>
 [System.Serializable]
 public class Mortar : MonoBehaviour
@@ -20,7 +21,7 @@ public class Mortar : MonoBehaviour
 	public virtual void Start()
 	{
 		ship = (Ship)gameObject.GetComponentInParent(typeof(Ship));
-		if (ship)
+		if (ship && ship.manifest != null && ship.manifest.upgrade.Has(24))
 			ship.RegisterMortar(this);
 	}
 

@@ -13,6 +13,13 @@ public class ScenePlaceholder : MonoBehaviour
 	public string function;
 	public int param;
 	public bool hasParam;
+	// A button that sends an object (a colour swatch sends itself) instead of a number.
+	public GameObject paramObject;
+	// A button that sends a name (a building's button sends the building's name).
+	public string paramText;
+	// A button that sends a direction (the treasure island's walking buttons).
+	public Vector3 paramVector;
+	public bool hasVector;
 	public GameObject[] hide;
 	public GameObject[] show;
 	public bool isEnabled = true;
@@ -29,7 +36,13 @@ public class ScenePlaceholder : MonoBehaviour
 				go.SetActive(true);
 		if (target && !string.IsNullOrEmpty(function))
 		{
-			if (hasParam)
+			if (paramObject)
+				target.SendMessage(function, paramObject);
+			else if (paramText != null)
+				target.SendMessage(function, paramText);
+			else if (hasVector)
+				target.SendMessage(function, paramVector);
+			else if (hasParam)
 				target.SendMessage(function, param);
 			else
 				target.SendMessage(function);
@@ -40,6 +53,12 @@ public class ScenePlaceholder : MonoBehaviour
 	public virtual void MUI_SetFunction(string f) { function = f; }
 	public virtual void MUI_SetParam(int p) { param = p; hasParam = true; }
 	public virtual void SetEnabled(bool e) { isEnabled = e; }
+	// A close button told which window to open instead (Window_Multiplayer_Players after the match).
+	public virtual void SetObjectToShow(GameObject go) { show = new[] { go }; }
+
+	// A text or button that blinks for a while to show what is missing (not ready, empty team).
+	public float blinkEndTime;
+	public virtual void StartBlinkTime(float t) { blinkEndTime = Time.time + t; }
 
 	public virtual void PrepareText(string t)
 	{
@@ -50,6 +69,8 @@ public class ScenePlaceholder : MonoBehaviour
 
 	public virtual void TextChanged() { }
 	public virtual void Calculate() { }
+	public virtual void Walk() { }
+	public virtual void Stop() { }
 	public virtual void SetSeed(int seed) { }
 	public virtual void SetHMap(Texture map) { }
 	public virtual void InitRandom() { }

@@ -133,7 +133,7 @@ public class ShipAI : MonoBehaviour
 		heading.y = 0;
 	}
 
-	/// <summary>Closes in until within 80% of the broadside range, then keeps the target abeam.</summary>
+	/// <summary>Closes in until within half the broadside range, then keeps the target abeam.</summary>
 	private void Engage(Vector3 pos)
 	{
 		ship.mode = eShipMode.guns;
@@ -142,7 +142,7 @@ public class ShipAI : MonoBehaviour
 		to.y = 0;
 		CannonBattery b = ship.GetBattery(batteryDirection.right);
 		float range = b ? b.GetRange() : 100;
-		if (to.magnitude > range * 0.8f)
+		if (to.magnitude > range * 0.5f)
 			heading = to;
 		else
 		{
@@ -162,7 +162,8 @@ public class ShipAI : MonoBehaviour
 			if (!b || !b.Ready() || to.magnitude > b.GetRange())
 				continue;
 			Vector3 o = i == 0 ? ship.transform.right : i == 1 ? -ship.transform.right : i == 2 ? ship.transform.forward : -ship.transform.forward;
-			if (Vector3.Dot(o, n) >= Mathf.Cos((b.GetAngleOffset() + 10) * Mathf.PI / 180))
+			// Only with the target inside the battery's fan, or every ball flies wide.
+			if (Vector3.Dot(o, n) >= Mathf.Cos(b.GetAngleOffset() * Mathf.PI / 180))
 				ship.FireAndChange((batteryDirection)i);
 		}
 	}

@@ -12,6 +12,7 @@ public class Ship_UI_Rename : MonoBehaviour
 
 	public virtual void OnEnable()
 	{
+		this.SetManifest(ShipControl.GetShip().manifest);
 		string text;
 		if (RuntimeServices.EqualityOperator(this.m, null))
 		{
@@ -21,10 +22,7 @@ public class Ship_UI_Rename : MonoBehaviour
 		{
 			text = this.m.myName;
 		}
-		// Captured before SetManifest replaces m, so it holds the name from the previously set
-		// manifest, or empty the first time.
 		this.startInputName = text;
-		this.SetManifest(ShipControl.GetShip().manifest);
 	}
 
 	public virtual void SetManifest(Manifest mi)

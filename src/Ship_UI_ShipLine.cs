@@ -259,7 +259,7 @@ public class Ship_UI_ShipLine : MonoBehaviour
 
 	public virtual void UpdateSelectedCount()
 	{
-		if ((bool)MultiplayerSession.instance && (bool)textMultiplayerCount)
+		if ((bool)MultiplayerSession.instance && (bool)textMultiplayerCount && (bool)MultiplayerGame.instance)
 		{
 			textMultiplayerCount.text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(Trl.Get("tNetSelectedShipsCountLabel"), " "), MultiplayerGame.instance.GetLocalPlayerSelectedShipsCount());
 		}

@@ -56,6 +56,7 @@ public class Ship_UI_Ships : MonoBehaviour
 				continue;
 			GameObject g = (GameObject)Instantiate(lineTemplate, lineTemplate.transform.position + lineStep * rows.Count, lineTemplate.transform.rotation);
 			g.transform.parent = lineTemplate.transform.parent;
+			g.name = lineTemplate.name + "_" + rows.Count;
 			g.SetActive(true);
 			Ship_UI_ShipLine row = (Ship_UI_ShipLine)g.GetComponent(typeof(Ship_UI_ShipLine));
 			row.SetChangeShip(MultiplayerSession.instance ? null : prev);

@@ -158,7 +158,8 @@ public class Ship_UI_Shop : MonoBehaviour {
 	private int maxCargoAmount = 1;
 	
 	public void StartHelper(eCargo i, bool sell) {
-		if (m2 == null) return;
+		// The static shop manifest outlives the town it was stocked in: no trade where there is no shop.
+		if (m2 == null || noShopText.activeSelf) return;
 		// True means selling: cargo moves from m1 to the shop manifest m2.
 		moveDown = sell;
 		 

@@ -9,6 +9,7 @@ public class Ship_UI_SkipDay : MonoBehaviour {
 		// Hidden so it cannot be pressed during the one-second fade.
 		closeButton.SetActive(false);
 		Player.day += i;
+		GameDate.Init();
 		Player.ProcessBuildings();
 		MUI_Fade.Out(1f);
 		yield return new WaitForSeconds(1);

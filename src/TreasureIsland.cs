@@ -1,12 +1,14 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// The treasure island as a grid of cells (put on the island of the "TreasureIsland" scene; its
 /// position is cell 0,0). The island is a ragged disc of land with rocks, laid out from the
 /// island's id, so one island always looks the same. The walk starts at the southernmost land
-/// cell of the middle column; one land cell holds the treasure. Digging there uses up the
-/// treasure map (Player.OnFoundTreasureOnTreasureIsland), may give the next map, and shows the
-/// chest.
+/// cell of the middle column; a walk goes on until water or rock, so the treasure lies on a cell
+/// where a walk ends, at least two walks away if the island has one, marked on the ground. Digging
+/// there uses up the treasure map (Player.OnFoundTreasureOnTreasureIsland), may give the next map,
+/// and shows the chest.
 /// </summary>
 [System.Serializable]
 public class TreasureIsland : MonoBehaviour
@@ -18,6 +20,9 @@ public class TreasureIsland : MonoBehaviour
 	public static float scale = 4;
 
 	public GameObject chest;
+
+	// The treasure's mark on the ground.
+	public GameObject mark;
 
 	const int N = 21;
 
@@ -40,6 +45,8 @@ public class TreasureIsland : MonoBehaviour
 		if (chest)
 			chest.SetActive(false);
 		Build(Player.currTreasureIslandId);
+		if (mark)
+			mark.transform.position = Map2World(treasure);
 	}
 
 	private static void Build(int seed)
@@ -62,16 +69,25 @@ public class TreasureIsland : MonoBehaviour
 				break;
 			}
 		land[c, (int)start.z] = true;
-		treasure = start;
-		for (int i = 0; i < 200; i++)
-		{
-			Vector3 t = new Vector3(Random.Range(0, N), 0, Random.Range(0, N));
-			if (IsLand(t) && (t - start).magnitude >= 5)
+		// The cells where walks end, by the number of walks from the start.
+		var cells = new List<Vector3> { start };
+		var walks = new List<int> { 0 };
+		Vector3[] dirs = { new Vector3(0, 0, 1), new Vector3(0, 0, -1), new Vector3(1, 0, 0), new Vector3(-1, 0, 0) };
+		for (int i = 0; i < cells.Count; i++)
+			foreach (Vector3 d in dirs)
 			{
-				treasure = t;
-				break;
+				Vector3 end = cells[i] + d * MoveTime(cells[i], d);
+				if (!cells.Contains(end))
+				{
+					cells.Add(end);
+					walks.Add(walks[i] + 1);
+				}
 			}
-		}
+		var far = new List<Vector3>();
+		for (int i = 0; i < cells.Count; i++)
+			if (walks[i] >= Mathf.Min(2, walks[walks.Count - 1]))
+				far.Add(cells[i]);
+		treasure = far[Random.Range(0, far.Count)];
 		Random.seed = oldSeed;
 	}
 

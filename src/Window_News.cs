@@ -37,6 +37,7 @@ public class Window_News : MonoBehaviour {
 		Player.day += i;
 		if( Player.day < 0 )
 			Player.day = 0;
+		GameDate.Init();
 		OnEnable();
 	}
 }

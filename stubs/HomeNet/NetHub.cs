@@ -21,7 +21,8 @@ namespace HomeNet
 
 			public bool AcceptsPlayers()
 			{
-				return !closed && (info.maxPlayersCount == 0 || members.Count < info.maxPlayersCount);
+				// A session whose host's peer is gone (its program ended) takes no one.
+				return !closed && members.Exists(m => m.peer) && (info.maxPlayersCount == 0 || members.Count < info.maxPlayersCount);
 			}
 
 			public NetSession Member(short playerID)

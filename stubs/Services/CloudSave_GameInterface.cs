@@ -18,9 +18,17 @@ public abstract class CloudSave_GameInterface : MonoBehaviour
 
 	public static CloudSave_GameInterface instance;
 
+	// The package's object lives across scenes (the game scene sends saves, the lobby's web requests
+	// need it); a later copy, as each visit to the main menu makes, removes itself.
 	public virtual void Awake()
 	{
+		if (instance && instance != this)
+		{
+			Destroy(gameObject);
+			return;
+		}
 		instance = this;
+		DontDestroyOnLoad(gameObject);
 	}
 
 	public abstract string GetTextsLanguageID();

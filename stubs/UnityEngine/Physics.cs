@@ -238,7 +238,7 @@ namespace UnityEngine
 
 		internal Vector3 WorldCenter { get { return transform.TransformPoint(center); } }
 
-		Vector3 Half
+		internal Vector3 Half
 		{
 			get
 			{
@@ -340,7 +340,8 @@ namespace UnityEngine
 		FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126,
 	}
 
-	// Moved by its velocity (and gravity) each frame; its colliders' contacts send messages, nothing pushes back.
+	// Moved by its velocity (and gravity) each frame; its colliders' contacts send messages, nothing pushes back
+	// except a fixed box under a falling box (Land).
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity { get; set; }
@@ -364,6 +365,30 @@ namespace UnityEngine
 			if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0f;
 			velocity = v;
 			transform.position = transform.position + v * dt;
+			if (useGravity && v.y <= 0f) Land();
+		}
+
+		// A falling box that touches a fixed box (one without a rigidbody) comes to rest on that box's top,
+		// tipped onto its own face that points most nearly down; there is no bouncing or rolling.
+		void Land()
+		{
+			BoxCollider box = gameObject.GetComponent<BoxCollider>();
+			if (box == null || !box.enabled || box.isTrigger) return;
+			foreach (GameObject go in Engine.SceneObjects())
+			{
+				BoxCollider floor = go.activeInHierarchy ? go.GetComponent<BoxCollider>() : null;
+				if (floor == null || !floor.enabled || floor.isTrigger || go.GetComponentInParent(typeof(Rigidbody)) != null || !BoxCollider.Overlap(box, floor)) continue;
+				Vector3 down = Vector3.zero;
+				foreach (Vector3 a in new[] { transform.up, transform.right, transform.forward })
+					foreach (Vector3 s in new[] { a, -a })
+						if (-s.y > -down.y) down = s;
+				transform.rotation = Quaternion.AngleAxis(Vector3.Angle(down, -Vector3.up), Vector3.Cross(down, -Vector3.up)) * transform.rotation;
+				Vector3 c = box.WorldCenter, top = floor.ClosestPoint(c + Vector3.up * 1000f), h = box.Half;
+				float below = h.x * Math.Abs(transform.right.y) + h.y * Math.Abs(transform.up.y) + h.z * Math.Abs(transform.forward.y);
+				transform.position = transform.position + Vector3.up * (top.y + below - c.y);
+				velocity = Vector3.zero;
+				return;
+			}
 		}
 	}
 }
