@@ -149,12 +149,35 @@ public class GameStart : MonoBehaviour
 			dice.buttonClose = Button("Button_CloseDice", dice.gameObject, null, new[] { dice.gameObject });
 			GameObject cam = UI();
 			Obj("MainScreen", cam, null, Obj("Anchor Center", null, null, Obj("Cloud_Status_Text", null, typeof(TextMesh))));
-			Obj("CloudConflictMessage", cam).SetActive(false);
+			BuildCloudScreens(cam);
 			BuildSettings(cam, null, Obj("Window_KeyboardCustomization", cam, typeof(Window_KeyboardCustomization)), null);
 			MUI_click_LoadScene_Progress_Fade play = (MUI_click_LoadScene_Progress_Fade)Obj("Button_Play", cam,
 				typeof(MUI_click_LoadScene_Progress_Fade)).GetComponent(typeof(MUI_click_LoadScene_Progress_Fade));
 			play.sceneName = LoadingLevel.levelGame;
 		});
+	}
+
+	// The cloud save's screens in the main menu: the sign-in window (e-mail, password, OK, cancel) that
+	// Button_SignIn opens, and the conflict box with both saves' previews and the user's choice.
+	static void BuildCloudScreens(GameObject cam)
+	{
+		GameObject signIn = Obj("CloudSignIn", cam, typeof(CloudSave_SignInScreen));
+		CloudSave_SignInScreen s = (CloudSave_SignInScreen)signIn.GetComponent(typeof(CloudSave_SignInScreen));
+		s.email = Input("email", signIn);
+		s.password = Input("password", signIn);
+		Button("Button_SignInOk", signIn, null, null, signIn, "SignIn");
+		Button("Button_SignInCancel", signIn, null, new[] { signIn });
+		signIn.SetActive(false);
+		Button("Button_SignIn", cam, new[] { signIn }, null);
+
+		GameObject box = Obj("CloudConflictMessage", cam, typeof(CloudSave_ConflictScreen));
+		CloudSave_ConflictScreen c = (CloudSave_ConflictScreen)box.GetComponent(typeof(CloudSave_ConflictScreen));
+		c.labels = Text("labels", box);
+		c.localSave = Text("localSave", box);
+		c.cloudSave = Text("cloudSave", box);
+		Button("Button_UseCloudSave", box, null, null, box, "UseCloudSave");
+		Button("Button_KeepLocalSave", box, null, null, box, "KeepLocalSave");
+		box.SetActive(false);
 	}
 
 	static void BuildSea()
@@ -913,13 +936,17 @@ public class GameStart : MonoBehaviour
 		return go;
 	}
 
-	// A fort (level): its cannons in a row facing the sea, each a target balls and shells hit.
+	// A fort (level): its cannons in a row facing the sea, each a gun emplacement mortar shells hit.
 	static GameObject Cannons(string name, Type script, int n)
 	{
 		GameObject go = Obj(name, null, script);
 		go.transform.localPosition = new Vector3(0, 0, 100);
 		for (int i = 0; i < n; i++)
-			Obj("CannonFort_" + i, go, typeof(CannonFort), typeof(Renderer), typeof(BoxCollider)).transform.localPosition = new Vector3(i * 20 - n * 10, 5, 0);
+		{
+			GameObject c = Obj("CannonFort_" + i, go, typeof(CannonFort), typeof(Renderer), typeof(BoxCollider));
+			c.transform.localPosition = new Vector3(i * 20 - n * 10, 5, 0);
+			((BoxCollider)c.GetComponent(typeof(BoxCollider))).size = new Vector3(12, 10, 12);
+		}
 		return go;
 	}
 

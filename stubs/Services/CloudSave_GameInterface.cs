@@ -31,6 +31,12 @@ public abstract class CloudSave_GameInterface : MonoBehaviour
 		DontDestroyOnLoad(gameObject);
 	}
 
+	// The package's controller runs on this object: the status line and the sending of changed saves.
+	public virtual void Update()
+	{
+		CloudSave_Controller.Instance.Update(this);
+	}
+
 	public abstract string GetTextsLanguageID();
 	public abstract string GetGameID();
 	public abstract string GetGameVersion();

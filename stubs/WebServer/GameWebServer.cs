@@ -1,4 +1,4 @@
-// Stands in for the game's web server that MultiplayerWWW posts to: HTTP on 127.0.0.1, accounts (by their posted mail), player names and match scores kept in memory.
+// Stands in for the game's web server that MultiplayerWWW posts to: HTTP on 127.0.0.1, accounts (by their posted mail), player names, match scores and cloud saves kept in memory.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,6 +20,8 @@ public class GameWebServer
 		// By board: "TOTAL" or the tier number.
 		public Dictionary<string, int> games = new Dictionary<string, int>();
 		public Dictionary<string, int> points = new Dictionary<string, int>();
+		// The cloud copies of the game's saves, by save name.
+		public Dictionary<string, string> saves = new Dictionary<string, string>();
 	}
 
 	static readonly HashSet<string> tried = new HashSet<string>();
@@ -106,6 +108,17 @@ public class GameWebServer
 					sb.Append("<SCORE_PLAYER>ACCOUNT_ID=" + a.id + ",NAME=" + Convert.ToBase64String(Encoding.UTF8.GetBytes(a.name))
 						+ "," + Score(a, type) + "</SCORE_PLAYER>");
 				return sb.ToString();
+			case "CloudSave_Upload":
+				me.saves[form["SaveName"] ?? ""] = form["Save"] ?? "";
+				return "<UPLOAD_OK>";
+			case "CloudSave_Download":
+				string save;
+				if (!me.saves.TryGetValue(form["SaveName"] ?? "", out save))
+					return "<NO_SAVE>";
+				return "<SAVE>" + save + "</SAVE>";
+			case "CloudSave_Delete":
+				me.saves.Remove(form["SaveName"] ?? "");
+				return "<DELETE_OK>";
 			case "ResetAddSkuItems":
 				return "<OK>";
 			default:

@@ -19,6 +19,7 @@ public static class GameRun
 		Engine.Reset();
 		Player.ClearAllMembers();
 		Player.initialized = false;
+		InputLocks.Clear();
 		PlayerPrefs.FilePath = prefsFile ?? PlayerPrefs.FilePath;
 		Debug.errors.Clear();
 		Program.Boot();
@@ -33,5 +34,15 @@ public static class GameRun
 	public static void NoErrors()
 	{
 		Assert.Empty(Debug.errors);
+	}
+}
+
+// A new process starts with no overlay locking the input; the dropped scene never ran its OnDisable.
+class InputLocks : LockGameInput
+{
+	public static void Clear()
+	{
+		lockedInputKeysCounter = 0;
+		lockedCameraCounter = 0;
 	}
 }

@@ -28,18 +28,10 @@ public class MultiplayerIdentityTests
 		return new HttpClient().PostAsync(CloudSave_Config.URLtoServer, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
 	}
 
-	// Signs in on the web server and keeps the account it answers, as the cloud-save client does.
+	// Signs in from the main menu as a user does.
 	static void SignIn(string mail)
 	{
-		string reply = Post(mail, "Login"), id = null, sid = null, name = null;
-		CloudSave_Utils.GetValueOfTag(reply, "ACCOUNT_ID", ref id);
-		CloudSave_Utils.GetValueOfTag(reply, "SID", ref sid);
-		CloudSave_Utils.GetValueOfTag(reply, "PLAYER_NAME", ref name);
-		CloudSave_UserSession.logged_account_id = uint.Parse(id);
-		CloudSave_UserSession.session_id = sid;
-		CloudSave_UserSession.logged_player_name = name;
-		CloudSave_UserSession.logged_email = mail;
-		CloudSave_UserSession.logged_password = "secret";
+		GameRun.Do("click Button_SignIn", "type email " + mail, "type password secret", "click Button_SignInOk");
 	}
 
 	// A new game, signed in, sailed to port 101, then into the lobby from the map.

@@ -11,6 +11,70 @@ public class TravelTests
 		GameRun.Do("click Button_Play", "wait 60", "click Button_Map", "click Location_101", "click Button_SetSailPivot", "wait 90");
 	}
 
+
+	// Degrees from the ship's bow to pos, positive to starboard.
+	static float Bearing(Ship me, Vector3 pos)
+	{
+		Vector3 to = pos - me.transform.position;
+		return Mathf.Atan2(Vector3.Dot(me.transform.right, to), Vector3.Dot(me.transform.forward, to)) * 180 / Mathf.PI;
+	}
+
+	// The wheel as a user turns it (as in AtSeaTests): returns the side now held.
+	static int Wheel(float turn, int held)
+	{
+		int want = turn > 8 ? 1 : turn < -8 ? -1 : 0;
+		if (want != held)
+		{
+			if (held != 0)
+				GameRun.Do("click koloSterowe KeepLeft");
+			if (want != 0)
+				GameRun.Do(want > 0 ? "click koloSterowe KeepRight" : "click koloSterowe KeepLeft");
+		}
+		return want;
+	}
+
+	// Under sail in battle mode, turns to bring the nearest enemy abeam and fires the broadside that bears,
+	// until the window appears or the frames run out.
+	static void FightUntil(string window, int steps)
+	{
+		FightUntil(() => GameObject.Find(window), steps);
+	}
+
+	static void FightUntil(System.Func<bool> done, int steps)
+	{
+		Ship me = ShipControl.GetShip();
+		GameRun.Do("click ShipControl ChangeShipMode -1", "click Button_SailOn", "click Button_SailOnBack");
+		int held = 0;
+		for (int i = 0; i < steps && !done(); i++)
+		{
+			Ship enemy = ShipsManager.FindNearestEnemy(me, 5000);
+			if (enemy)
+			{
+				float b = Bearing(me, enemy.transform.position);
+				held = Wheel(b > 0 ? b - 90 : b + 90, held);
+				int side = b > 0 ? 0 : 1;
+				if (Mathf.Abs(Mathf.Abs(b) - 90) < 20)
+				{
+					GameRun.Do("click ShipControl SetBattery " + side);
+					if (ShipControl.Instance().CastFire((batteryDirection)side))
+						GameRun.Do("click ShipControl FireAuto");
+				}
+			}
+			GameRun.Do("wait 5");
+		}
+		Wheel(0, held);
+	}
+
+	// A new game whose player sails a brig with balls bought in the port instead of the sloop, as a save holds it.
+	static Manifest NewGameInBrig()
+	{
+		NewGameInPort();
+		ShipControl.GetShip().manifest.activeShip = false;
+		Manifest brig = Player.AddShip(601);
+		brig.hold.Add(eCargo.ball, 200);
+		return brig;
+	}
+
 	[Fact]
 	public void SailingToAPortTakesTimeFeeAndGivesExperience()
 	{
@@ -59,6 +123,107 @@ public class TravelTests
 		Assert.Equal(101, Player.area);
 		Assert.True(ShipControl.GetShip().IsAlive());
 		Assert.False(GameObject.Find("DefeatWindow"));
+		GameRun.NoErrors();
+	}
+
+	[Fact]
+	public void SinkingThePiratesIsAVictoryWithExperience()
+	{
+		NewGameInBrig();
+		Mission m = new Mission();
+		m.Generate(260, eMission.fight);
+		m.ships = 1;
+		Player.AddMission(m);
+		GameRun.Do("click Button_Map", "click Location_260", "click Button_SetSailPivot", "wait 90");
+		int exp = Player.GetExperience();
+		FightUntil("VictoryWindow", 3000);
+		Assert.True(GameObject.Find("VictoryWindow"));
+		Assert.StartsWith(Trl.Get("tExperience") + " +", GameObject.Find("VictoryWindow/Text").GetComponent<TextMesh>().text);
+		Assert.True(Player.GetExperience() > exp);
+		GameRun.NoErrors();
+	}
+
+	[Fact]
+	public void BeatingTheGuardsOfThePirateBaseCapturesIt()
+	{
+		NewGameInBrig();
+		GameRun.Do("click Button_Map", "click Location_0");
+		Assert.Contains("guarded by 1 pirate ship", GameObject.Find("LocationDescription").GetComponent<TextMesh>().text);
+		GameRun.Do("click Button_SetSailPivot", "wait 90");
+		Assert.Equal(0, Player.area);
+		Assert.True(GameObject.Find("Mission").GetComponent<Mission_AttackBase>());
+		FightUntil("VictoryWindow", 3000);
+		Assert.Contains(Trl.Get("tBaseCaptured"), GameObject.Find("VictoryWindow/Text").GetComponent<TextMesh>().text);
+		Assert.Equal(0, Player.maxBaseArea);
+		Assert.Contains(Player.manifest, mb => mb.area == 0 && mb.type == eManifest.building && mb.hold.GetCount(eCargo.ball) == 30);
+		GameRun.NoErrors();
+	}
+
+	// In sail mode the ship sails to a shell's reach (170) off the line of the fort's guns, then along that line,
+	// back and forth, turning about away from the fort, its mortar turned to the fort's side, and fires
+	// whenever a gun comes abeam. A course inside 65 degrees of the wind is bent out of it.
+	static void ShellTheFort(int steps)
+	{
+		Ship me = ShipControl.GetShip();
+		CannonFort[] guns = Object.FindObjectsOfType(typeof(CannonFort)).Cast<CannonFort>().ToArray();
+		Vector3 mid = guns.Aggregate(Vector3.zero, (a, g) => a + g.transform.position) / guns.Length;
+		Vector3 q = guns.Last().transform.position - guns.First().transform.position, sea = me.transform.position - mid;
+		q.y = sea.y = 0;
+		q = q.normalized;
+		sea = (sea - q * Vector3.Dot(sea, q)).normalized;
+		GameRun.Do("click ShipControl ChangeShipMode 1", "click ShipControl ChangeShipMode 1", "click Button_SailOn", "click Button_SailOnBack");
+		int held = 0, go = 0, mortar = 0;
+		for (int i = 0; i < steps && !GameObject.Find("VictoryWindow"); i++)
+		{
+			Vector3 from = me.transform.position - mid;
+			from.y = 0;
+			float off = Vector3.Dot(from, sea), lateral = Vector3.Dot(from, q);
+			if (go == 0 && Mathf.Abs(off - 170) < 25)
+				go = lateral < 0 ? 1 : -1;
+			else if (go != 0 && go * lateral > 120)
+				go = -go;
+			Vector3 heading = go == 0 ? mid + sea * 170 - me.transform.position : q * go - sea * Mathf.Clamp((off - 170) * 0.05f, -0.8f, 0.8f);
+			heading.y = 0;
+			Vector3 upwind = -Weather.windDir;
+			upwind.y = 0;
+			float a = Mathf.Atan2(Vector3.Dot(Vector3.Cross(upwind, heading), Vector3.up), Vector3.Dot(upwind, heading)) * 180 / Mathf.PI;
+			if (Mathf.Abs(a) < 65)
+				heading = Quaternion.Euler(0, a < 0 ? -65 : 65, 0) * upwind;
+			// Going along q the fort lies on the side away from the sea.
+			int side = Vector3.Dot(Vector3.Cross(Vector3.up, q * go), -sea) > 0 ? 1 : -1;
+			float turn = Bearing(me, me.transform.position + heading);
+			held = Wheel(go != 0 && Mathf.Abs(turn) > 120 ? -side * 180 : turn, held);
+			for (; go != 0 && mortar != side; mortar = side)
+				for (int k = 0; k < (mortar == 0 ? (side < 0 ? 2 : 6) : 4); k++)
+					GameRun.Do("click ShipControl MoveMortar");
+			foreach (CannonFort gun in Object.FindObjectsOfType(typeof(CannonFort)))
+			{
+				float d = (gun.transform.position - me.transform.position).magnitude;
+				if (go != 0 && Mathf.Abs(Bearing(me, gun.transform.position) - side * 90) < 3 && d > 158 && d < 185)
+					GameRun.Do("click ShipControl FireMortar");
+			}
+			GameRun.Do("wait 5");
+			if (i % 150 == 0) System.Console.Error.WriteLine("DBG " + i + " guns " + Object.FindObjectsOfType(typeof(CannonFort)).Length + " expl " + me.GetCargoCount((int)eCargo.explball) + " v " + me.GetSpeed() + " off " + off + " lat " + lateral + " go " + go + " side " + side + " turn " + turn);
+		}
+	}
+
+	[Fact]
+	public void ConqueringATownTakesItsShipsAndItsFort()
+	{
+		Manifest brig = NewGameInBrig();
+		Player.task = 19;
+		brig.upgrade.Add(24);
+		brig.hold.Add(eCargo.explball, 40);
+		int gold = Player.GetGold();
+		GameRun.Do("click Button_Map", "click Location_103");
+		Assert.True(GameObject.Find("Button_AttackTown"));
+		GameRun.Do("click Button_AttackTown", "wait 90");
+		Assert.Equal(103, Player.area);
+		FightUntil(() => !ShipsManager.IsEnemyShip(eParty.player), 3000);
+		ShellTheFort(6000);
+		Assert.Contains(Trl.Get("tTownConquered"), GameObject.Find("VictoryWindow/Text").GetComponent<TextMesh>().text);
+		Assert.True(Player.IsTownConquered(103));
+		Assert.Equal(gold + 1000, Player.GetGold());
 		GameRun.NoErrors();
 	}
 }
