@@ -591,10 +591,17 @@ public class GameStart : MonoBehaviour
 		building.buttonText = (TextMesh)building.button.AddComponent(typeof(TextMesh));
 		building.buttonDemolish = Button("Button_Demolish", building.gameObject, null, null, building.gameObject, "OnDemolish");
 		Button("Button_Close", building.gameObject, new[] { buildings.gameObject }, new[] { building.gameObject });
-		// The premium shop the locked buildings open (its goods are the billing service's).
-		building.windowShop = Obj("IAPShop", windows);
-		Button("Button_Close", building.windowShop, new[] { hud }, new[] { building.windowShop });
-		building.windowShop.SetActive(false);
+		// The shop (the billing service's window), opened from the HUD and by the locked buildings: rows
+		// Item_<n> made from its template, each with a Button_Buy.
+		GameObject iap = building.windowShop = Obj("IAPShop", windows);
+		Button("Button_Close", iap, new[] { hud }, new[] { iap });
+		Button("Button_IAPShop", hud, new[] { iap }, new[] { hud });
+		iap.SetActive(false);
+		GameIAPShop iapShop = (GameIAPShop)iap.AddComponent(typeof(GameIAPShop));
+		iapShop.info = Text("Info", iap);
+		iapShop.itemTemplate = Obj("Item", iap, Obj("Name", null, typeof(TextMesh)), Obj("Price", null, typeof(TextMesh)));
+		Button("Button_Buy", iapShop.itemTemplate, null, null, iap, "OnBuy");
+		iapShop.itemTemplate.SetActive(false);
 
 		Ship_UI_SkipDay skip = (Ship_UI_SkipDay)w["Ship_UI_SkipDay"].GetComponent(typeof(Ship_UI_SkipDay));
 		skip.closeButton = close["Ship_UI_SkipDay"];

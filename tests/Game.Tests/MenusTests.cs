@@ -142,6 +142,49 @@ public class MenusTests
 	}
 
 	[Fact]
+	public void ShopWindowSellsForGoldAndRealMoneyIsNotPaid()
+	{
+		GameRun.NewUser();
+		GameRun.Do(ToPort);
+		Player.gold = 299;
+		GameRun.Do("click Button_IAPShop");
+		Assert.Equal(Trl.Get("tName_sku_pirates_map_1"), Text("IAPShop/Item_0/Name"));
+		Assert.Equal("300 " + Trl.Get("tGold"), Text("IAPShop/Item_0/Price"));
+		GameRun.Do("click Item_0/Button_Buy");
+		Assert.Equal("You don't have enough gold.", Text("IAPShop/Info"));
+		Assert.Equal(299, (int)Player.gold);
+		Assert.Equal(0, Player.maxMap);
+
+		Player.gold = 1000;
+		GameRun.Do("click Item_0/Button_Buy");
+		Assert.Equal(700, (int)Player.gold);
+		Assert.Equal(1, Player.maxMap);
+		Assert.Equal(Trl.Get("tName_sku_pirates_map_2"), Text("IAPShop/Item_0/Name"));
+
+		// A build with the platform's billing: the real-money items are not paid for.
+		Platform.noIAPshop = false;
+		try
+		{
+			GameRun.Do("click IAPShop/Button_Close", "click Button_IAPShop");
+			Assert.Equal("0.99$", Text("IAPShop/Item_1/Price"));
+			GameRun.Do("click Item_1/Button_Buy");
+			Assert.StartsWith("Not paid", Text("IAPShop/Info"));
+			Assert.False(Player.special.HasPremiumTowns());
+			Assert.Equal(700, (int)Player.gold);
+		}
+		finally
+		{
+			Platform.noIAPshop = true;
+		}
+		GameRun.NoErrors();
+
+		GameRun.Restart();
+		GameRun.Do("click Button_Play", "wait 60");
+		Assert.Equal(700, (int)Player.gold);
+		Assert.Equal(1, Player.maxMap);
+	}
+
+	[Fact]
 	public void RewardVideoIsNotOfferedWithoutAnAdAndYesGivesNothing()
 	{
 		GameRun.NewUser();

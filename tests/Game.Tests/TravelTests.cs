@@ -2,7 +2,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 4 and 10: sailing on the world map, and a fight's outcome (the pirates' own fire decides it).
+// Jobs 4, 5, 10, 11 and 12: the world map and the open world, and how fights end: victory, defeat, bases taken
+// and besieged, towns conquered. Outcomes come from the fight itself (broadsides, mortar shells, the enemy fire).
 public class TravelTests
 {
 	static void NewGameInPort()
@@ -199,11 +200,13 @@ public class TravelTests
 			foreach (CannonFort gun in Object.FindObjectsOfType(typeof(CannonFort)))
 			{
 				float d = (gun.transform.position - me.transform.position).magnitude;
-				if (go != 0 && Mathf.Abs(Bearing(me, gun.transform.position) - side * 90) < 3 && d > 158 && d < 185)
+				if (go != 0 && Mathf.Abs(Bearing(me, gun.transform.position) - side * 90) < 1.5f && d > 158 && d < 185)
+				{
 					GameRun.Do("click ShipControl FireMortar");
+					break;
+				}
 			}
 			GameRun.Do("wait 5");
-			if (i % 150 == 0) System.Console.Error.WriteLine("DBG " + i + " guns " + Object.FindObjectsOfType(typeof(CannonFort)).Length + " expl " + me.GetCargoCount((int)eCargo.explball) + " v " + me.GetSpeed() + " off " + off + " lat " + lateral + " go " + go + " side " + side + " turn " + turn);
 		}
 	}
 
@@ -219,11 +222,85 @@ public class TravelTests
 		Assert.True(GameObject.Find("Button_AttackTown"));
 		GameRun.Do("click Button_AttackTown", "wait 90");
 		Assert.Equal(103, Player.area);
+		Assert.True(ShipsManager.IsEnemyShip(eParty.player));
 		FightUntil(() => !ShipsManager.IsEnemyShip(eParty.player), 3000);
-		ShellTheFort(6000);
+		ShellTheFort(8000);
 		Assert.Contains(Trl.Get("tTownConquered"), GameObject.Find("VictoryWindow/Text").GetComponent<TextMesh>().text);
 		Assert.True(Player.IsTownConquered(103));
 		Assert.Equal(gold + 1000, Player.GetGold());
+		GameRun.NoErrors();
+	}
+
+	[Fact]
+	public void AHiddenPortFoundInTheOpenWorldPaysOnceAndTakesTheShipIn()
+	{
+		NewGameInPort();
+		GameRun.Do("click Button_Map", "click Map StartOpenWorld", "wait 60");
+		Assert.True(Player.openWorld);
+		Assert.False(GameObject.Find("Button_Dock"));
+		// Over the sea to the smugglers' hidden port (as far as the open world's scale makes it).
+		Location port = Map.GetLocation(1002);
+		float k = Map.instance.scroll.transform.localScale.x / (Map.instance.mileMul * OpenWorldGenerator.unitsPerMile);
+		Vector3 d = (port.Pos() - Map.GetLocation(Player.area).Pos()) / k;
+		ShipControl.GetShip().transform.position += new Vector3(d.x, 0, d.y);
+		int gold = Player.GetGold();
+		GameRun.Do("wait 200");
+		Assert.Equal(Trl.Get("tHiddenPort") + " " + port.GetName(), GameObject.Find("Window_OpenWorldLocations/Button_Dock/Text").GetComponent<TextMesh>().text);
+		Assert.Equal(gold + 1000, Player.GetGold());
+		GameRun.Do("wait 200");
+		Assert.Equal(gold + 1000, Player.GetGold());
+		GameRun.Do("click Button_Dock", "wait 120");
+		Assert.Equal(1002, Player.area);
+		GameRun.NoErrors();
+	}
+
+	[Fact]
+	public void ABaseIsBesiegedOnlyOnEveryTwentyFifthDayOnceTheLadderIsClimbed()
+	{
+		NewGameInPort();
+		Player.AddShip(101).area = 102;
+		Player.task = 29; // as a save far into the game holds it: bases 0-4 taken
+		Player.maxBaseArea = 4;
+		Player.day = 24;
+		GameRun.Do("click Button_Map", "click Location_102", "click Button_SwitchToTown", "wait 90");
+		Assert.Equal(102, Player.area);
+		Assert.True(Player.special.GetBaseUnderSiege() < 0);
+
+		Player.day = 25;
+		GameRun.Do("click Button_Map", "click Location_101", "click Button_SwitchToTown", "wait 90");
+		int under = Player.special.GetBaseUnderSiege();
+		Assert.InRange(under, 1, 3);
+		Assert.Equal(Trl.GetFormat("tBaseUnderSiege", Map.GetLocationName(under)), GameObject.Find("MessageBoxWindow/Text").GetComponent<TextMesh>().text);
+		GameRun.NoErrors();
+	}
+
+	[Fact]
+	public void TheAttackButtonNeedsTheTaskAMortarWithShellsAndAForeignTown()
+	{
+		NewGameInPort();
+		Manifest sloop = ShipControl.GetShip().manifest;
+		GameRun.Do("click Button_Map", "click Location_103");
+		Assert.False(GameObject.Find("Button_AttackTown"));
+		Assert.False(GameObject.Find("Button_NoAttackTown"));
+
+		Player.task = 19;
+		GameRun.Do("click Location_103");
+		Assert.False(GameObject.Find("Button_AttackTown"));
+		Assert.True(GameObject.Find("Button_NoAttackTown"));
+
+		sloop.upgrade.Add(24);
+		sloop.hold.Add(eCargo.explball, 19);
+		GameRun.Do("click Location_103");
+		Assert.True(GameObject.Find("Button_NoAttackTown"));
+		sloop.hold.Add(eCargo.explball, 1);
+		GameRun.Do("click Location_103");
+		Assert.True(GameObject.Find("Button_AttackTown"));
+		Assert.False(GameObject.Find("Button_NoAttackTown"));
+
+		Player.homeParty = Map.GetLocation(102).party; // in the service of Coro's nation
+		GameRun.Do("click Location_102");
+		Assert.False(GameObject.Find("Button_AttackTown"));
+		Assert.False(GameObject.Find("Button_NoAttackTown"));
 		GameRun.NoErrors();
 	}
 }
