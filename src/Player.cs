@@ -278,6 +278,7 @@ public partial class Player : MonoBehaviour
         pirateFlags = null;
 
         towns = null;
+        hiddenTowns = null;
 
         special = null;
         shipPlans = null;

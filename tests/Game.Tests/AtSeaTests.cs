@@ -272,4 +272,26 @@ public class AtSeaTests
 		Assert.Equal(Trl.Get("tRepairsWood"), Text("Window_RepairKit/text_1"));
 		GameRun.NoErrors();
 	}
+
+	[Fact]
+	public void ADoubleLoadIsOfRoundShotTwoAGun()
+	{
+		Ship me = ToFight();
+		me.manifest.hold.Add(eCargo.explball, 20);
+		int balls = me.GetCargoCount(0);
+		CannonBattery right = me.GetBattery(batteryDirection.right);
+		// Double is chosen after the explosive balls: the guns are loaded with two round balls each, which the hold lacks.
+		GameRun.Do("click ShipControl ChangeShipMode -1", "click ShipControl SetBattery 0", "click ShipControl SetAmmo 3",
+			"click ShipControl SetDouble", "wait 600", "click ShipControl FireAuto");
+		Assert.True(right.IsDouble());
+		Assert.Equal(eCargo.ball, right.GetAmmo());
+		Assert.Equal("X", Text("ShipControl/batteryInfo_0"));
+		Assert.Equal(20, me.GetCargoCount((int)eCargo.explball));
+
+		me.manifest.hold.Add(eCargo.ball, 40);
+		GameRun.Do("wait 600", "click ShipControl FireAuto");
+		Assert.Equal(balls + 40 - 2 * right.GetExistingCannons(), me.GetCargoCount(0));
+		Assert.Equal(20, me.GetCargoCount((int)eCargo.explball));
+		GameRun.NoErrors();
+	}
 }

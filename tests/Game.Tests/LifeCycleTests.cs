@@ -85,6 +85,7 @@ public class LifeCycleTests
 	{
 		GameRun.NewUser();
 		GameRun.Do("click Button_Play", "wait 60", "click Button_Map", "click Location_101", "click Button_SetSailPivot", "wait 90");
+		Player.UncoverTown(1002);
 		GameRun.Do("click Button_DeleteSave", "click ButtonYes");
 		Assert.True(ObscuredPrefs.HasKey("SaveGame"));
 		GameRun.Do("click ButtonYes3", "wait 60");
@@ -94,6 +95,7 @@ public class LifeCycleTests
 		GameRun.Do("click Button_Play", "wait 60");
 		Assert.Equal(267, Player.area);
 		Assert.Equal(10, (int)Player.gold);
+		Assert.Equal(0, Player.TownsFound());
 		GameRun.NoErrors();
 	}
 }

@@ -303,4 +303,48 @@ public class TravelTests
 		Assert.False(GameObject.Find("Button_NoAttackTown"));
 		GameRun.NoErrors();
 	}
+
+	[Fact]
+	public void LeavingAPortForATownAtLevelSixMeetsPiratesOnTheWay()
+	{
+		NewGameInPort();
+		// A save past the first tasks, at level 6. Leaving 101 for 102 on day 0 at 18 o'clock gives
+		// the encounter hour (101 + 102 + 0 + 18) % 24 = 5, in the pirates' band.
+		Player.task = 19;
+		Player.AddExperience(Player.ExpPerLevel(6) + 1);
+		Assert.Equal(6, Player.GetLevel());
+		GameRun.Do("click Button_Map", "click Location_102", "click Button_SetSailPivot", "wait 90");
+		Assert.Contains(Player.area, new[] { 260, 263 });
+		Mission m = Player.tmpMission;
+		Assert.Equal(Player.area, m.area);
+		Assert.Equal(eMission.meetPirates, m.type);
+		Assert.Equal(Map.GetLocationName(Player.area), GameObject.Find("PortName/text").GetComponent<TextMesh>().text);
+		Ship enemy = ShipsManager.FindNearestEnemy(ShipControl.GetShip(), 5000);
+		Assert.Equal(m.party, enemy.party);
+		GameRun.NoErrors();
+	}
+
+	[Fact]
+	public void BreakingTheSiegeOfOwnBaseFreesIt()
+	{
+		GameRun.NewUser();
+		GameRun.Do("click Button_Play", "wait 60");
+		// A save far into the game (bases 0-4 taken, map part 2 open) whose base 2 is under siege, in a frigate.
+		Player.task = 29;
+		Player.maxBaseArea = 4;
+		Player.maxMap = 2;
+		Player.special.SetBaseUnderSiege(2);
+		GameRun.Do("click Button_Map", "click Location_101", "click Button_SetSailPivot", "wait 90");
+		Assert.Equal(Trl.GetFormat("tBaseUnderSiege", Map.GetLocationName(2)), GameObject.Find("MessageBoxWindow/Text").GetComponent<TextMesh>().text);
+		ShipControl.GetShip().manifest.activeShip = false;
+		Player.AddShip(901).hold.Add(eCargo.ball, 400);
+		GameRun.Do("click ButtonClose", "click Button_Map", "click Location_2", "click Button_SetSailPivot", "wait 90");
+		Assert.Equal(2, Player.area);
+		int exp = Player.GetExperience();
+		FightUntil("VictoryWindow", 3000);
+		Assert.Equal(Trl.Get("tSiegeEnd") + "\n\n" + Trl.Get("tExperience") + " +" + (Player.GetExperience() - exp),
+			GameObject.Find("VictoryWindow/Text").GetComponent<TextMesh>().text);
+		Assert.True(Player.special.GetBaseUnderSiege() < 0);
+		GameRun.NoErrors();
+	}
 }
