@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static GameRun;
 
 // Jobs 6-9 and 15: sailing and gunnery, boarding, the hand-to-hand fight, wrecks, repairs at sea.
 public class AtSeaTests
@@ -29,28 +30,6 @@ public class AtSeaTests
 	static string Text(string path)
 	{
 		return GameObject.Find(path).GetComponent<TextMesh>().text;
-	}
-
-	// Degrees from the ship's bow to pos, positive to starboard.
-	static float Bearing(Ship me, Vector3 pos)
-	{
-		Vector3 to = pos - me.transform.position;
-		return Mathf.Atan2(Vector3.Dot(me.transform.right, to), Vector3.Dot(me.transform.forward, to)) * 180 / Mathf.PI;
-	}
-
-	// The wheel as a user turns it: held right while the ship should turn right by more than 8 degrees,
-	// left while it should turn left, else let go. Returns the side now held.
-	static int Wheel(float turn, int held)
-	{
-		int want = turn > 8 ? 1 : turn < -8 ? -1 : 0;
-		if (want != held)
-		{
-			if (held != 0)
-				GameRun.Do("click koloSterowe KeepLeft");
-			if (want != 0)
-				GameRun.Do(want > 0 ? "click koloSterowe KeepRight" : "click koloSterowe KeepLeft");
-		}
-		return want;
 	}
 
 	// Sails the player's ship to within reach of the target with full sails, then takes the sails down.

@@ -31,6 +31,28 @@ public static class GameRun
 			Program.Do(line);
 	}
 
+	// Degrees from the ship's bow to pos, positive to starboard.
+	public static float Bearing(Ship me, Vector3 pos)
+	{
+		Vector3 to = pos - me.transform.position;
+		return Mathf.Atan2(Vector3.Dot(me.transform.right, to), Vector3.Dot(me.transform.forward, to)) * 180 / Mathf.PI;
+	}
+
+	// The wheel as a user turns it: held right while the ship should turn right by more than 8 degrees,
+	// left while it should turn left, else let go. Returns the side now held.
+	public static int Wheel(float turn, int held)
+	{
+		int want = turn > 8 ? 1 : turn < -8 ? -1 : 0;
+		if (want != held)
+		{
+			if (held != 0)
+				GameRun.Do("click koloSterowe KeepLeft");
+			if (want != 0)
+				GameRun.Do(want > 0 ? "click koloSterowe KeepRight" : "click koloSterowe KeepLeft");
+		}
+		return want;
+	}
+
 	public static void NoErrors()
 	{
 		Assert.Empty(Debug.errors);

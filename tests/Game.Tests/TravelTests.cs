@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static GameRun;
 
 // Jobs 4, 5, 10, 11 and 12: the world map and the open world, and how fights end: victory, defeat, bases taken
 // and besieged, towns conquered. Outcomes come from the fight itself (broadsides, mortar shells, the enemy fire).
@@ -12,27 +13,6 @@ public class TravelTests
 		GameRun.Do("click Button_Play", "wait 60", "click Button_Map", "click Location_101", "click Button_SetSailPivot", "wait 90");
 	}
 
-
-	// Degrees from the ship's bow to pos, positive to starboard.
-	static float Bearing(Ship me, Vector3 pos)
-	{
-		Vector3 to = pos - me.transform.position;
-		return Mathf.Atan2(Vector3.Dot(me.transform.right, to), Vector3.Dot(me.transform.forward, to)) * 180 / Mathf.PI;
-	}
-
-	// The wheel as a user turns it (as in AtSeaTests): returns the side now held.
-	static int Wheel(float turn, int held)
-	{
-		int want = turn > 8 ? 1 : turn < -8 ? -1 : 0;
-		if (want != held)
-		{
-			if (held != 0)
-				GameRun.Do("click koloSterowe KeepLeft");
-			if (want != 0)
-				GameRun.Do(want > 0 ? "click koloSterowe KeepRight" : "click koloSterowe KeepLeft");
-		}
-		return want;
-	}
 
 	// Under sail in battle mode, turns to bring the nearest enemy abeam and fires the broadside that bears,
 	// until the window appears or the frames run out.
