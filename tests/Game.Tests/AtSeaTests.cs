@@ -27,11 +27,6 @@ public class AtSeaTests
 		return ShipControl.GetShip();
 	}
 
-	static string Text(string path)
-	{
-		return GameObject.Find(path).GetComponent<TextMesh>().text;
-	}
-
 	// Sails the player's ship to within reach of the target with full sails, then takes the sails down.
 	static void SailTo(Func<Vector3> target, float reach)
 	{

@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
+using static GameRun;
 
 // Job 37: signing in from the main menu and syncing the save with the account's cloud copy; the lobby
 // reached by a signed-in user.
@@ -43,11 +44,6 @@ public class CloudSaveTests
 		SailTo101();
 		GameRun.Do("click Button_Exit", "wait 60");
 		Assert.True(Player.HaveGameSave());
-	}
-
-	static string Text(string path)
-	{
-		return ((TextMesh)Program.Find(path).GetComponent(typeof(TextMesh))).text;
 	}
 
 	[Fact]

@@ -25,6 +25,19 @@ public static class GameRun
 		Program.Boot();
 	}
 
+	// A new user's game, sailed from the first mission to the port of 101 by the map.
+	public static void NewGameInPort()
+	{
+		NewUser();
+		Do("click Button_Play", "wait 60", "click Button_Map", "click Location_101", "click Button_SetSailPivot", "wait 90");
+	}
+
+	// The text of an active object, found as the host finds it.
+	public static string Text(string path)
+	{
+		return ((TextMesh)Program.Find(path).GetComponent(typeof(TextMesh))).text;
+	}
+
 	public static void Do(params string[] lines)
 	{
 		foreach (string line in lines)

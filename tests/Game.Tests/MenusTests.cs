@@ -3,18 +3,12 @@ using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Xunit;
+using static GameRun;
 
 // Jobs 33-37 and 42-44: the daily dice, the poker button, the restore of bought items, the reward video,
 // the cloud save hooks, game speed and pause, settings, keyboard shortcuts.
 public class MenusTests
 {
-	static readonly string[] ToPort = { "click Button_Play", "wait 60", "click Button_Map", "click Location_101", "click Button_SetSailPivot", "wait 90" };
-
-	static string Text(string path)
-	{
-		return ((TextMesh)Program.Find(path).GetComponent(typeof(TextMesh))).text;
-	}
-
 	static DiceGame Dice()
 	{
 		return (DiceGame)UnityEngine.Object.FindObjectOfType(typeof(DiceGame));
@@ -28,8 +22,7 @@ public class MenusTests
 	[Fact]
 	public void DailyDiceRewardIsClaimedInPort()
 	{
-		GameRun.NewUser();
-		GameRun.Do(ToPort);
+		NewGameInPort();
 		GameRun.Do("click Button_Exit", "wait 60");
 		int gold = PlayerGoldFromSave();
 
@@ -83,8 +76,7 @@ public class MenusTests
 	[Fact]
 	public void PokerButtonShowsOnlyInTownWithItsUpgrade()
 	{
-		GameRun.NewUser();
-		GameRun.Do(ToPort);
+		NewGameInPort();
 		Renderer poker = (Renderer)GameObject.Find("DicePokerButton").GetComponent(typeof(Renderer));
 		Assert.False(poker.enabled);
 
@@ -144,8 +136,7 @@ public class MenusTests
 	[Fact]
 	public void ShopWindowSellsForGoldAndRealMoneyIsNotPaid()
 	{
-		GameRun.NewUser();
-		GameRun.Do(ToPort);
+		NewGameInPort();
 		Player.gold = 299;
 		GameRun.Do("click Button_IAPShop");
 		Assert.Equal(Trl.Get("tName_sku_pirates_map_1"), Text("IAPShop/Item_0/Name"));
@@ -202,8 +193,7 @@ public class MenusTests
 	[Fact]
 	public void CloudSaveExportsComparesAndImportsTheGame()
 	{
-		GameRun.NewUser();
-		GameRun.Do(ToPort);
+		NewGameInPort();
 		GameRun.Do("click Button_Exit", "wait 60");
 		CloudSave_Game cloud = (CloudSave_Game)UnityEngine.Object.FindObjectOfType(typeof(CloudSave_Game));
 		string mine = cloud.ExportGameSave();

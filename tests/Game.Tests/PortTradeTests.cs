@@ -2,6 +2,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static GameRun;
 
 // Jobs 13, 24, 29-32: the cargo shop, the base's buildings, skip day and news, allegiance and flag,
 // skill points, the overviews.
@@ -14,8 +15,7 @@ public class PortTradeTests
 		typeof(Ship_UI_Shop).GetField("m2", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(CargoHold).GetField("lastArea", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1);
 		Player.lastshopTransactionArea = -1;
-		GameRun.NewUser();
-		GameRun.Do("click Button_Play", "wait 60", "click Button_Map", "click Location_101", "click Button_SetSailPivot", "wait 90");
+		NewGameInPort();
 	}
 
 	// Base 0 owned as its capture leaves it (Player.Victory at area 0: warehouse, shipyard, farm), then
@@ -32,11 +32,6 @@ public class PortTradeTests
 		Player.gold = gold;
 		GameRun.Do("click Button_Map", "click Location_0", "click Button_SetSailPivot", "wait 90");
 		Assert.Equal(0, Player.area);
-	}
-
-	static string Text(string path)
-	{
-		return GameObject.Find(path).GetComponent<TextMesh>().text;
 	}
 
 	static bool Active(string path)

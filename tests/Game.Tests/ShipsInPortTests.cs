@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static GameRun;
 
 // Jobs 14, 16-23: the ships in port — repairs, repaint, rename, sale, scrapping, the fleet list, crew,
 // buying (as far as the code goes), building from blueprints, the ship types table.
@@ -9,16 +10,10 @@ public class ShipsInPortTests
 	// A new game's trip to the first port (Maracaibo, a medium Spanish town), then gold as a save holds it.
 	static Manifest InPort(int gold)
 	{
-		GameRun.NewUser();
-		GameRun.Do("click Button_Play", "wait 60", "click Button_Map", "click Location_101", "click Button_SetSailPivot", "wait 90");
+		NewGameInPort();
 		Assert.Equal(101, Player.area);
 		Player.gold = gold;
 		return Player.manifest.Single(m => m.IsShip());
-	}
-
-	static string Text(string path)
-	{
-		return GameObject.Find(path).GetComponent<TextMesh>().text;
 	}
 
 	static bool Enabled(string path)

@@ -7,12 +7,6 @@ using static GameRun;
 // and besieged, towns conquered. Outcomes come from the fight itself (broadsides, mortar shells, the enemy fire).
 public class TravelTests
 {
-	static void NewGameInPort()
-	{
-		GameRun.NewUser();
-		GameRun.Do("click Button_Play", "wait 60", "click Button_Map", "click Location_101", "click Button_SetSailPivot", "wait 90");
-	}
-
 
 	// Under sail in battle mode, turns to bring the nearest enemy abeam and fires the broadside that bears,
 	// until the window appears or the frames run out.

@@ -2,22 +2,12 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static GameRun;
 
 // Jobs 25-28: a job from port to port, rumours in the tavern, the tutorial's tasks, the treasure map and
 // the treasure island.
 public class WorkTests
 {
-	static string Text(string path)
-	{
-		return GameObject.Find(path).GetComponent<TextMesh>().text;
-	}
-
-	static void InPort101()
-	{
-		GameRun.NewUser();
-		GameRun.Do("click Button_Play", "wait 60", "click Button_Map", "click Location_101", "click Button_SetSailPivot", "wait 90");
-	}
-
 	static void SailTo(int area)
 	{
 		GameRun.Do("click Button_Map", "click Location_" + area, "click Button_SetSailPivot", "wait 90");
@@ -26,7 +16,7 @@ public class WorkTests
 	[Fact]
 	public void ACargoJobTakenInPortPaysForEachUnitDeliveredToItsTown()
 	{
-		InPort101();
+		NewGameInPort();
 		GameRun.Do("click Button_Window_Job");
 		Job job = Player.job;
 		Assert.Equal(eJob.cargo, job.GetJobType());
@@ -48,7 +38,7 @@ public class WorkTests
 	[Fact]
 	public void AJobEndsWithItsOwnAnswerAtAnotherPortWithoutCargoOrWhenNotTaken()
 	{
-		InPort101();
+		NewGameInPort();
 		GameRun.Do("click Button_Window_Job", "click Window_Job/Button_Close");
 		int to = Player.job.GetArea(), other = new[] { 102, 103, 104 }.First(a => a != to);
 		SailTo(other);
@@ -70,7 +60,7 @@ public class WorkTests
 	[Fact]
 	public void ARumourBoughtInTheTavernAddsAMissionNearby()
 	{
-		InPort101();
+		NewGameInPort();
 		int missions = Player.GetMissionsNum();
 		GameRun.Do("click Button_MissionManager");
 		Assert.Equal(Trl.Get("tRumors"), Text("MissionManager/Rumors/Text"));
@@ -93,7 +83,7 @@ public class WorkTests
 	[Fact]
 	public void RumoursNeedTheirPriceAndLaterTasksBringMissionsByThemselves()
 	{
-		InPort101();
+		NewGameInPort();
 		Player.gold = 1;
 		GameRun.Do("click Button_MissionManager", "click Button_Rumors_0");
 		Assert.Equal(Trl.Get("tNoRumorsNoCash"), Text("MissionManager/Result/Text"));
@@ -174,7 +164,7 @@ public class WorkTests
 	[Fact]
 	public void ATreasureMapLeadsToTheIslandWhereTheMarkedCellHoldsTheChest()
 	{
-		InPort101();
+		NewGameInPort();
 		GameRun.Do("click Button_Window_TreasureMap");
 		Assert.Equal(Trl.Get("tCurrentTreasureMap_None"), Text("Window_TreasureMap/mapText"));
 		Assert.Null(GameObject.Find("Button_ShowOnMap"));
@@ -223,7 +213,7 @@ public class WorkTests
 	[Fact]
 	public void AWalkGoesOnUntilWaterOrRockAndRestartGoesBackToTheStart()
 	{
-		InPort101();
+		NewGameInPort();
 		Player.FoundNextTreasureMap();
 		Application.LoadLevel("TreasureIsland");
 		GameRun.Do("wait 10");
