@@ -16,7 +16,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>(StringComparer.OrdinalIgnoreCase);
 		internal static readonly Dictionary<string, Func<GameObject>> prefabs = new Dictionary<string, Func<GameObject>>(StringComparer.OrdinalIgnoreCase);
 		internal static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
-		internal static readonly List<KeyValuePair<string, Type>> placeholderTypes = new List<KeyValuePair<string, Type>>();
+		internal static readonly Dictionary<string, Type> placeholderTypes = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
 		static readonly Dictionary<(Type, string), MethodInfo[]> methodCache = new Dictionary<(Type, string), MethodInfo[]>();
 		internal static int assetDepth;
 		static int building;
@@ -70,7 +70,7 @@ namespace UnityEngine
 		public static void RegisterAsset(string path, Object asset) { assets[path] = asset; }
 
 		// Resources.Load of an unknown path under this prefix answers a blank object of this type.
-		public static void RegisterPlaceholderType(string pathPrefix, Type t) { placeholderTypes.Add(new KeyValuePair<string, Type>(pathPrefix, t)); }
+		public static void RegisterPlaceholderType(string pathPrefix, Type t) { placeholderTypes[pathPrefix] = t; }
 
 		// GameObjects made between these calls are assets: outside the scene and without lifecycle calls.
 		public static void BeginAsset() { assetDepth++; }
