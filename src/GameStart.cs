@@ -476,7 +476,7 @@ public class GameStart : MonoBehaviour
 				paint.hullMaterials[i].SetColor("_Color" + c, colours[i]);
 			GameObject swatch = Button("Button_Color_" + i, null, null, null, paint.gameObject, "OnSetColor");
 			swatch.AddComponent(typeof(Renderer));
-			((ScenePlaceholder)swatch.GetComponent(typeof(ScenePlaceholder))).paramObject = swatch;
+			((ScenePlaceholder)swatch.GetComponent(typeof(ScenePlaceholder))).param = swatch;
 			paint.colorButtons[i] = (Ship_UI_Repaint_Color)swatch.AddComponent(typeof(Ship_UI_Repaint_Color));
 			Obj("Color_" + i, paint.gameObject, null, swatch, Obj("Selection", null, typeof(Renderer))).transform.Find("Selection").gameObject.SetActive(false);
 		}
@@ -578,7 +578,7 @@ public class GameStart : MonoBehaviour
 		{
 			GameObject b = Button(((eBuilding)i).ToString(), buildings.gameObject, null, null, buildings.gameObject, "OnClickBuilding");
 			b.AddComponent(typeof(Renderer));
-			((ScenePlaceholder)b.GetComponent(typeof(ScenePlaceholder))).paramText = b.name;
+			((ScenePlaceholder)b.GetComponent(typeof(ScenePlaceholder))).param = b.name;
 			Obj("ProgressEmpty", b, typeof(Renderer));
 			Obj("Progress", b, typeof(Renderer));
 			buildings.buildingButtons[i] = b;
@@ -712,10 +712,9 @@ public class GameStart : MonoBehaviour
 			for (int i = 0; i < 4; i++)
 			{
 				ScenePlaceholder b = (ScenePlaceholder)Button("Button_" + names[i], ui, null, null, sailor, "UpdateDir").GetComponent(typeof(ScenePlaceholder));
-				b.paramVector = dirs[i];
-				b.hasVector = true;
+				b.param = dirs[i];
 			}
-			((ScenePlaceholder)Button("Button_Walk", ui, null, null, sailor, "Move").GetComponent(typeof(ScenePlaceholder))).hasVector = true;
+			((ScenePlaceholder)Button("Button_Walk", ui, null, null, sailor, "Move").GetComponent(typeof(ScenePlaceholder))).param = Vector3.zero;
 			Button("Button_Dig", ui, null, null, sailor, "Dig");
 			Button("Button_Restart", ui, null, null, sailor, "Restart");
 			((MUI_click_LoadScene_Fade)Obj("Button_BackToShip", ui, typeof(MUI_click_LoadScene_Fade)).GetComponent(typeof(MUI_click_LoadScene_Fade))).sceneName = LoadingLevel.levelGame;

@@ -11,15 +11,9 @@ public class ScenePlaceholder : MonoBehaviour
 {
 	public GameObject target;
 	public string function;
-	public int param;
-	public bool hasParam;
-	// A button that sends an object (a colour swatch sends itself) instead of a number.
-	public GameObject paramObject;
-	// A button that sends a name (a building's button sends the building's name).
-	public string paramText;
-	// A button that sends a direction (the treasure island's walking buttons).
-	public Vector3 paramVector;
-	public bool hasVector;
+	// What a click sends with its function, if anything: a number (MUI_SetParam), an object (a colour
+	// swatch sends itself), a name (a building's button) or a direction (the treasure island's buttons).
+	public object param;
 	public GameObject[] hide;
 	public GameObject[] show;
 	public bool isEnabled = true;
@@ -36,13 +30,7 @@ public class ScenePlaceholder : MonoBehaviour
 				go.SetActive(true);
 		if (target && !string.IsNullOrEmpty(function))
 		{
-			if (paramObject)
-				target.SendMessage(function, paramObject);
-			else if (paramText != null)
-				target.SendMessage(function, paramText);
-			else if (hasVector)
-				target.SendMessage(function, paramVector);
-			else if (hasParam)
+			if (param != null)
 				target.SendMessage(function, param);
 			else
 				target.SendMessage(function);
@@ -51,7 +39,7 @@ public class ScenePlaceholder : MonoBehaviour
 
 	public virtual void MUI_SetGameObject(GameObject go) { target = go; }
 	public virtual void MUI_SetFunction(string f) { function = f; }
-	public virtual void MUI_SetParam(int p) { param = p; hasParam = true; }
+	public virtual void MUI_SetParam(int p) { param = p; }
 	public virtual void SetEnabled(bool e) { isEnabled = e; }
 	// A close button told which window to open instead (Window_Multiplayer_Players after the match).
 	public virtual void SetObjectToShow(GameObject go) { show = new[] { go }; }
