@@ -422,9 +422,21 @@ public class GameStart : MonoBehaviour
 			typeof(ShipControl).GetField(char.ToLower(b[0][0]) + b[0].Substring(1) + "Button").SetValue(sc, go);
 		}
 
-		GameObject kit = windows.transform.Find("Window_RepairKit").gameObject;
-		Button("Button_Window_RepairKit", hud, new[] { kit }, new[] { hud });
-		Button("Button_Close", kit, new[] { hud }, new[] { kit });
+		HudWindows(windows, hud, "Window_RepairKit");
+	}
+
+	// Windows under windows, each opened by a HUD button "Button_<window>" that hides the HUD, and closed by its
+	// own Button_Close, which shows the HUD again.
+	static Dictionary<string, GameObject> HudWindows(GameObject windows, GameObject hud, string names)
+	{
+		var w = new Dictionary<string, GameObject>();
+		foreach (string n in names.Split(' '))
+		{
+			w[n] = windows.transform.Find(n).gameObject;
+			Button("Button_" + n, hud, new[] { w[n] }, new[] { hud });
+			Button("Button_Close", w[n], new[] { hud }, new[] { w[n] });
+		}
+		return w;
 	}
 
 	// The named TextMesh fields of a window, on texts inside one of its screens.
@@ -446,15 +458,12 @@ public class GameStart : MonoBehaviour
 	// the crew buttons, the blueprint build button and the fleet list's row are the templates they use.
 	static void BuildShipWindows(GameObject windows, GameObject hud)
 	{
-		var w = new Dictionary<string, GameObject>();
-		foreach (string n in "Ship_UI_Ships Ship_UI_Repairs Ship_UI_Repaint Ship_UI_Rename Ship_UI_SellShip Ship_UI_Recycle Window_Crew Window_ShipPlans Window_ShipTypes".Split(' '))
+		var w = HudWindows(windows, hud, "Ship_UI_Ships Ship_UI_Repairs Ship_UI_Repaint Ship_UI_Rename Ship_UI_SellShip Ship_UI_Recycle Window_Crew Window_ShipPlans Window_ShipTypes");
+		foreach (string n in w.Keys)
 		{
-			w[n] = windows.transform.Find(n).gameObject;
-			Button("Button_" + n, hud, new[] { w[n] }, new[] { hud });
-			GameObject close = Button("Button_Close", w[n], new[] { hud }, new[] { w[n] });
 			FieldInfo f = Type.GetType(n).GetField("buttonClose");
 			if (f != null)
-				f.SetValue(w[n].GetComponent(n), close);
+				f.SetValue(w[n].GetComponent(n), w[n].transform.Find("Button_Close").gameObject);
 		}
 
 		Ship_UI_Repairs repairs = (Ship_UI_Repairs)w["Ship_UI_Repairs"].GetComponent(typeof(Ship_UI_Repairs));
@@ -548,14 +557,7 @@ public class GameStart : MonoBehaviour
 	{
 		foreach (string n in "ChooseParty ChooseFlag Pirates".Split(' '))
 			Obj(n, windows, Type.GetType(n)).SetActive(false);
-		var w = new Dictionary<string, GameObject>();
-		var close = new Dictionary<string, GameObject>();
-		foreach (string n in "Ship_UI_Shop Ship_UI_Buildings Ship_UI_SkipDay Window_News ChooseParty ChooseFlag Window_UI_change_SP Window_Overview Pirates".Split(' '))
-		{
-			w[n] = windows.transform.Find(n).gameObject;
-			Button("Button_" + n, hud, new[] { w[n] }, new[] { hud });
-			close[n] = Button("Button_Close", w[n], new[] { hud }, new[] { w[n] });
-		}
+		var w = HudWindows(windows, hud, "Ship_UI_Shop Ship_UI_Buildings Ship_UI_SkipDay Window_News ChooseParty ChooseFlag Window_UI_change_SP Window_Overview Pirates");
 
 		Ship_UI_Shop shop = (Ship_UI_Shop)w["Ship_UI_Shop"].GetComponent(typeof(Ship_UI_Shop));
 		shop.helper = Obj("helper", shop.gameObject);
@@ -594,8 +596,7 @@ public class GameStart : MonoBehaviour
 		// The shop (the billing service's window), opened from the HUD and by the locked buildings: rows
 		// Item_<n> made from its template, each with a Button_Buy.
 		GameObject iap = building.windowShop = Obj("IAPShop", windows);
-		Button("Button_Close", iap, new[] { hud }, new[] { iap });
-		Button("Button_IAPShop", hud, new[] { iap }, new[] { hud });
+		HudWindows(windows, hud, "IAPShop");
 		iap.SetActive(false);
 		GameIAPShop iapShop = (GameIAPShop)iap.AddComponent(typeof(GameIAPShop));
 		iapShop.info = Text("Info", iap);
@@ -604,7 +605,7 @@ public class GameStart : MonoBehaviour
 		iapShop.itemTemplate.SetActive(false);
 
 		Ship_UI_SkipDay skip = (Ship_UI_SkipDay)w["Ship_UI_SkipDay"].GetComponent(typeof(Ship_UI_SkipDay));
-		skip.closeButton = close["Ship_UI_SkipDay"];
+		skip.closeButton = w["Ship_UI_SkipDay"].transform.Find("Button_Close").gameObject;
 		((ScenePlaceholder)Button("Button_Skip", skip.gameObject, null, null, skip.gameObject, "Skip").GetComponent(typeof(ScenePlaceholder))).MUI_SetParam(1);
 		((ScenePlaceholder)Button("Button_NextDay", w["Window_News"], null, null, w["Window_News"], "AddDay").GetComponent(typeof(ScenePlaceholder))).MUI_SetParam(1);
 		((ScenePlaceholder)Button("Button_PrevDay", w["Window_News"], null, null, w["Window_News"], "AddDay").GetComponent(typeof(ScenePlaceholder))).MUI_SetParam(-1);
@@ -634,13 +635,7 @@ public class GameStart : MonoBehaviour
 		GameObject tavern = Obj("MissionManager", windows);
 		tavern.SetActive(false);
 		MissionManager rumours = (MissionManager)tavern.AddComponent(typeof(MissionManager));
-		var w = new Dictionary<string, GameObject>();
-		foreach (string n in "Window_Job Ship_UI_Tasks Window_TreasureMap MissionManager".Split(' '))
-		{
-			w[n] = windows.transform.Find(n).gameObject;
-			Button("Button_" + n, hud, new[] { w[n] }, new[] { hud });
-			Button("Button_Close", w[n], new[] { hud }, new[] { w[n] });
-		}
+		var w = HudWindows(windows, hud, "Window_Job Ship_UI_Tasks Window_TreasureMap MissionManager");
 		Then(Button("Button_DontTake", w["Window_Job"], null, null, w["Window_Job"], "DontTake"), new[] { hud }, new[] { w["Window_Job"] });
 
 		GameObject end = Obj("JobEnd", windows);
