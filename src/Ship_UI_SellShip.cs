@@ -23,7 +23,8 @@ public class Ship_UI_SellShip : MonoBehaviour
 
 	public virtual void OnEnable()
 	{
-		SetManifest(ShipControl.GetShip().manifest);
+		Ship s = ShipControl.GetShip();
+		SetManifest(s ? s.manifest : null);
 	}
 
 	public virtual void SetManifest(Manifest mi)

@@ -19,9 +19,11 @@ public static class ShipsManager
 			ships.Add(s);
 	}
 
+	/// <summary>Drops s from the registry and from the player's ship control.</summary>
 	public static void Remove(Ship s)
 	{
 		ships.Remove(s);
+		ShipControl.RemoveShip(s);
 	}
 
 	public static void AddBarrel(BarrelTrap b)

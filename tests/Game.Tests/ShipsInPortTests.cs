@@ -147,6 +147,13 @@ public class ShipsInPortTests
 		Assert.DoesNotContain(cutter, Player.manifest);
 		Assert.Equal(101, ShipControl.GetShip().manifest.typeID);
 		Assert.True(IngameUI.IsVisible());
+
+		// The last ship sold leaves nothing to sell again.
+		GameRun.Do("click Button_Ship_UI_SellShip", "click Button_SellShip", "click Button_Ship_UI_SellShip");
+		Assert.Equal("", Text("Ship_UI_SellShip/textName"));
+		int gold = Player.gold;
+		GameRun.Do("click Button_SellShip");
+		Assert.Equal(gold, (int)Player.gold);
 		GameRun.NoErrors();
 	}
 

@@ -117,6 +117,12 @@ public class WorkTests
 		Assert.Equal(304, ship.typeID);
 		Assert.Equal(Trl.Get("tFirstShipName"), ship.myName);
 		Assert.Equal(60, (int)Player.gold);
+
+		// The ketch is under control at once: repairing it completes task 4.
+		GameRun.Do("click Ship_UI_Tasks/Button_Close", "click Button_Ship_UI_Repairs");
+		Assert.Equal(ShipData.GetTypeName(304) + " " + ship.myName, Text("Ship_UI_Repairs/shipName"));
+		GameRun.Do("click Button_FullRepair", "click Ship_UI_Repairs/Button_Close", "wait 30");
+		Assert.Equal(5, Player.task);
 		GameRun.NoErrors();
 	}
 
