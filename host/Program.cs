@@ -55,7 +55,7 @@ public static class Program
 			break;
 		case "click":
 			// The button's SendMessage to its target: "click <object> [Method] [value]"; Method is Click by default.
-			GameObject target = Find(w.Length > 1 ? w[1] : "");
+			GameObject target = Clickable(w.Length > 1 ? w[1] : "", w.Length > 2 ? w[2] : "Click");
 			if (target)
 			{
 				if (w.Length > 3)
@@ -66,7 +66,7 @@ public static class Program
 			break;
 		case "dblclick":
 			// A double click: two clicks of the object 5 frames (1/6 s) apart.
-			GameObject twice = Find(w.Length > 1 ? w[1] : "");
+			GameObject twice = Clickable(w.Length > 1 ? w[1] : "", "Click");
 			if (twice)
 			{
 				twice.SendMessage("Click");
@@ -143,6 +143,51 @@ public static class Program
 		if (!byEnd)
 			Console.WriteLine("no active object " + name);
 		return byEnd;
+	}
+
+	// The callbacks that the billing, ads and cloud services call on success: theirs to call, not a click's.
+	static readonly string[] serviceCallbacks = { "OnPurchasedItem", "AddSkuFromOtherSource", "OnAddGoldReward", "RewardVideoAdWatchedCallback", "ImportGameSave", "OnImportFromOldCloud" };
+
+	// The object as a user's click reaches it: not through a service's callback, not while its own collider is
+	// off (hidden), and not when an enabled box of the same screen covers it from in front (lower z).
+	static GameObject Clickable(string name, string method)
+	{
+		GameObject go = Find(name);
+		if (!go)
+			return null;
+		if (Array.IndexOf(serviceCallbacks, method) >= 0 || go.GetComponent(typeof(GameIAPShop_Callbacks)))
+		{
+			Console.WriteLine("no button sends " + method + " to " + name);
+			return null;
+		}
+		Collider own = (Collider)go.GetComponent(typeof(Collider));
+		if (own && !own.enabled)
+		{
+			Console.WriteLine("nothing to click at " + name);
+			return null;
+		}
+		Vector3 p = go.transform.position;
+		foreach (GameObject o in Engine.AllGameObjects)
+		{
+			BoxCollider box = (BoxCollider)o.GetComponent(typeof(BoxCollider));
+			if (!box || !box.enabled || !o.activeInHierarchy || Root(o) != Root(go))
+				continue;
+			Vector3 c = o.transform.TransformPoint(box.center), h = Vector3.Scale(box.size, o.transform.lossyScale) * 0.5f;
+			if (Mathf.Abs(p.x - c.x) <= h.x && Mathf.Abs(p.y - c.y) <= h.y && c.z + h.z < p.z)
+			{
+				Console.WriteLine("the click lands on " + Path(o));
+				return null;
+			}
+		}
+		return go;
+	}
+
+	static Transform Root(GameObject go)
+	{
+		Transform t = go.transform;
+		while (t.parent)
+			t = t.parent;
+		return t;
 	}
 
 	static string Path(GameObject go)

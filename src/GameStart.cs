@@ -194,7 +194,7 @@ public class GameStart : MonoBehaviour
 			GameObject ui = UI();
 			GameObject hud = Obj("IngameUI", ui, typeof(IngameUI));
 			((IngameUI)hud.GetComponent(typeof(IngameUI))).window = hud;
-			Root("PortName BuyShipButton DicePokerButton+BoxCollider+Renderer NoMapInPort+Renderer Job_Button New_Task+Renderer", hud);
+			Root("PortName BuyShipButton DicePokerButton+BoxCollider+Renderer NoMapInPort+Renderer+BoxCollider Job_Button New_Task+Renderer", hud);
 			GameObject windows = Obj("Windows", ui);
 			foreach (Type t in typeof(GameStart).Assembly.GetTypes())
 				if ((t.Name.StartsWith("Ship_UI_") || t.Name.StartsWith("Window_")) && t.Name != "Ship_UI_ShipLine" && t.Name != "Ship_UI_Repaint_Color")
@@ -213,6 +213,11 @@ public class GameStart : MonoBehaviour
 			((ScenePlaceholder)sc.showKeyboardInputButton.GetComponent(typeof(ScenePlaceholder))).MUI_SetParam(0);
 			mui.mapButton = Button("Button_Map", hud, new[] { mapWindow }, new[] { hud });
 			sc.showMapButton = mui.mapButton;
+			// The map button sits apart on the HUD, behind NoMapInPort's box, which takes its clicks while the hint shows.
+			mui.mapButton.transform.localPosition = new Vector3(4, 0, 0);
+			NoMapInPort blocker = Find<NoMapInPort>();
+			blocker.box = (BoxCollider)blocker.GetComponent(typeof(BoxCollider));
+			blocker.transform.localPosition = new Vector3(4, 0, -1);
 			sc.hideMapButton = Button("Button_CloseMap", mapWindow, new[] { hud }, new[] { mapWindow });
 			Button("Button_Exit", hud, null, null, sc.gameObject, "ExitGame");
 			Button("Button_DeleteSave", hud, null, null, mui.gameObject, "OnDeleteSave");
@@ -330,6 +335,8 @@ public class GameStart : MonoBehaviour
 				else l.size = (eLocSize)Enum.Parse(typeof(eLocSize), w[i]);
 		}
 		map.mapPart = parts.ToArray();
+		// The map lies behind the window's buttons.
+		map.scroll.transform.localPosition = new Vector3(0, 0, 1);
 		foreach (GameObject p in parts)
 			p.SetActive(false);
 		foreach (string n in "SetSail SwitchToTown AttackTown".Split(' '))

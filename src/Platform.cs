@@ -2,7 +2,7 @@ using System;
 
 /// <summary>
 /// Build configuration: a desktop (Steam) build for the operating system it runs on, with keyboard
-/// and mouse, and the shop selling for gold instead of in-app purchases.
+/// and mouse, and the shop selling its real-money offers through the platform's billing.
 /// </summary>
 public static class Platform
 {
@@ -21,7 +21,7 @@ public static class Platform
 	public static bool keyboardAvailable = true;
 	public static bool mouseAvailable = true;
 
-	public static bool noIAPshop = true;
+	public static bool noIAPshop = false;
 
 	public static bool testScreenshotsActive = false;
 	public static bool testScreenshotsNoTripHours = false;

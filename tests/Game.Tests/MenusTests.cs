@@ -86,7 +86,8 @@ public class MenusTests
 		GameRun.Do("wait 60");
 		poker = (Renderer)GameObject.Find("DicePokerButton").GetComponent(typeof(Renderer));
 		Assert.False(poker.enabled);
-		GameRun.Do("click Button_Map", "click Location_101", "click Button_SetSailPivot", "wait 90");
+		// Hidden, it takes no click (a click would find no receiver).
+		GameRun.Do("click DicePokerButton", "click Button_Map", "click Location_101", "click Button_SetSailPivot", "wait 90");
 		poker = (Renderer)GameObject.Find("DicePokerButton").GetComponent(typeof(Renderer));
 		Assert.True(poker.enabled);
 		Assert.True(((BoxCollider)poker.GetComponent(typeof(BoxCollider))).enabled);
@@ -120,10 +121,9 @@ public class MenusTests
 		GameRun.NewUser();
 		GameRun.Do("click Button_Play", "wait 60");
 		GameIAPShop_Callbacks shop = (GameIAPShop_Callbacks)UnityEngine.Object.FindObjectOfType(typeof(GameIAPShop_Callbacks));
-		Assert.NotNull(shop.FindIAPShopItemFromSku("sku_pirates_map_1"));
+		Assert.Equal(IAPItemType.GoldPrice, shop.FindIAPShopItemFromSku("sku_pirates_map_1").type);
 		Assert.Null(shop.FindIAPShopItemFromSku("sku_pirates_map_2"));
-		Assert.Null(shop.FindIAPShopItemFromSku("sku_pirates_gold_1000"));
-		Assert.Equal(IAPItemType.GoldPrice, shop.FindIAPShopItemFromSku("sku_pirates_premium_towns").type);
+		Assert.Equal(IAPItemType.InAppPurchase, shop.FindIAPShopItemFromSku("sku_pirates_premium_towns").type);
 
 		shop.AddSkuFromOtherSource("sku_pirates_map_1");
 		Assert.Equal(1, Player.maxMap);
@@ -152,21 +152,13 @@ public class MenusTests
 		Assert.Equal(1, Player.maxMap);
 		Assert.Equal(Trl.Get("tName_sku_pirates_map_2"), Text("IAPShop/Item_0/Name"));
 
-		// A build with the platform's billing: the real-money items are not paid for.
-		Platform.noIAPshop = false;
-		try
-		{
-			GameRun.Do("click IAPShop/Button_Close", "click Button_IAPShop");
-			Assert.Equal("0.99$", Text("IAPShop/Item_1/Price"));
-			GameRun.Do("click Item_1/Button_Buy");
-			Assert.StartsWith("Not paid", Text("IAPShop/Info"));
-			Assert.False(Player.special.HasPremiumTowns());
-			Assert.Equal(700, (int)Player.gold);
-		}
-		finally
-		{
-			Platform.noIAPshop = true;
-		}
+		// Real-money items go to the billing, which is not paid; typed lines reach none of its callbacks.
+		Assert.Equal("0.99$", Text("IAPShop/Item_1/Price"));
+		GameRun.Do("click Item_1/Button_Buy");
+		Assert.StartsWith("Not paid", Text("IAPShop/Info"));
+		GameRun.Do("click GameIAPShop_Callbacks AddSkuFromOtherSource sku_pirates_premium_towns", "click GameIAPShop_Callbacks OnAddGoldReward 1000");
+		Assert.False(Player.special.HasPremiumTowns());
+		Assert.Equal(700, (int)Player.gold);
 		GameRun.NoErrors();
 
 		GameRun.Restart();

@@ -195,6 +195,9 @@ public class ShipsInPortTests
 		m.CheckCrew();
 		GameRun.Do("wait 60");
 		Assert.Equal(Trl.Get("tNoShipReadyToSail2"), Text("NoMapInPort/text"));
+		// The hint's box lies over the map button.
+		GameRun.Do("click Button_Map");
+		Assert.Null(GameObject.Find("Button_CloseMap"));
 		GameRun.Do("click Button_Ship_UI_Ships");
 		Assert.NotNull(GameObject.Find("Line_0/Button_NoCrew"));
 		Assert.Null(GameObject.Find("Line_0/Button_SetSail"));

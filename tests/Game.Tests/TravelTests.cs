@@ -56,6 +56,9 @@ public class TravelTests
 		GameRun.NewUser();
 		GameRun.Do("click Button_Play", "wait 60", "click Button_Map", "click Location_101");
 		Assert.Contains("49 miles", GameObject.Find("LocationDescription").GetComponent<TextMesh>().text);
+		// A hidden location takes no click.
+		GameRun.Do("click Location_260");
+		Assert.Equal(Trl.Get("tLocName_101"), GameObject.Find("LocationName").GetComponent<TextMesh>().text);
 		GameRun.Do("click Button_SetSailPivot", "wait 90");
 		Assert.Equal(101, Player.area);
 		Assert.Equal(18, Player.hour);
@@ -122,6 +125,7 @@ public class TravelTests
 	public void BeatingTheGuardsOfThePirateBaseCapturesIt()
 	{
 		NewGameInBrig();
+		Player.maxBaseArea = -1; // as a save past tutorial task 8 holds it: the first base shows on the map
 		GameRun.Do("click Button_Map", "click Location_0");
 		Assert.Contains("guarded by 1 pirate ship", GameObject.Find("LocationDescription").GetComponent<TextMesh>().text);
 		GameRun.Do("click Button_SetSailPivot", "wait 90");
