@@ -529,6 +529,14 @@ public class GameStart : MonoBehaviour
 		plans.button = Button("Button_BuildShip", plans.gameObject, null, null, plans.gameObject, "BuildShip");
 
 		ShipsLine((Ship_UI_Ships)w["Ship_UI_Ships"].GetComponent(typeof(Ship_UI_Ships)));
+
+		// The ship book, opened by the shipyard's BuyShipButton: next and previous ship, buy, close.
+		GameObject book = windows.transform.Find("Window_ShipBook").gameObject;
+		Then(hud.transform.Find("BuyShipButton").gameObject, new[] { book }, new[] { hud });
+		Button("Button_Close", book, new[] { hud }, new[] { book });
+		((Window_ShipBook)book.GetComponent(typeof(Window_ShipBook))).buttonBuy = Button("Button_BuyShip", book, null, null, book, "OnBuy");
+		((ScenePlaceholder)Button("Button_NextShip", book, null, null, book, "OnNext").GetComponent(typeof(ScenePlaceholder))).MUI_SetParam(1);
+		((ScenePlaceholder)Button("Button_PrevShip", book, null, null, book, "OnNext").GetComponent(typeof(ScenePlaceholder))).MUI_SetParam(-1);
 	}
 
 	// The fleet list's row (in port and in the lobby's ship picker): name, type, hull, sails, crew, guns,

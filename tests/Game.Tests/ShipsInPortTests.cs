@@ -339,22 +339,39 @@ public class ShipsInPortTests
 	}
 
 	[Fact]
-	public void AShipBoughtFromTheShipBookJoinsTheFleet()
+	public void TheShipyardSellsTheShipBookForGold()
 	{
-		Manifest sloop = InPort(0);
-		Assert.NotNull(GameObject.Find("IngameUI/BuyShipButton"));
-		Player.OnSetShipBookMode(true);
-		Player.CreateShipBookShip(481);
+		Manifest sloop = InPort(980);
+		MUI_data.SetFloat(eSlider.shipyardPriceMul, 0.5f); // as tutorial task 7 sets it
+		GameRun.Do("click BuyShipButton");
 		Assert.True(ShipControl.GetShip().manifest.isShipBook);
 		Assert.False(sloop.ship.gameObject.activeSelf);
-		Player.OnSetShipBookMode(false);
-		Assert.DoesNotContain(Player.manifest, x => x.isShipBook);
-		Assert.Same(sloop.ship, ShipControl.GetShip());
+		Assert.Equal(ShipData.GetTypeName(101), Text("Window_ShipBook/nameText"));
 
-		Player.CreateBoughtShip(481);
-		Assert.Equal("HMS Pickle", ShipControl.GetShip().manifest.myName);
+		GameRun.Do("click Button_NextShip", "click Button_NextShip");
+		Assert.Equal(201, ShipControl.GetShip().manifest.typeID);
+		int price = ShipControl.GetShip().manifest.GetBuyPrice() / 2;
+		Assert.Equal(Trl.Get("tPrice") + ": " + price, Text("Window_ShipBook/priceText"));
+		Player.gold = price - 1;
+		GameRun.Do("click Button_BuyShip");
+		Assert.EndsWith(Trl.Get("tRenameShipGoldMissing"), Text("Window_ShipBook/priceText"));
+		Assert.Equal(price - 1, (int)Player.gold);
+		Player.gold = price;
+		GameRun.Do("click Button_BuyShip");
+		Assert.Equal(0, (int)Player.gold);
+
+		// The shop's cutter is premium: not for gold here.
+		GameRun.Do("click Button_NextShip");
+		Assert.Equal(Trl.Get("tShipBookPremium"), Text("Window_ShipBook/priceText"));
+		Assert.Null(GameObject.Find("Button_BuyShip"));
+		GameRun.Do("click Button_PrevShip", "click Button_PrevShip", "click Button_PrevShip", "click Button_PrevShip");
+		Assert.Equal(2181, ShipControl.GetShip().manifest.typeID);
+
+		GameRun.Do("click Window_ShipBook/Button_Close");
+		Assert.DoesNotContain(Player.manifest, x => x.isShipBook);
+		Assert.True(sloop.ship.gameObject.activeSelf);
 		GameRun.Do("click Button_Exit", "wait 60", "click Button_Play", "wait 60");
-		Assert.Contains(Player.manifest, x => x.IsShip() && x.myName == "HMS Pickle");
+		Assert.Contains(Player.manifest, x => x.IsShip() && x.typeID == 201);
 		GameRun.NoErrors();
 	}
 
