@@ -24,7 +24,7 @@ public class GameStart : MonoBehaviour
 		"ShipControl.ammoText=5 ShipControl.extraText=6 " +
 		"Map.particlePrefab=3 Mission_UI.MultiplayerFinishMissionTexts=13 Mission_UI.MultiplayerFinishMissionVictoryLabels=2 " +
 		"Radar.prefab=4 Radar.deadAngle=2 Radar_on_sea.prefab=6 Radar_on_sea.iconFort=-1 koloSterowe.arrows=2 " +
-		"Mission_UI.noMapButton=0 Mission_UI.noMapPortButton=0 ShipControl.keyboardHelpScreen=0 " +
+		"Mission_UI.noMapButton=0 Mission_UI.noMapPortButton=0 " +
 		"BuildingsManager.building=13 Window_Overview.prod=6 " +
 		"Pirates.text=7 Pirates.flag=7 Window_UI_change_SP.text=5 Window_RepairKit.text=8 " +
 		"MusicManager.clipMenu=2 MusicManager.clipExploration=2 MusicManager.clipBattle=2 " +
@@ -147,6 +147,8 @@ public class GameStart : MonoBehaviour
 			dice.buttonThrow2 = Button("Button_Throw2", dice.gameObject, null, null, dice.gameObject, "Throw2");
 			dice.buttonClaim = Button("Button_Claim", dice.gameObject, null, null, dice.gameObject, "Claim");
 			dice.buttonClose = Button("Button_CloseDice", dice.gameObject, null, new[] { dice.gameObject });
+			// The dice are offered once a real day.
+			dice.gameObject.SetActive(DailyReward.IsNewDay());
 			GameObject cam = UI();
 			Obj("MainScreen", cam, null, Obj("Anchor Center", null, null, Obj("Cloud_Status_Text", null, typeof(TextMesh))));
 			BuildCloudScreens(cam);
@@ -253,6 +255,8 @@ public class GameStart : MonoBehaviour
 			Find<CallbackOnEnable>().callbackFunction = "";
 			Find<Quality>().sea = Obj("sea", Find<Quality>().gameObject, typeof(Renderer), typeof(MeshFilter));
 			BuildSettings(ui, hud, windows.transform.Find("Window_KeyboardCustomization").gameObject, Find<Pause>().gameObject);
+			// The key help of the keyboard shortcut is the key window.
+			sc.keyboardHelpScreen = windows.transform.Find("Window_KeyboardCustomization").gameObject;
 			// The speed button is the TimeManager itself; the screenshot and reward-video buttons show while
 			// Mission_UI's conditions hold.
 			ScenePlaceholder speed = (ScenePlaceholder)Find<TimeManager>().gameObject.AddComponent(typeof(ScenePlaceholder));

@@ -6,11 +6,12 @@ using UnityEngine;
 /// </summary>
 public static class MultiplayerConfig
 {
-	// Players counts offered for a match; the last one is the most (Party.netPlayersNum is 4).
-	public static int[] playersCount = new int[] { 2, 3, 4 };
+	// Players counts offered for a match; the last one is the most (Party.netPlayersNum is 4). Even only:
+	// the screens show a PvP match as two equal teams.
+	public static int[] playersCount = new int[] { 2, 4 };
 	public static int defaultPlayersCount = 2;
 	// AI ships in a PvE match, by the index of the players count above.
-	public static int[] aiEnemiesPvECount = new int[] { 3, 4, 5 };
+	public static int[] aiEnemiesPvECount = new int[] { 3, 5 };
 
 	public static eMultiGameType[] gameTypes = new eMultiGameType[] { eMultiGameType.eMultiGameTypePvP, eMultiGameType.eMultiGameTypePvE };
 	public static eMultiGameType defaultGameType = eMultiGameType.eMultiGameTypePvP;

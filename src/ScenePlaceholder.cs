@@ -44,9 +44,8 @@ public class ScenePlaceholder : MonoBehaviour
 	// A close button told which window to open instead (Window_Multiplayer_Players after the match).
 	public virtual void SetObjectToShow(GameObject go) { show = new[] { go }; }
 
-	// A text or button that blinks for a while to show what is missing (not ready, empty team).
-	public float blinkEndTime;
-	public virtual void StartBlinkTime(float t) { blinkEndTime = Time.time + t; }
+	// A text or button that blinks for a while to show what is missing (not ready, empty team); nothing is drawn here.
+	public virtual void StartBlinkTime(float t) { }
 
 	public virtual void PrepareText(string t)
 	{

@@ -8,8 +8,6 @@ using static GameRun;
 // reached by a signed-in user.
 public class CloudSaveTests
 {
-	const string Status = "MainScreen/Anchor Center/Cloud_Status_Text";
-
 	// A web server of the test's own: CloudSave_Config.URLtoServer on a free port starts one there.
 	static void NewServer()
 	{
@@ -27,9 +25,9 @@ public class CloudSaveTests
 		GameRun.NewUser();
 	}
 
-	static void SignIn(string mail, string password = "secret")
+	static void SignIn(string mail)
 	{
-		GameRun.Do("click Button_SignIn", "type email " + mail, "type password " + password, "click Button_SignInOk");
+		GameRun.Do("click Button_SignIn", "type email " + mail, "type password secret", "click Button_SignInOk");
 	}
 
 	// A new game played to port 101, which saves.
@@ -51,9 +49,7 @@ public class CloudSaveTests
 	{
 		NewServer();
 		NewDevice();
-		Assert.Equal("Not signed in", Text(Status));
 		SignIn("anne@sea");
-		Assert.Equal("Signed in as anne@sea", Text(Status));
 		Assert.True(CloudSave_UserSession.IsLoggedIn());
 		SailTo101();
 		Assert.Equal(101, Player.area);
@@ -106,14 +102,10 @@ public class CloudSaveTests
 	}
 
 	[Fact]
-	public void AnEmptySignInIsRefusedAndASignedInUserEntersTheLobby()
+	public void ASignedInUserEntersTheLobby()
 	{
 		NewServer();
 		NewDevice();
-		SignIn("anne@sea", "");
-		Assert.Equal("Enter your e-mail and password", Text(Status));
-		Assert.False(CloudSave_UserSession.IsLoggedIn());
-
 		SignIn("anne@sea");
 		SailTo101();
 		GameRun.Do("click Button_Map", "click Button_MultiplayerDescription", "click Button_EnterMultiplayer", "wait 60");

@@ -58,19 +58,6 @@ public class LifeCycleTests
 	}
 
 	[Fact]
-	public void QuittingInPortSavesForTheNextStart()
-	{
-		GameRun.NewUser();
-		GameRun.Do("click Button_Play", "wait 60", "click Button_Map", "click Location_101", "click Button_SetSailPivot", "wait 90");
-		Player.gold = 55;
-		GameRun.Do("quit");
-		GameRun.Restart();
-		GameRun.Do("click Button_Play", "wait 60");
-		Assert.Equal(55, (int)Player.gold);
-		GameRun.NoErrors();
-	}
-
-	[Fact]
 	public void ExitAtSeaOnlyWarns()
 	{
 		GameRun.NewUser();

@@ -40,6 +40,13 @@ public class MenusTests
 		Assert.Equal(sum == 2 ? 2 : sum == 3 ? 1 : 0, Player.special.GetRepairKitCount());
 		Assert.Equal(0, PlayerPrefs.GetInt("DailyRewardGold"));
 		GameRun.NoErrors();
+
+		// Once a real day: no dice again until the date of the last throw has changed.
+		GameRun.Do("click Button_Exit", "wait 60");
+		Assert.Null(GameObject.Find("Button_Throw"));
+		PlayerPrefs.SetString("DailyRewardDate", "2000-01-01");
+		GameRun.Restart();
+		Assert.NotNull(GameObject.Find("Button_Throw"));
 	}
 
 	// The gold of the stored save (its second field), which Play loads.
@@ -261,6 +268,19 @@ public class MenusTests
 		Assert.True(GameObject.Find("sea").renderer.enabled);
 		Assert.True(Quality.WaterWaves());
 		Assert.True(((AudioSource)GameObject.Find("MusicManager").GetComponent(typeof(AudioSource))).isPlaying);
+		GameRun.NoErrors();
+	}
+
+	[Fact]
+	public void F1AtSeaOpensTheKeyWindowAndItsCloseReturnsToTheGame()
+	{
+		GameRun.NewUser();
+		GameRun.Do("click Button_Play", "wait 60", "key F1");
+		Assert.False(IngameUI.IsVisible());
+		GameRun.Do("click Button_CloseToIngame");
+		Assert.True(IngameUI.IsVisible());
+		GameRun.Do("click Button_Settings", "click Button_Keyboard");
+		Assert.NotNull(GameObject.Find("Button_CloseToSettings"));
 		GameRun.NoErrors();
 	}
 
