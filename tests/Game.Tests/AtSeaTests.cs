@@ -19,11 +19,7 @@ public class AtSeaTests
 	static Ship ToFight()
 	{
 		NewGame();
-		Mission m = new Mission();
-		m.Generate(260, eMission.fight);
-		m.ships = 1;
-		Player.AddMission(m);
-		GameRun.Do("click Button_Map", "click Location_260", "click Button_SetSailPivot", "wait 90");
+		SailToFight(1);
 		return ShipControl.GetShip();
 	}
 

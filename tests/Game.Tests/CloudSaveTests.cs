@@ -1,5 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 using static GameRun;
@@ -8,15 +6,6 @@ using static GameRun;
 // reached by a signed-in user.
 public class CloudSaveTests
 {
-	// A web server of the test's own: CloudSave_Config.URLtoServer on a free port starts one there.
-	static void NewServer()
-	{
-		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-		l.Start();
-		CloudSave_Config.URLtoServer = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/";
-		l.Stop();
-	}
-
 	// Another device (or a new start of the program): its own save file, a new cloud client, nobody signed in.
 	static void NewDevice()
 	{

@@ -1,4 +1,6 @@
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -30,6 +32,25 @@ public static class GameRun
 	{
 		NewUser();
 		Do("click Button_Play", "wait 60", "click Button_Map", "click Location_101", "click Button_SetSailPivot", "wait 90");
+	}
+
+	// A fight mission against that many ships at 260 (as a bought rumour would add it), sailed to by the map.
+	public static void SailToFight(int ships)
+	{
+		Mission m = new Mission();
+		m.Generate(260, eMission.fight);
+		m.ships = ships;
+		Player.AddMission(m);
+		Do("click Button_Map", "click Location_260", "click Button_SetSailPivot", "wait 90");
+	}
+
+	// A web server of the test's own: CloudSave_Config.URLtoServer on a free port starts one there.
+	public static void NewServer()
+	{
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		CloudSave_Config.URLtoServer = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/";
+		l.Stop();
 	}
 
 	// The text of an active object, found as the host finds it.

@@ -10,15 +10,6 @@ using Xunit;
 // Jobs 40 and 41: the player's name, own score, leaderboards and bans; chat in the global room and in a match.
 public class MultiplayerIdentityTests
 {
-	// A web server of the test's own: CloudSave_Config.URLtoServer on a free port starts one there.
-	static void NewServer()
-	{
-		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-		l.Start();
-		CloudSave_Config.URLtoServer = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/";
-		l.Stop();
-	}
-
 	// A form posted to the web server as an account's game client posts it; the reply.
 	static string Post(string mail, string action, params string[] fields)
 	{
@@ -60,7 +51,7 @@ public class MultiplayerIdentityTests
 	// Anne creates a game in the lobby, Bob (MultiplayerTests' second player) joins, both are ready, she starts it.
 	static RemotePlayer StartMatch()
 	{
-		NewServer();
+		GameRun.NewServer();
 		Post("anne@sea", "Multi_ChangePlayerName", "PlayerName", "Anne_Bonny");
 		ToLobby("anne@sea");
 		GameRun.Do("click startScreen OnCreateSession", "click startGameScreen OnStartGame");
@@ -85,7 +76,7 @@ public class MultiplayerIdentityTests
 	[Fact]
 	public void NameOwnScoreAndLeaderboardsFromTheLobby()
 	{
-		NewServer();
+		GameRun.NewServer();
 		Post("bart@sea", "Multi_ChangePlayerName", "PlayerName", "Bart");
 		Post("bart@sea", "Multi_AddPlayerScore", "AddPoints", "120", "Type", "2");
 		ToLobby("anne1@sea");
@@ -121,7 +112,7 @@ public class MultiplayerIdentityTests
 	[Fact]
 	public void ANameIsCheckedBeforeTheServerAndRefusedWhenTaken()
 	{
-		NewServer();
+		GameRun.NewServer();
 		Post("bart@sea", "Multi_ChangePlayerName", "PlayerName", "Bart");
 		Post("anne@sea", "Multi_ChangePlayerName", "PlayerName", "Anne_Bonny");
 		ToLobby("anne@sea");
@@ -156,7 +147,7 @@ public class MultiplayerIdentityTests
 	[Fact]
 	public void GlobalChatShowsTheRoomsLinesAndPlayersAndMasksBadWords()
 	{
-		NewServer();
+		GameRun.NewServer();
 		Post("anne@sea", "Multi_ChangePlayerName", "PlayerName", "Anne_Bonny");
 		ToLobby("anne@sea");
 		int port = NetConfig.chatRoomPorts[0];
@@ -244,7 +235,7 @@ public class MultiplayerIdentityTests
 	[Fact]
 	public void WhileARequestIsPendingPagingAndRenamingWait()
 	{
-		NewServer();
+		GameRun.NewServer();
 		Post("anne4@sea", "Multi_ChangePlayerName", "PlayerName", "Anne_Bonny");
 		ToLobby("anne4@sea");
 		// A server that takes requests and never answers.

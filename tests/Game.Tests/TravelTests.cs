@@ -86,11 +86,7 @@ public class TravelTests
 	public void SunkByPiratesIsADefeatAndRestartGoesBackToThePort()
 	{
 		NewGameInPort();
-		Mission m = new Mission();
-		m.Generate(260, eMission.fight);
-		m.ships = 2;
-		Player.AddMission(m);
-		GameRun.Do("click Button_Map", "click Location_260", "click Button_SetSailPivot", "wait 90");
+		SailToFight(2);
 		Assert.Equal(260, Player.area);
 		for (int i = 0; i < 600 && !GameObject.Find("DefeatWindow"); i++)
 			GameRun.Do("wait 30");
@@ -108,11 +104,7 @@ public class TravelTests
 	public void SinkingThePiratesIsAVictoryWithExperience()
 	{
 		NewGameInBrig();
-		Mission m = new Mission();
-		m.Generate(260, eMission.fight);
-		m.ships = 1;
-		Player.AddMission(m);
-		GameRun.Do("click Button_Map", "click Location_260", "click Button_SetSailPivot", "wait 90");
+		SailToFight(1);
 		int exp = Player.GetExperience();
 		FightUntil("VictoryWindow", 3000);
 		Assert.True(GameObject.Find("VictoryWindow"));
