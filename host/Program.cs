@@ -167,10 +167,11 @@ public static class Program
 			return null;
 		}
 		Vector3 p = go.transform.position;
+		Transform screen = Root(go);
 		foreach (GameObject o in Engine.AllGameObjects)
 		{
 			BoxCollider box = (BoxCollider)o.GetComponent(typeof(BoxCollider));
-			if (!box || !box.enabled || !o.activeInHierarchy || Root(o) != Root(go))
+			if (!box || !box.enabled || !o.activeInHierarchy || Root(o) != screen)
 				continue;
 			Vector3 c = o.transform.TransformPoint(box.center), h = Vector3.Scale(box.size, o.transform.lossyScale) * 0.5f;
 			if (Mathf.Abs(p.x - c.x) <= h.x && Mathf.Abs(p.y - c.y) <= h.y && c.z + h.z < p.z)

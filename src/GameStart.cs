@@ -254,9 +254,9 @@ public class GameStart : MonoBehaviour
 			BuildMatchWindows(ui, mui);
 			Find<CallbackOnEnable>().callbackFunction = "";
 			Find<Quality>().sea = Obj("sea", Find<Quality>().gameObject, typeof(Renderer), typeof(MeshFilter));
-			BuildSettings(ui, hud, windows.transform.Find("Window_KeyboardCustomization").gameObject, Find<Pause>().gameObject);
-			// The key help of the keyboard shortcut is the key window.
+			// The key window, which is also the key help of the keyboard shortcut.
 			sc.keyboardHelpScreen = windows.transform.Find("Window_KeyboardCustomization").gameObject;
+			BuildSettings(ui, hud, sc.keyboardHelpScreen, Find<Pause>().gameObject);
 			// The speed button is the TimeManager itself; the screenshot and reward-video buttons show while
 			// Mission_UI's conditions hold.
 			ScenePlaceholder speed = (ScenePlaceholder)Find<TimeManager>().gameObject.AddComponent(typeof(ScenePlaceholder));
