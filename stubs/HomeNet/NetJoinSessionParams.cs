@@ -1,4 +1,4 @@
-// stand-in for the HomeNet networking library (in-process)
+// stand-in for the HomeNet networking library (sessions and chat carried between the games of this machine)
 namespace HomeNet
 {
 	public class NetJoinSessionParams

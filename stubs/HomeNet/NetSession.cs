@@ -1,27 +1,28 @@
-// stand-in for the HomeNet networking library (in-process)
-using System.Collections.Generic;
+// stand-in for the HomeNet networking library (sessions and chat carried between the games of this machine)
+using System.IO;
 
 namespace HomeNet
 {
-	// One peer's membership in a session. Packets reach the other members' Networking on their next
-	// Update, reliably and in send order.
+	// One peer's membership in a session of the hub. Packets reach the other members' Networking on their
+	// next Update, reliably and in send order.
 	public class NetSession
 	{
 		internal Networking peer;
-		internal NetHub.Session hub;
-		internal NetSessionInfo joinInfo;
+		internal NetSessionInfo info;
 		internal short localID = -1;
+		internal short hostID = -1;
 		internal bool connected;
 		internal bool destroying;
 
-		internal NetSession(Networking owner)
+		internal NetSession(Networking owner, NetSessionInfo sessionInfo)
 		{
 			peer = owner;
+			info = sessionInfo;
 		}
 
 		public NetSessionInfo GetSessionInfo()
 		{
-			return hub != null ? hub.info : joinInfo;
+			return info;
 		}
 
 		public NetPlayer GetLocalPlayer()
@@ -31,12 +32,12 @@ namespace HomeNet
 
 		public NetPlayer GetServerPlayer()
 		{
-			return connected ? new NetPlayer(hub.hostID) : null;
+			return connected ? new NetPlayer(hostID) : null;
 		}
 
 		public bool IsServer()
 		{
-			return connected && hub.hostID == localID;
+			return connected && hostID == localID;
 		}
 
 		public bool IsConnected()
@@ -57,63 +58,51 @@ namespace HomeNet
 		public void DisableNewPlayers()
 		{
 			if (IsServer())
-				hub.closed = true;
+				peer.Call(HubOp.Close, w => { w.Write(info.hubID); w.Write(localID); });
 		}
 
 		public void EnableHostMigration()
 		{
 			if (IsServer())
-				hub.hostMigration = true;
+				peer.Call(HubOp.Migrate, w => { w.Write(info.hubID); w.Write(localID); });
 		}
 
 		public void SendR(SendTarget target, short packetType)
 		{
-			Send(Recipients(target), packetType, null, 0);
+			Send((sbyte)target, -1, packetType, null, 0);
 		}
 
 		public void SendR(SendTarget target, short packetType, NetByteStream stream)
 		{
-			Send(Recipients(target), packetType, stream, 0);
+			Send((sbyte)target, -1, packetType, stream, 0);
 		}
 
 		public void SendR(short playerID, short packetType, NetByteStream stream)
 		{
-			List<NetSession> to = new List<NetSession>();
-			NetSession m = connected ? hub.Member(playerID) : null;
-			if (m != null)
-				to.Add(m);
-			Send(to, packetType, stream, 0);
+			Send(-1, playerID, packetType, stream, 0);
 		}
 
 		public void SendUO(SendTarget target, short packetType, NetByteStream stream)
 		{
-			Send(Recipients(target), packetType, stream, 1);
+			Send((sbyte)target, -1, packetType, stream, 1);
 		}
 
-		private List<NetSession> Recipients(SendTarget target)
+		private void Send(sbyte target, short playerID, short packetType, NetByteStream stream, sbyte channel)
 		{
-			List<NetSession> to = new List<NetSession>();
 			if (!connected)
-				return to;
-			foreach (NetSession m in hub.members)
-			{
-				if ((target == SendTarget.Everybody && m != this) || target == SendTarget.ClientOnly ||
-					(target == SendTarget.Sender && m.localID == hub.hostID))
-					to.Add(m);
-			}
-			return to;
-		}
-
-		private void Send(List<NetSession> to, short packetType, NetByteStream stream, sbyte channel)
-		{
+				return;
 			byte[] data = stream != null ? stream.GetBytes() : new byte[0];
-			short from = localID;
-			foreach (NetSession m in to)
+			peer.Call(HubOp.Send, w =>
 			{
-				NetSession r = m;
-				byte[] copy = (byte[])data.Clone();
-				r.peer.Post(() => { if (r.connected) r.peer.RaiseReceivePacket(r, from, channel, packetType, copy); });
-			}
+				w.Write(info.hubID);
+				w.Write(localID);
+				w.Write(target);
+				w.Write(playerID);
+				w.Write(channel);
+				w.Write(packetType);
+				w.Write(data.Length);
+				w.Write(data);
+			});
 		}
 
 		// Runs on the joining peer's next Update after JoinSession.
@@ -121,26 +110,19 @@ namespace HomeNet
 		{
 			if (destroying)
 				return;
-			NetHub.Session s = NetHub.Find(joinInfo != null ? joinInfo.hubID : 0);
-			if (s == null || !s.AcceptsPlayers())
+			BinaryReader r = peer.Call(HubOp.Join, w => w.Write(info.hubID));
+			if (r == null || !r.ReadBoolean())
 			{
-				peer.Log(DebugLevel.WARNING, s == null ? "session not found" : "session refused the player");
-				Drop(s == null ? SessionDestroyCause.failed_connection : SessionDestroyCause.kick_out);
+				SessionDestroyCause cause = r == null ? SessionDestroyCause.failed_connection : (SessionDestroyCause)r.ReadByte();
+				peer.Log(DebugLevel.WARNING, cause == SessionDestroyCause.kick_out ? "session refused the player" : "session not found");
+				Drop(cause);
 				return;
 			}
-			hub = s;
-			localID = s.nextPlayerID++;
-			s.members.Add(this);
-			s.info.playersCount = (byte)s.members.Count;
+			localID = r.ReadInt16();
+			hostID = r.ReadInt16();
+			info = NetSessionInfo.Read(r);
 			connected = true;
 			peer.Log(DebugLevel.INFO, "joined session as player " + localID);
-			short id = localID;
-			foreach (NetSession m in s.members)
-			{
-				NetSession r = m;
-				if (r != this)
-					r.peer.Post(() => { if (r.connected) r.peer.RaisePlayerJoined(r, id); });
-			}
 			peer.RaiseJoinSessionCompleted(this);
 		}
 
@@ -150,53 +132,15 @@ namespace HomeNet
 			if (destroying)
 				return;
 			destroying = true;
+			if (connected)
+				peer.Call(HubOp.Leave, w => { w.Write(info.hubID); w.Write(localID); w.Write((byte)othersCause); });
 			connected = false;
-			if (hub != null && hub.members.Remove(this))
-			{
-				hub.info.playersCount = (byte)hub.members.Count;
-				short leftID = localID;
-				if (leftID != hub.hostID)
-				{
-					foreach (NetSession m in hub.members)
-						PostDisconnected(m, leftID, othersCause);
-				}
-				else if (hub.hostMigration && hub.members.Count > 0)
-				{
-					short newHost = hub.members[0].localID;
-					foreach (NetSession m in hub.members)
-						if (m.localID < newHost)
-							newHost = m.localID;
-					hub.hostID = newHost;
-					peer.Log(DebugLevel.INFO, "host migrated to player " + newHost);
-					foreach (NetSession m in hub.members)
-					{
-						NetSession r = m;
-						r.peer.Post(() => { if (r.connected) r.peer.RaiseHostMigrated(r, newHost); });
-						PostDisconnected(r, leftID, othersCause);
-					}
-				}
-				else
-				{
-					NetHub.Unregister(hub);
-					foreach (NetSession m in hub.members)
-					{
-						NetSession r = m;
-						r.peer.Post(() => r.Drop(SessionDestroyCause.lost_connection));
-					}
-					hub.members.Clear();
-				}
-			}
 			peer.sessions.Remove(this);
 			peer.RaiseDestroyedSession(this, SessionDestroyCause.user_call);
 		}
 
-		private static void PostDisconnected(NetSession r, short playerID, SessionDestroyCause cause)
-		{
-			r.peer.Post(() => { if (r.connected) r.peer.RaisePlayerDisconnected(r, playerID, cause); });
-		}
-
 		// The session ends for this peer without its asking.
-		private void Drop(SessionDestroyCause cause)
+		internal void Drop(SessionDestroyCause cause)
 		{
 			if (destroying)
 				return;

@@ -1,13 +1,15 @@
-// stand-in for the HomeNet networking library (in-process)
+// stand-in for the HomeNet networking library (sessions and chat carried between the games of this machine)
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 namespace HomeNet
 {
-	// A peer of the in-process network. Instance is the local game's peer; CreatePeer makes further
-	// peers (e.g. a second player in a test) that work the same way. Everything a peer receives is
-	// queued and handed to its handlers in its Update.
+	// A peer: one connection to the hub (NetHub) at NetConfig.hubAddress, opened on its first request.
+	// Instance is the local game's peer; CreatePeer makes further peers (e.g. a second player in a test)
+	// that work the same way. Each Update takes what the hub keeps for the peer and hands it to the
+	// handlers. Once the hub is gone, every session of the peer ends as a lost connection.
 	public class Networking : MonoBehaviour
 	{
 		public static Networking Instance { get; private set; }
@@ -23,7 +25,7 @@ namespace HomeNet
 		public event Action<NetSession, short> hostMigrated;
 		public event Action<NetSessionInfo> receivedMasterServerSession;
 		public event Action<bool, bool, int> finishedReceiveMasterServerSessions;
-#pragma warning disable 67 // the in-process master server accepts every registration of this game's version
+#pragma warning disable 67 // the hub's master server accepts every registration of this game's version
 		public event Action<NetSession> failedRegisterSessionInMasterServer;
 		public event Action<NetSession, int> masterServerInvalidProtocolVersion;
 #pragma warning restore 67
@@ -34,6 +36,9 @@ namespace HomeNet
 		internal bool destroying;
 		private bool destroyed;
 		private Queue<Action> inbox = new Queue<Action>();
+		private HubLink link;
+		private bool lost;
+		private Dictionary<int, (Action<int, int> players, Action<int, uint, string, string> lines)> chats = new Dictionary<int, (Action<int, int>, Action<int, uint, string, string>)>();
 		private object masterServerRequest;
 		private object lanDiscovery;
 
@@ -66,6 +71,9 @@ namespace HomeNet
 
 		public virtual void Update()
 		{
+			BinaryReader r = link != null && !destroyed ? Call(HubOp.Poll, null) : null;
+			for (int n = r != null ? r.ReadInt32() : 0; n > 0; n--)
+				Receive(r);
 			for (int n = inbox.Count; n > 0 && !destroyed; n--)
 				inbox.Dequeue()();
 		}
@@ -81,6 +89,81 @@ namespace HomeNet
 				inbox.Enqueue(a);
 		}
 
+		// The hub's reply to a request, or null once it cannot be reached.
+		internal BinaryReader Call(HubOp op, Action<BinaryWriter> args)
+		{
+			if (lost)
+				return null;
+			if (link == null)
+				link = HubLink.Open();
+			BinaryReader reply = link != null ? link.Call(op, args) : null;
+			if (reply == null)
+			{
+				lost = true;
+				Log(DebugLevel.WARNING, "no connection to the hub at " + NetConfig.hubAddress);
+				chats.Clear();
+				foreach (NetSession s in sessions.ToArray())
+					Post(() => s.Drop(SessionDestroyCause.lost_connection));
+			}
+			return reply;
+		}
+
+		// One event that the hub kept for this peer, handed on in order.
+		private void Receive(BinaryReader r)
+		{
+			HubEvent kind = (HubEvent)r.ReadByte();
+			if (kind == HubEvent.ChatPlayers || kind == HubEvent.Chat)
+			{
+				int port = r.ReadInt32();
+				var room = chats.TryGetValue(port, out var c) ? c : default;
+				if (kind == HubEvent.ChatPlayers)
+				{
+					int count = r.ReadInt32();
+					Post(() => { if (room.players != null) room.players(port, count); });
+				}
+				else
+				{
+					uint accountID = r.ReadUInt32();
+					string name = r.ReadString(), text = r.ReadString();
+					Post(() => { if (room.lines != null) room.lines(port, accountID, name, text); });
+				}
+				return;
+			}
+			int hubID = r.ReadInt32();
+			short localID = r.ReadInt16();
+			NetSession s = sessions.Find(m => m.info.hubID == hubID && m.localID == localID);
+			Action<NetSession> raise;
+			switch (kind)
+			{
+			case HubEvent.Packet:
+				short from = r.ReadInt16();
+				sbyte channel = r.ReadSByte();
+				short packetType = r.ReadInt16();
+				byte[] data = r.ReadBytes(r.ReadInt32());
+				raise = m => RaiseReceivePacket(m, from, channel, packetType, data);
+				break;
+			case HubEvent.Joined:
+				short joined = r.ReadInt16();
+				raise = m => RaisePlayerJoined(m, joined);
+				break;
+			case HubEvent.Disconnected:
+				short left = r.ReadInt16();
+				SessionDestroyCause cause = (SessionDestroyCause)r.ReadByte();
+				raise = m => RaisePlayerDisconnected(m, left, cause);
+				break;
+			case HubEvent.Migrated:
+				short newHost = r.ReadInt16();
+				raise = m => { m.hostID = newHost; Log(DebugLevel.INFO, "host migrated to player " + newHost); RaiseHostMigrated(m, newHost); };
+				break;
+			default:
+				SessionDestroyCause dropped = (SessionDestroyCause)r.ReadByte();
+				raise = m => m.Drop(dropped);
+				break;
+			}
+			if (s != null)
+				Post(() => { if (s.connected) raise(s); });
+		}
+
 		internal void Log(DebugLevel level, string text)
 		{
 			if (customLog != null)
@@ -91,21 +174,17 @@ namespace HomeNet
 		{
 			if (destroying || p == null || p.sessionInfo == null)
 				return null;
-			NetHub.Session s = new NetHub.Session();
-			s.info = p.sessionInfo.Copy();
-			s.info.hostAddress = GetPrivateIP();
-			s.info.gameVersion = NetConfig.gameVersion;
-			s.onMasterServer = p.registerOnMasterServer;
-			s.onLAN = p.broadcastSessionOnLAN;
-			NetHub.Register(s);
-			NetSession session = new NetSession(this);
-			session.hub = s;
-			session.localID = s.hostID = s.nextPlayerID++;
-			s.members.Add(session);
-			s.info.playersCount = 1;
+			NetSessionInfo info = p.sessionInfo.Copy();
+			info.hostAddress = GetPrivateIP();
+			info.gameVersion = NetConfig.gameVersion;
+			BinaryReader r = Call(HubOp.Create, w => { info.Write(w); w.Write(p.registerOnMasterServer); w.Write(p.broadcastSessionOnLAN); });
+			if (r == null)
+				return null;
+			NetSession session = new NetSession(this, NetSessionInfo.Read(r));
+			session.localID = session.hostID = r.ReadInt16();
 			session.connected = true;
 			sessions.Add(session);
-			Log(DebugLevel.INFO, "created session " + s.info.hubID + (s.onMasterServer ? " on master server as " + s.info.masterServerSessionID : "") + (s.onLAN ? " on LAN" : ""));
+			Log(DebugLevel.INFO, "created session " + session.info.hubID + (p.registerOnMasterServer ? " on master server as " + session.info.masterServerSessionID : "") + (p.broadcastSessionOnLAN ? " on LAN" : ""));
 			return session;
 		}
 
@@ -114,8 +193,7 @@ namespace HomeNet
 		{
 			if (destroying || p == null || p.sessionInfo == null)
 				return null;
-			NetSession session = new NetSession(this);
-			session.joinInfo = p.sessionInfo;
+			NetSession session = new NetSession(this, p.sessionInfo);
 			sessions.Add(session);
 			Post(session.CompleteJoin);
 			return session;
@@ -127,19 +205,18 @@ namespace HomeNet
 			Post(() => {
 				if (masterServerRequest != request)
 					return;
-				bool haveMore;
-				int versionDiff;
-				List<NetSessionInfo> list = NetHub.ListMasterServer(customParams, fromSessionID, maxCount, out haveMore, out versionDiff);
-				foreach (NetSessionInfo info in list)
+				BinaryReader r = Call(HubOp.ListMaster, w => { w.Write(customParams ?? ""); w.Write(fromSessionID); w.Write(maxCount); w.Write(NetConfig.gameVersion); });
+				for (int n = r != null ? r.ReadInt32() : 0; n > 0; n--)
 				{
 					if (receivedMasterServerSession != null)
-						receivedMasterServerSession(info);
+						receivedMasterServerSession(NetSessionInfo.Read(r));
 					if (masterServerRequest != request)
 						return;
 				}
 				masterServerRequest = null;
+				// Without the hub the request times out.
 				if (finishedReceiveMasterServerSessions != null)
-					finishedReceiveMasterServerSessions(false, haveMore, versionDiff);
+					finishedReceiveMasterServerSessions(r == null, r != null && r.ReadBoolean(), r != null ? r.ReadInt32() : 0);
 			});
 		}
 
@@ -157,14 +234,15 @@ namespace HomeNet
 					return;
 				int invalidVersion = 0;
 				bool foundFiltered = false;
-				foreach (NetHub.Session s in NetHub.LANSessions())
+				BinaryReader r = Call(HubOp.ListLAN, null);
+				for (int n = r != null ? r.ReadInt32() : 0; n > 0; n--)
 				{
-					if (s.info.gameVersion != NetConfig.gameVersion)
+					NetSessionInfo info = NetSessionInfo.Read(r);
+					if (info.gameVersion != NetConfig.gameVersion)
 					{
-						invalidVersion = s.info.gameVersion - NetConfig.gameVersion;
+						invalidVersion = info.gameVersion - NetConfig.gameVersion;
 						continue;
 					}
-					NetSessionInfo info = s.info.Copy();
 					if (filter != null && !filter(info, filterParam))
 					{
 						foundFiltered = true;
@@ -190,24 +268,21 @@ namespace HomeNet
 		{
 			if (destroying)
 				return;
-			NetHub.ChatMember m = new NetHub.ChatMember();
-			m.peer = this;
-			m.accountID = accountID;
-			m.name = playerName;
-			m.changedPlayers = changedPlayersCallback;
-			m.chat = chatCallback;
-			NetHub.JoinChat(port, m);
+			chats[port] = (changedPlayersCallback, chatCallback);
+			Call(HubOp.JoinChat, w => { w.Write(port); w.Write(accountID); w.Write(playerName ?? ""); });
 		}
 
 		public void SendTextToChatRoom(int port, string text)
 		{
-			if (!NetHub.SendChat(port, this, text))
+			BinaryReader r = Call(HubOp.Chat, w => { w.Write(port); w.Write(text ?? ""); });
+			if (r == null || !r.ReadBoolean())
 				Log(DebugLevel.WARNING, "not in chat room " + port);
 		}
 
 		public void DisconnectFromChat(int port)
 		{
-			NetHub.LeaveChat(port, this, true);
+			if (chats.Remove(port))
+				Call(HubOp.LeaveChat, w => w.Write(port));
 		}
 
 		// Leaves every session and room at once; the other peers see lost_connection.
@@ -231,7 +306,11 @@ namespace HomeNet
 				destroyingNetworking();
 			foreach (NetSession s in sessions.ToArray())
 				s.Leave(othersCause);
-			NetHub.LeaveAllChats(this);
+			foreach (int port in new List<int>(chats.Keys))
+				DisconnectFromChat(port);
+			if (link != null)
+				link.Close();
+			lost = true;
 			masterServerRequest = null;
 			lanDiscovery = null;
 			destroyed = true;

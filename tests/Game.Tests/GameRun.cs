@@ -15,10 +15,12 @@ public static class GameRun
 		Restart(file);
 	}
 
-	// A new start of the program on the same saved data.
+	// A new start of the program on the same saved data. The dropped program's network peers are gone with it:
+	// the new one meets the others at a HomeNet hub of its own.
 	public static void Restart(string prefsFile = null)
 	{
 		Engine.Reset();
+		HomeNet.NetConfig.hubAddress = "127.0.0.1:" + FreePort();
 		Player.ClearAllMembers();
 		Player.initialized = false;
 		InputLocks.Clear();
@@ -47,10 +49,16 @@ public static class GameRun
 	// A web server of the test's own: CloudSave_Config.URLtoServer on a free port starts one there.
 	public static void NewServer()
 	{
+		CloudSave_Config.URLtoServer = "http://127.0.0.1:" + FreePort() + "/";
+	}
+
+	static int FreePort()
+	{
 		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
 		l.Start();
-		CloudSave_Config.URLtoServer = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/";
+		int port = ((IPEndPoint)l.LocalEndpoint).Port;
 		l.Stop();
+		return port;
 	}
 
 	// The text of an active object, found as the host finds it.
