@@ -78,7 +78,7 @@ public class ChangeResolution : MonoBehaviour
     {
         int sw = Screen.width;
         int sh = Screen.height;
-        float scale = 0.5f * (1 + resolution);
+        float scale = !(resolution >= 1) && Screen.height > 480 ? 0.5f * (1 + resolution) : 1;
 
         sw = (int)(sw * scale);
         sh = (int)(sh * scale);

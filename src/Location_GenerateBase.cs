@@ -25,8 +25,12 @@ public class Location_GenerateBase : MonoBehaviour
 
 	public virtual Vector3 GetRandomPointAround(Vector3 pos, float radius)
 	{
-		// x is always positive and only z may flip, so points fall on the half with positive x.
+		// x and z each flip at random, so points fall all around pos.
 		Vector3 offset = new Vector3(UnityEngine.Random.Range(1f, 100f), 0f, UnityEngine.Random.Range(1f, 100f)).normalized * radius;
+		if (UnityEngine.Random.Range(0, 2) > 0)
+		{
+			offset.x *= -1f;
+		}
 		if (UnityEngine.Random.Range(0, 2) > 0)
 		{
 			offset.z *= -1f;

@@ -87,8 +87,7 @@ public class Map : MonoBehaviour
 	}
 	public void OnEnable()
 	{
-		// The buttons are only toggled when both are already shown. A hidden pair stays hidden.
-		if (buttonMultiplayerDescription && buttonMultiplayerDescription.activeSelf && buttonMultiplayerEnter && buttonMultiplayerEnter.activeSelf)
+		if (buttonMultiplayerDescription && buttonMultiplayerEnter)
 		{
 			if (Trl.Has("tMultiplayerStartInfo") || !CloudSave_UserSession.IsLoggedIn())
 			{
@@ -788,19 +787,18 @@ public class Map : MonoBehaviour
 				}
 			}
 		}
-		// Falls back to area 101 when no reachable town lies within 500 miles of the player.
-		if (num < 1)
+		// Falls back to area 101 when no town is reachable.
+		if (num2 < 1)
 		{
 			UnityEngine.Debug.LogError("Town not found!!!!");
 			return 101;
 		}
-		// The all-reachable list is never smaller than the near list. Once the check above passes,
-		// the pick comes from all reachable towns.
-		if (num2 <= 0)
+		// Towns within 500 miles of the player come first; with none, any reachable town.
+		if (num <= 0)
 		{
-			return array[Player.day % num];
+			return array2[Player.day % num2];
 		}
-		return array2[Player.day % num2];
+		return array[Player.day % num];
 	}
 	/// <summary>
 	/// Foreign nation towns, not the player's home party. Returns -1 when there are none.
@@ -949,7 +947,7 @@ public class Map : MonoBehaviour
 			if (homeStration)
 			{
 				Vector3 tmpOffset = OpenWorldGenerator.GetPlayerMapOffset();
-				p = homeStration.Pos() + tmpOffset;
+				p = homeStration.Pos() - tmpOffset;
 				p.z = 0;
 			}
 		}

@@ -805,10 +805,13 @@ public class Mission_UI : UnityEngine.MonoBehaviour
 		IngameUI.Hide();
 		yield return null;
 		yield return new UnityEngine.WaitForEndOfFrame();
-		// Capture exceptions are discarded, so the UI is always shown again afterwards.
+		// Capture exceptions are caught, so the UI is always shown again afterwards; only a
+		// capture that did not throw is reported as saved.
+		bool saved = true;
 		try {
 			((CaptureAndSave)captureAndSave.GetComponent(typeof(CaptureAndSave))).CaptureAndSaveToAlbum();
 		} catch (Exception) {
+			saved = false;
 		}
 		yield return new UnityEngine.WaitForEndOfFrame();
 		// The 0.5 s wait uses wall-clock time because scaled time may be nearly stopped here.
@@ -816,7 +819,7 @@ public class Mission_UI : UnityEngine.MonoBehaviour
 		while (DateTime.Now < next)
 			yield return null;
 		IngameUI.Show();
-		Message.Show(Trl.Get("tScreenshotSaved"), 3);
+		if (saved) Message.Show(Trl.Get("tScreenshotSaved"), 3);
 		UnityEngine.Debug.Log("Screenshot: end=" + UnityEngine.Time.unscaledTime);
 	}
 

@@ -107,7 +107,7 @@ public class MusicManager : MonoBehaviour
 			{
 				if (audio.isPlaying && audio.volume > 0)
 					audio.volume = audio.volume - Time.deltaTime;
-				if (audio.isPlaying && audio.volume < 0.001f)
+				if (!audio.isPlaying || audio.volume < 0.001f)
 				{
 					audio.Stop();
 					change = false;

@@ -408,7 +408,7 @@ public partial class Player : MonoBehaviour
 
     /// <summary>
     /// Returns false when there is no save, the save is empty or the version does not match.
-    /// PostLoadProcess runs whenever a non-empty string was read.
+    /// PostLoadProcess runs only when the save was read.
     /// </summary>
     public static bool Load()
     {
@@ -428,7 +428,7 @@ public partial class Player : MonoBehaviour
         else
         {
             bool ok = LoadFromString(st);
-            PostLoadProcess();
+            if (ok) PostLoadProcess();
             return ok;
         }
     }
@@ -464,7 +464,7 @@ public partial class Player : MonoBehaviour
         { // after confirming bug for duplicating buildings, remove damaged part of array
             int i = ((System.Array)manifest).Length - 1;
             for (int j = 0; j < ((System.Array)manifest).Length; j++)
-                if (manifest[j] != null && manifest[j].typeID == -1)
+                while (manifest[j] != null && manifest[j].typeID == -1)
                 {
                     manifest[j] = manifest[i];
                     manifest[i] = null;
@@ -1276,9 +1276,9 @@ public partial class Player : MonoBehaviour
 
     public static void VictoryMerchant()
     {
-        ProcessMissionDamage();
         Mission m = GetMission(area);
         if (m == null) return;
+        missionDamage = ProcessMissionDamage();
         missionDamage += 30;
         missionDamage += captureExp;
         captureExp = 0;
@@ -1300,9 +1300,9 @@ public partial class Player : MonoBehaviour
     }
     public static void VictoryKillPirates()
     {
-        ProcessMissionDamage();
         Mission m = GetMission(area);
         if (m == null) return;
+        missionDamage = ProcessMissionDamage();
         missionDamage += 30;
         missionDamage += captureExp;
         captureExp = 0;
@@ -1313,7 +1313,7 @@ public partial class Player : MonoBehaviour
         if (upgrade.Has(15))
             d = (int)(d * 1.2f);
         string st = Trl.Get("tExperience") + " +" + d;
-        st += "\n" + Trl.Get("tReputation") + " +10";
+        st += "\n" + Trl.Get("tReputation") + " +15";
         AddGold(gold);
         st += "\n" + Trl.Get("tGold") + " +" + gold;
         Mission_UI.SetVictoryText(st);
@@ -1323,10 +1323,10 @@ public partial class Player : MonoBehaviour
     }
     public static void VictorySiege()
     {
-        ProcessMissionDamage();
         Mission m = GetMission(area);
         if (m == null) return;
         if (m.type == eMission.cargo) return;
+        missionDamage = ProcessMissionDamage();
         missionDamage += 10;
         missionDamage += captureExp;
         captureExp = 0;
@@ -1346,10 +1346,10 @@ public partial class Player : MonoBehaviour
 
     public static void Victory()
     {
-        ProcessMissionDamage();
         Mission m = GetMission(area);
         if (m == null) return;
         if (m.type == eMission.cargo) return;
+        missionDamage = ProcessMissionDamage();
         missionDamage += 10;
         missionDamage += captureExp;
         captureExp = 0;
@@ -1576,7 +1576,7 @@ public partial class Player : MonoBehaviour
         GameObject[] gos;
         if (openWorld)
             gos = GameObject.FindGameObjectsWithTag("Start_Player");
-        if (attackTown)
+        else if (attackTown)
             gos = GameObject.FindGameObjectsWithTag("Start_Player_AttackBase");
         else if (area == special.GetBaseUnderSiege())
             gos = GameObject.FindGameObjectsWithTag("Start_Player_AttackBase");
@@ -2625,7 +2625,7 @@ public partial class Player : MonoBehaviour
 
         if (missionDamage > 0)
         {
-            ProcessMissionDamage();
+            missionDamage = ProcessMissionDamage();
             AddExperience(missionDamage);
         }
         missionDamage = 0;
@@ -2672,7 +2672,7 @@ public partial class Player : MonoBehaviour
 
         if (missionDamage > 0)
         {
-            ProcessMissionDamage();
+            missionDamage = ProcessMissionDamage();
             AddExperience(missionDamage);
         }
         missionDamage = 0;

@@ -133,6 +133,7 @@ public class TestingHelper : MonoBehaviour
 			TakeScreenshot ();
 			yield return null;
 		}
+		screenNum++;
 	}
 
 	public virtual void  LoadNextLanguage (){

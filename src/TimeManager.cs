@@ -82,9 +82,8 @@ public class TimeManager : MonoBehaviour
 
 		if (KeyboardShortcuts.GetKeyDown(KbdShortcut.Pause) && !MultiplayerGame.instance)
 		{
-			// Pause toggles between 0 and 1. Both 1 and the 0.1 slow motion count as running, so
-			// either one pauses.
-			if (Time.timeScale != 1 && Time.timeScale != 0.1f)
+			// Pause toggles between 0 and 1. Any running speed, fast or the 0.1 slow motion, pauses.
+			if (Time.timeScale == 0)
 				Time.timeScale = 1;
             else Time.timeScale = 0;
 

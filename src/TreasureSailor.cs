@@ -63,6 +63,7 @@ public class IslandSailor : MonoBehaviour
             character.SendMessage("Stop");
 			move=false;
 		}
+		UpdateArrows();
 	}
 	
 	public void UpdateH(){
@@ -86,6 +87,7 @@ public class IslandSailor : MonoBehaviour
 		posM=TreasureIsland.start;
 		transform.position=TreasureIsland.Map2World(posM);
 		UpdateH();
+		UpdateArrows();
 	}
    
 

@@ -92,8 +92,8 @@ public class Weather : MonoBehaviour
 				{
 					float sAngle = ship.transform.eulerAngles.y;
 					change = sAngle - windAngle;
-					if(change > 180) change = change - 180;
-					if(change < -180) change = change + 180;
+					if(change > 180) change = change - 360;
+					if(change < -180) change = change + 360;
 				}
 				yield return new WaitForSeconds(20);
 			}

@@ -42,6 +42,34 @@ public class LifeCycleTests
 	}
 
 	[Fact]
+	public void ASaveOfAnotherVersionStartsANewGame()
+	{
+		GameRun.NewUser();
+		Player.StoreGameSave("2;500;101");
+		GameRun.Restart();
+		GameRun.Do("click Button_Play", "wait 60");
+		Assert.Equal(267, Player.area);
+		Assert.Equal(10, (int)Player.gold);
+		GameRun.NoErrors();
+	}
+
+	[Fact]
+	public void DuplicatedBuildingsInASaveLoadOnce()
+	{
+		GameRun.NewGameInPort();
+		foreach (eBuilding b in new[] { eBuilding.Warehouse, eBuilding.Shipyard, eBuilding.Warehouse, eBuilding.Shipyard, eBuilding.Farm, eBuilding.Farm })
+		{
+			Manifest m = BData.Construct(b);
+			m.area = 0;
+			Player.AddManifest(m);
+		}
+		GameRun.Do("click Button_Exit", "wait 60", "click Button_Play", "wait 60");
+		Assert.Equal(new[] { (int)eBuilding.Warehouse, (int)eBuilding.Shipyard, (int)eBuilding.Farm },
+			Player.manifest.Where(m => !m.IsShip()).Select(m => m.typeID).OrderBy(t => t));
+		GameRun.NoErrors();
+	}
+
+	[Fact]
 	public void ExitToTheMainMenuSavesAndPlayLoadsTheSameGame()
 	{
 		GameRun.NewUser();

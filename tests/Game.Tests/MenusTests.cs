@@ -230,6 +230,9 @@ public class MenusTests
 		Assert.Equal(0f, Time.timeScale);
 		GameRun.Do("key P");
 		Assert.Equal(1f, Time.timeScale);
+		GameRun.Do("click TimeManager", "key P");
+		Assert.Equal(0f, Time.timeScale);
+		GameRun.Do("key P");
 
 		// The settings window pauses the game while it is open.
 		GameRun.Do("click Button_Settings");

@@ -67,6 +67,30 @@ public class TravelTests
 	}
 
 	[Fact]
+	public void DamageDealtBeforeATripCountsCompressedAsExperience()
+	{
+		GameRun.NewUser();
+		GameRun.Do("click Button_Play", "wait 60");
+		Player.missionDamage = 150;
+		GameRun.Do("click Button_Map", "click Location_101", "click Button_SetSailPivot", "wait 90");
+		Assert.Equal(125 + 2, Player.GetExperience());
+		GameRun.NoErrors();
+	}
+
+	[Fact]
+	public void InTheOpenWorldTheWindTurnsTheShortWayToTheHeading()
+	{
+		NewGameInPort();
+		GameRun.Do("click Button_Map", "click Map StartOpenWorld", "wait 60");
+		Weather weather = Engine.AllGameObjects.Select(g => g.GetComponent<Weather>()).First(w => w != null);
+		weather.transform.eulerAngles = Vector3.zero;
+		ShipControl.GetShip().transform.eulerAngles = new Vector3(0, 350, 0);
+		GameRun.Do("wait 300");
+		Assert.InRange(Weather.windAngle, 350f, 360f);
+		GameRun.NoErrors();
+	}
+
+	[Fact]
 	public void SwitchingToOwnShipsInAnotherPortTakesNoTime()
 	{
 		NewGameInPort();

@@ -81,6 +81,19 @@ public class WorkTests
 	}
 
 	[Fact]
+	public void AJobGoesToATownWithin500MilesWhenThereIsOne()
+	{
+		NewGameInPort();
+		Player.maxMap = 3;
+		GameRun.Do("click Button_Map", "click Button_CloseMap");
+		Player.day = 5;
+		GameRun.Do("click Button_Window_Job");
+		Assert.Equal(eJob.cargo, Player.job.GetJobType());
+		Assert.True(Map.GetDistanceInMiles(101, Player.job.GetArea()) < 500);
+		GameRun.NoErrors();
+	}
+
+	[Fact]
 	public void RumoursNeedTheirPriceAndLaterTasksBringMissionsByThemselves()
 	{
 		NewGameInPort();
@@ -195,6 +208,8 @@ public class WorkTests
 		ShipControl.GetShip().transform.position += new Vector3(d.x, 0, d.y);
 		GameRun.Do("wait 200");
 		Assert.Equal(Trl.Get("tDockOnTreasureIsland"), Text("Window_OpenWorldLocations/Button_Dock/Text"));
+		// A new map skips the islands within 50 miles of the ship.
+		Assert.DoesNotContain((int?)island, Enumerable.Range(0, 20).Select(i => Map.SelectRandomTreasureIsland()?.treasureIslandId));
 		GameRun.Do("click Button_Dock", "wait 60");
 		Assert.Equal("TreasureIsland", Application.loadedLevelName);
 
@@ -236,6 +251,9 @@ public class WorkTests
 		Assert.Equal(sailor.posM, TreasureIsland.World2Map(sailor.transform.position));
 		GameRun.Do("click Button_Restart");
 		Assert.Equal(start, sailor.posM);
+		// The same way again shows its arrows from the start.
+		GameRun.Do("click Button_North");
+		Assert.Equal(n, Engine.AllGameObjects.Count(g => g.activeInHierarchy && g.name.StartsWith("arrowPrefab")));
 		GameRun.NoErrors();
 	}
 }
