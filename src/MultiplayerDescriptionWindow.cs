@@ -8,14 +8,20 @@ public class MultiplayerDescriptionWindow : MonoBehaviour
 	public GameObject buttonEnter;
 	public GameObject buttonCloseNotAvailable;
 
+	protected string descriptionText;
+
 	/// <summary>
 	/// Multiplayer entry is only offered to logged-in players; otherwise the description is
-	/// replaced with a login notice.
+	/// replaced with a login notice, until a logged-in player opens the window again.
 	/// </summary>
 	public void OnEnable()
 	{
+		if (descriptionText == null)
+			descriptionText = description.text;
 		if (CloudSave_UserSession.IsLoggedIn())
 		{
+			description.text = descriptionText;
+			description.SendMessage("TextChanged", SendMessageOptions.DontRequireReceiver);
 			buttonClose.SetActive(true);
 			buttonEnter.SetActive(true);
 			buttonCloseNotAvailable.SetActive(false);

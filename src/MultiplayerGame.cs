@@ -207,6 +207,9 @@ public class MultiplayerGame : MonoBehaviour {
         restartingRevenge = false;
         
         MultiplayerGame.ShutdownNetwork();
+        // The networking outlives this game when it was destroyed as the instance; a new game registers anew.
+        if (HomeNet.Networking.Instance)
+            this.UnregisterEvents();
 
         if (!MultiplayerSession.instance)
             Application.runInBackground = false;
@@ -497,6 +500,19 @@ public class MultiplayerGame : MonoBehaviour {
         HomeNet.Networking.Instance.playerDisconnected += this.Event_playerDisconnected;
         HomeNet.Networking.Instance.receivedMasterServerSession += this.Event_receivedMasterServerSession;
         HomeNet.Networking.Instance.finishedReceiveMasterServerSessions += this.Event_finishedReceiveMasterServerSessions;
+    }
+    private void UnregisterEvents() {
+        HomeNet.Networking.Instance.destroyingNetworking -= this.Event_destroyingNetworking;
+        HomeNet.Networking.Instance.destroyedNetworking -= this.Event_destroyedNetworking;
+        HomeNet.Networking.Instance.destroyedSession -= this.Event_destroyedSession;
+        HomeNet.Networking.Instance.customLog -= this.Event_customLog;
+        HomeNet.Networking.Instance.receivePacket -= this.Event_receivePacket;
+        HomeNet.Networking.Instance.joinSessionCompleted -= this.Event_joinSessionCompleted;
+        HomeNet.Networking.Instance.hostMigrated -= this.Event_hostMigrated;
+        HomeNet.Networking.Instance.playerJoined -= this.Event_playerJoined;
+        HomeNet.Networking.Instance.playerDisconnected -= this.Event_playerDisconnected;
+        HomeNet.Networking.Instance.receivedMasterServerSession -= this.Event_receivedMasterServerSession;
+        HomeNet.Networking.Instance.finishedReceiveMasterServerSessions -= this.Event_finishedReceiveMasterServerSessions;
     }
     private void Event_destroyingNetworking() {
         DevConsole.Log("Game received Event_destroyingNetworking");
@@ -1060,7 +1076,7 @@ public class MultiplayerGame : MonoBehaviour {
     public virtual void OnShipHit(eParty shipParty, eParty hitByParty) {
         if (!ShipControl.GetShip())
             return;
-        if (shipParty == eParty.num && hitByParty != eParty.num && shipParty != hitByParty && ArePartiesEnemies(shipParty, hitByParty))
+        if (shipParty != eParty.num && hitByParty != eParty.num && shipParty != hitByParty && ArePartiesEnemies(shipParty, hitByParty))
             if (shipParty == ShipControl.GetShip().party || hitByParty == ShipControl.GetShip().party)
                 if (GetGameConfig().gameType == eMultiGameType.eMultiGameTypePvP)
                     lastPvPHitTime = Time.time;
@@ -1325,7 +1341,8 @@ public class MultiplayerGame : MonoBehaviour {
 
         this.StepSendReceivedDamage(false, true);
         this.sendStream.ClearWrite(playerNum, wonPlayersCnt, defeatedPlayersCnt);        
-        this.session.SendR(HomeNet.SendTarget.ClientOnly, MultiplayerPacketType.PlayerDefeat, sendStream);
+        if (this.session != null)
+            this.session.SendR(HomeNet.SendTarget.ClientOnly, MultiplayerPacketType.PlayerDefeat, sendStream);
     }
     public virtual void Receive_SetPlayerDefeat(short fromPlayerID, HomeNet.NetByteStream stream) {
         int playerNum = stream.Read<int>();
@@ -1358,7 +1375,8 @@ public class MultiplayerGame : MonoBehaviour {
 
         this.StepSendReceivedDamage(false, true);
         this.sendStream.ClearWrite(playerNum, wonPlayersCnt, defeatedPlayersCnt);        
-        this.session.SendR(HomeNet.SendTarget.ClientOnly, MultiplayerPacketType.PlayerVictory, sendStream);        
+        if (this.session != null)
+            this.session.SendR(HomeNet.SendTarget.ClientOnly, MultiplayerPacketType.PlayerVictory, sendStream);        
     }
     public virtual void Receive_SetPlayerVictory(short fromPlayerID, HomeNet.NetByteStream stream) {
         int playerNum = stream.Read<int>();

@@ -64,7 +64,7 @@ public class MultiplayerManualSessionsListScreen : MonoBehaviour
 				
 				// A scroll past the end asked for more hosts; once they arrive, move down by the
 				// one line the user tried to scroll.
-				if (scrollDownOnNewHost)
+				if (scrollDownOnNewHost && !lastGettingHostsFromMaster)
 				{
 					firstHostIndex++;
 					scrollDownOnNewHost = false;

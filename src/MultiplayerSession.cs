@@ -314,7 +314,7 @@ public class MultiplayerSession : MonoBehaviour
 		HomeNet.Networking.Instance.destroyedSession -= Event_destroyedSession;
 		HomeNet.Networking.Instance.customLog -= Event_customLog;
 		HomeNet.Networking.Instance.joinSessionCompleted -= Event_joinSessionCompleted;
-		HomeNet.Networking.Instance.playerJoined += Event_playerJoined;
+		HomeNet.Networking.Instance.playerJoined -= Event_playerJoined;
 		HomeNet.Networking.Instance.failedRegisterSessionInMasterServer -= Event_failedRegisterSessionInMasterServer;
 		HomeNet.Networking.Instance.masterServerInvalidProtocolVersion -= Event_masterServerInvalidProtocolVersion;
 		HomeNet.Networking.Instance.receivedMasterServerSession -= Event_receivedMasterServerSession;
@@ -471,7 +471,7 @@ public class MultiplayerSession : MonoBehaviour
 				if(versionDiff > 0)
 					SwitchToInfoScreen(UIState.failedInfoInvalidMasterServerVersion, Trl.Get("tNetErrorSessionClientMasterServerHaveNewerVersion"), SessionState.nothing);
 				else
-					SwitchToInfoScreen(UIState.failedInfoInvalidMasterServerVersion, Trl.Get("tNetErrorSessionServerMasterServerHaveOlderVersion"), SessionState.nothing);
+					SwitchToInfoScreen(UIState.failedInfoInvalidMasterServerVersion, Trl.Get("tNetErrorSessionClientMasterServerHaveOlderVersion"), SessionState.nothing);
 			}
 		}
 	}
@@ -502,9 +502,8 @@ public class MultiplayerSession : MonoBehaviour
 			{
 				// JoinToSession switches the state to joiningToSession. Hosts arriving after this
 				// are only appended as fallbacks and don't start a second join.
-				NetSessionInfo sessionInfo = listHostsFromMaster[0];
-				listHostsFromMaster.RemoveAt(0);
-				JoinToSession(sessionInfo);
+				listHostsFromMaster.Remove(session);
+				JoinToSession(session);
 			}
 		}
 	}

@@ -56,12 +56,13 @@ public class MultiplayerStartGameScreen : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// After the first run only the hour, storm and the local-network flag are refreshed; other
-	/// choices persist while the component lives.
+	/// After the first run only the player name, hour, storm and the local-network flag are
+	/// refreshed; other choices persist while the component lives.
 	/// </summary>
 	protected void InitGameConfig(){
 		int i;
 		if(gameConfig!=null){
+			if(CloudSave_UserSession.logged_player_name.Length>0) gameConfig.localPlayerName = CloudSave_UserSession.logged_player_name;
 			if(!session.IsCurrQuickStartGameMode()) gameConfig.onlyLANSession = false;
 			InitGameConfigHour();
 		}else{

@@ -53,6 +53,8 @@ public class MultiplayerWWW  : UnityEngine.MonoBehaviour
 				if (useCached)
 				{
 					ReturnResult(cachedReplies[idx].reply);
+					// ReturnResult cached the reply once more; the first copy keeps its time.
+					cachedReplies.RemoveAt(cachedReplies.Count - 1);
 					yield break;
 				}
 

@@ -190,6 +190,7 @@ using System.Collections.Generic;
 	public static void EndMultiMission()
 	{
 		partyShips = null; //reset for next mission
+		createdAnyAIShip = false;
 	}
 	
 	/// <summary>

@@ -110,6 +110,25 @@ public class MultiplayerIdentityTests
 	}
 
 	[Fact]
+	public void ALeaderboardShownAgainWithinFiveMinutesIsFetchedAnewFiveMinutesAfterItsReply()
+	{
+		GameRun.NewServer();
+		Post("bart@sea", "Multi_ChangePlayerName", "PlayerName", "Bart");
+		Post("bart@sea", "Multi_AddPlayerScore", "AddPoints", "120", "Type", "2");
+		Post("anne5@sea", "Multi_ChangePlayerName", "PlayerName", "Anne_Bonny");
+		ToLobby("anne5@sea");
+		Do("click startScreen OnShowLeaderboards");
+		Assert.Equal("120", Text("leaderboardsScreen/pointsValues_0").text);
+
+		// Shown again 4 minutes later, then 8 minutes after the reply, when Bart has played once more.
+		Do("click leaderboardsScreen OnBack", "wait 7200", "click startScreen OnShowLeaderboards", "click leaderboardsScreen OnBack");
+		Post("bart@sea", "Multi_AddPlayerScore", "AddPoints", "30", "Type", "2");
+		Do("wait 7200", "click startScreen OnShowLeaderboards");
+		Assert.Equal("150", Text("leaderboardsScreen/pointsValues_0").text);
+		GameRun.NoErrors();
+	}
+
+	[Fact]
 	public void ANameIsCheckedBeforeTheServerAndRefusedWhenTaken()
 	{
 		GameRun.NewServer();
