@@ -62,7 +62,7 @@ public class MultiplayerStartGameScreen : MonoBehaviour {
 	protected void InitGameConfig(){
 		int i;
 		if(gameConfig!=null){
-			if(CloudSave_UserSession.logged_player_name.Length>0) gameConfig.localPlayerName = CloudSave_UserSession.logged_player_name;
+			gameConfig.localPlayerName = CloudSave_UserSession.logged_player_name;
 			if(!session.IsCurrQuickStartGameMode()) gameConfig.onlyLANSession = false;
 			InitGameConfigHour();
 		}else{
