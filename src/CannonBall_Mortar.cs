@@ -77,10 +77,8 @@ public class CannonBall_Mortar : MonoBehaviour
             // Targets that aren't ships get the damage through a Hit message, and nothing fails if
             // none of their components handles it.
             other.gameObject.SendMessage("Hit", damage, SendMessageOptions.DontRequireReceiver);
+            Bum();
         }
-        // Runs after the ship branch as well, so a ship hit creates two explosions and destroys
-        // the object twice.
-        Bum();
     }
 
     public virtual void Main()

@@ -193,7 +193,7 @@ public class CargoHold
         }
         else
         {
-            int space_left = GetFreeSpaceFor(type);
+            int space_left = Mathf.Max(GetFreeSpaceFor(type), 0);
             if (space_left >= i)
             {
                 SetHold((int)type, GetHold((int)type) + i);

@@ -48,6 +48,7 @@ using UnityEngine;
 				
 				GameObject go = (GameObject)GameObject.Instantiate(prefab[n], transform.position, Quaternion.identity);
 				go.SetActive(true);
+				go.transform.parent = transform;
 
 				icons[i] = go.transform;
 			}
@@ -58,7 +59,7 @@ using UnityEngine;
 			GameObject fortgo = GameObject.Find("Fort");
 			if(fortgo) fort = (Fort)fortgo.GetComponent(typeof(Fort));
 
-			if(fort)
+			if(fort && fort.IsAlive())
 			{
 				int n;
 				// Prefab 4 is the fort icon, so prefab needs at least 5 entries.
@@ -66,6 +67,7 @@ using UnityEngine;
 
 				GameObject go = (GameObject)GameObject.Instantiate(prefab[n], transform.position, Quaternion.identity);
 				go.SetActive(true);
+				go.transform.parent = transform;
 
 				iconFort = go.transform;
 			}

@@ -156,7 +156,8 @@ public class Ship : MonoBehaviour
 			head.renderer.enabled = false;
 		}
 		
-		SteerWheel sw = (SteerWheel)(Object.FindObjectOfType(typeof(SteerWheel)));
+		Component[] wheels = GetComponentsInChildren(typeof(SteerWheel));
+		SteerWheel sw = wheels.Length > 0 ? (SteerWheel)wheels[0] : null;
 		if(sw)
 			head.transform.position = sw.transform.position+Vector3.up*0.8f-transform.forward*0.5f+ -transform.right*0.4f;
 		
@@ -230,6 +231,8 @@ public class Ship : MonoBehaviour
 	public virtual void OnRemoteMoveMortar(float angle)
 	{
 		mortarAngle = angle;
+		if(mortar)
+			RegisterMortar(mortar);
 	}
 
 	public virtual Mortar GetMortar()
@@ -1364,8 +1367,8 @@ public class Ship : MonoBehaviour
 			if(Party.IsPlayer(party))
 			{
 				partyBeforeWhiteFlag = party;
-				party = eParty.whiteFlag;
 				RemovePlayerShip();
+				party = eParty.whiteFlag;
 			}
 
 			// A ship with no white flag yet loses up to 90% of its remaining crew before

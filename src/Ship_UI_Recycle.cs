@@ -15,7 +15,8 @@ public class Ship_UI_Recycle : MonoBehaviour
 
 	public virtual void OnEnable()
 	{
-		this.SetManifest(ShipControl.GetShip().manifest);
+		Ship s = ShipControl.GetShip();
+		this.SetManifest(s ? s.manifest : null);
 	}
 
 	public virtual void SetManifest(Manifest mi)
@@ -46,7 +47,10 @@ public class Ship_UI_Recycle : MonoBehaviour
 			this.sailcloth += this.m.hold.GetCount(eCargo.sailCloth);
 			this.guns += this.m.hold.GetCount(eCargo.cannon);
 		}
-		ShipControl.SelectShip(this.m.ship);
+		if (this.m != null)
+		{
+			ShipControl.SelectShip(this.m.ship);
+		}
 		if (this.wood > shipWood)
 		{
 			// A ship yield of 30 with 45 in total shows "30+15".

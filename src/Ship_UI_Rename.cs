@@ -12,7 +12,8 @@ public class Ship_UI_Rename : MonoBehaviour
 
 	public virtual void OnEnable()
 	{
-		this.SetManifest(ShipControl.GetShip().manifest);
+		Ship s = ShipControl.GetShip();
+		this.SetManifest(s ? s.manifest : null);
 		string text;
 		if (RuntimeServices.EqualityOperator(this.m, null))
 		{
@@ -75,8 +76,8 @@ public class Ship_UI_Rename : MonoBehaviour
 
 	public virtual void OnRename()
 	{
-		// Empty or unchanged input returns without charging.
-		if (this.inputName.text.Length == 0 || this.inputName.text == this.startInputName)
+		// No ship, empty or unchanged input returns without charging.
+		if (this.m == null || this.inputName.text.Length == 0 || this.inputName.text == this.startInputName)
 		{
 			return;
 		}

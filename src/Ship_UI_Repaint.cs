@@ -404,11 +404,11 @@ public class Ship_UI_Repaint : MonoBehaviour
             Vector3 _localPosition = customizeGradientMarker.transform.localPosition;
             _localPosition.x = 0.5f;
             // The marker height tracks the brightest channel, so the gradient value y equals
-            // max(r,g,b). Near-black colours sit at local y 0.
+            // max(r,g,b). Near-black colours sit at the bottom, local y -0.5.
             if (!(maxComponent <= 0.001f))
                 _localPosition.y = -0.5f + maxComponent;
             else
-                _localPosition.y = 0;
+                _localPosition.y = -0.5f;
             customizeGradientMarker.transform.localPosition = _localPosition;
         }
     }

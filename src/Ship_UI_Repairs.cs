@@ -343,15 +343,14 @@ public class Ship_UI_Repairs : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The discount is paid out first, then each repair charges its full price. This way the net
-	/// cost matches the discounted total shown, but the discount is received even if fewer repairs
-	/// succeed than were priced.
+	/// Each repair charges its full price, then the discount is paid back on what was bought, so
+	/// the whole job costs the discounted total shown.
 	/// </summary>
 	public virtual void OnFullRepair()
 	{		
 		int attemptsLeft = 10000;
 
-		Player.AddGold(discount);
+		int goldBefore = Player.GetGold();
 
 		// Each pass buys at most one unit per category. A category stops once its repair returns
 		// false, which happens when it is full or the gold is short. The attempt cap bounds the
@@ -380,6 +379,8 @@ public class Ship_UI_Repairs : MonoBehaviour
 				break;
 			}
 		}
+
+		Player.AddGold(Discount(goldBefore - Player.GetGold()));
 
 		// Clamps any negative balance left after the discount handling.
 		if (Player.GetGold() < 0)

@@ -46,9 +46,7 @@ public class Window_PickupCargo : MonoBehaviour
 		instance.time = (int)(Time.time + 3f);
 		if (MUI_data.Get(eCheck.interfaceSoundEffects))
 		{
-			// The volume is multiplied on every pickup, so it compounds when the setting is below
-			// 1.
-			instance.audio.volume *= MUI_data.GetFloat(eSlider.interfaceSoundEffectsVolume);
+			instance.audio.volume = MUI_data.GetFloat(eSlider.interfaceSoundEffectsVolume);
 			instance.audio.Play();
 		}
 	}

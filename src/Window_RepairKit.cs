@@ -126,7 +126,7 @@ public class Window_RepairKit : MonoBehaviour
 				}
 				m.hold.Add(eCargo.wood, -1);
 				// Five steps of 1 each go to whichever side is worse and below 1; a tie repairs
-				// the back, and a step may do nothing.
+				// the front, and a step may do nothing.
 				for (int i = 0; i < 5; i++)
 				{
 					frontCondition = ship.HullCondition(right: true);
@@ -163,7 +163,7 @@ public class Window_RepairKit : MonoBehaviour
 				{
 					frontCondition = ship.SailConditionFront();
 					backCondition = ship.SailConditionBack();
-					// Same rule as hull repair: ties go to the back, and full sails get no step.
+					// Same rule as hull repair: ties go to the front, and full sails get no step.
 					if (!(frontCondition > backCondition) && !(frontCondition >= 1f))
 					{
 						ship.RepairSail(back: false, 1f);

@@ -244,6 +244,47 @@ public class AtSeaTests
 	}
 
 	[Fact]
+	public void AMortarShellBurstsOnceOnTheShipItHitsAndTurnsAsItsOwnerTurnsIt()
+	{
+		Ship me = NewGame();
+		me.manifest.upgrade.Add(24); // the mortar, as bought
+		SailToFight(1);
+		me = ShipControl.GetShip();
+		me.manifest.hold.Add(eCargo.explball, 1);
+		Ship enemy = ShipsManager.FindNearestEnemy(me, 2000);
+		float hull = enemy.manifest.hull + enemy.manifest.hullLeft;
+		GameRun.Do("click ShipControl FireMortar");
+		CannonBall_Mortar shell = (CannonBall_Mortar)UnityEngine.Object.FindObjectOfType(typeof(CannonBall_Mortar));
+		enemy.transform.rotation = me.transform.rotation;
+		for (int i = 0; i < 100 && shell; i++)
+		{
+			// The enemy sails under the falling shell.
+			enemy.transform.position = new Vector3(shell.transform.position.x, 0, shell.transform.position.z) + me.transform.forward * 5;
+			GameRun.Do("wait 5");
+		}
+		Assert.True(enemy.manifest.hull + enemy.manifest.hullLeft < hull);
+		Assert.Single(Engine.AllGameObjects, go => go.activeInHierarchy && go.name == "expl(Clone)");
+
+		// A turn sent by the mortar's owner in a match.
+		me.OnRemoteMoveMortar(90);
+		Assert.Equal(90, me.GetMortar().transform.localEulerAngles.y, 3);
+		GameRun.NoErrors();
+	}
+
+	[Fact]
+	public void AMerchantTypeShipIsKeptWhenItsCrewStrikes()
+	{
+		NewGame();
+		Player.CreateBoughtShip(281); // a type whose tens digit is 8
+		Manifest m = Player.manifest.Single(x => x.typeID == 281);
+		m.ship.HitCrewDirect(100, eParty.num);
+		Assert.Contains(m, Player.manifest);
+		Assert.Equal(0, m.area);
+		Assert.False(m.activeShip);
+		GameRun.NoErrors();
+	}
+
+	[Fact]
 	public void ADoubleLoadIsOfRoundShotTwoAGun()
 	{
 		Ship me = ToFight();

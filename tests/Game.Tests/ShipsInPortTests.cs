@@ -154,6 +154,11 @@ public class ShipsInPortTests
 		int gold = Player.gold;
 		GameRun.Do("click Button_SellShip");
 		Assert.Equal(gold, (int)Player.gold);
+		// Nor anything to scrap or to rename for gold.
+		GameRun.Do("click Ship_UI_SellShip/Button_Close", "click Button_Ship_UI_Recycle");
+		Assert.False(Enabled("Ship_UI_Recycle/Button_Recycle"));
+		GameRun.Do("click Ship_UI_Recycle/Button_Close", "click Button_Ship_UI_Rename", "type inputName Black Pearl", "click Button_Rename");
+		Assert.Equal(gold, (int)Player.gold);
 		GameRun.NoErrors();
 	}
 
@@ -287,6 +292,20 @@ public class ShipsInPortTests
 		Manifest m = InPort(0);
 		GameRun.Do("click Button_Ship_UI_Recycle", "click Button_Recycle");
 		Assert.Contains(m, Player.manifest);
+		GameRun.NoErrors();
+	}
+
+	[Fact]
+	public void TheShipyardsDiscountIsOnTheRepairsBought()
+	{
+		Manifest m = AtBase(5);
+		m.hull = 50;
+		GameRun.Do("click Button_Ship_UI_Repairs");
+		// 50 hull units at 2, a tenth off at shipyard level 1; 5 gold buys two units.
+		Assert.Equal(Trl.Get("tFullRepairPrice") + ": 100 - 10", Text("Ship_UI_Repairs/fullRepairPrice"));
+		GameRun.Do("click Button_FullRepair");
+		Assert.Equal(52, m.hull);
+		Assert.Equal(1, (int)Player.gold);
 		GameRun.NoErrors();
 	}
 
