@@ -69,7 +69,7 @@ public class CannonFort : MonoBehaviour {
 			 yield return new WaitForSeconds(UnityEngine.Random.Range(15f, 25f)); 
 			 
 			// Range is only rechecked after the reload wait.
-			if (target) if (Vector3.Distance(target.transform.position, transform.position) > maxDist) target = null;
+			if (target && Vector3.Distance(target.transform.position, transform.position) > maxDist) target = null;
 		}		
 		else yield return new WaitForSeconds(UnityEngine.Random.Range(2.9f, 3.5f)); 						
 		
