@@ -7,11 +7,11 @@ public class Dice : MonoBehaviour
 {
     public Vector3 pos;
     private bool ready;
-    private float max;
+    private float minFaceUpDot;
     
     public Dice()
     {
-        max = (float)0.97;
+        minFaceUpDot = 0.97f;
     }
     
     public virtual void Start()
@@ -30,16 +30,16 @@ public class Dice : MonoBehaviour
         gameObject.SetActive(true);
         // Always restarts from the position captured in Init, so repeated throws share one origin.
         transform.position = pos;
-        transform.localEulerAngles = new Vector3((float)UnityEngine.Random.Range(0, 360), (float)UnityEngine.Random.Range(0, 360), (float)UnityEngine.Random.Range(0, 360));
-        // Overrides the Throw velocity: the same sideways spread, but the forward component is
-        // negated so the die travels back along -z.
-        rigidbody.velocity = 2 * new Vector3(UnityEngine.Random.Range(-0.4f, (float)0), (float)UnityEngine.Random.Range(-3, 3), (float)UnityEngine.Random.Range(5, 6));
+        transform.localEulerAngles = new Vector3(UnityEngine.Random.Range(0, 360), UnityEngine.Random.Range(0, 360), UnityEngine.Random.Range(0, 360));
+        rigidbody.velocity = 2 * new Vector3(UnityEngine.Random.Range(-0.4f, 0f), UnityEngine.Random.Range(-3, 3), UnityEngine.Random.Range(5, 6));
     }
     
     public virtual void ThrowBack()
     {
         Throw();
-        rigidbody.velocity = 2 * new Vector3(UnityEngine.Random.Range(-0.4f, (float)0), (float)UnityEngine.Random.Range(-3, 3), (float)UnityEngine.Random.Range(-5, -6));
+        // Overrides the Throw velocity: the same sideways spread, but the forward component is
+        // negated so the die travels back along -z.
+        rigidbody.velocity = 2 * new Vector3(UnityEngine.Random.Range(-0.4f, 0f), UnityEngine.Random.Range(-3, 3), UnityEngine.Random.Range(-5, -6));
     }
     
     public virtual void Shake()
@@ -62,7 +62,7 @@ public class Dice : MonoBehaviour
         {
             // Below 0.05 units per second the die is treated as settled; only linear speed is
             // checked, not spin.
-            if (!(rigidbody.velocity.magnitude <= (float)0.05))
+            if (!(rigidbody.velocity.magnitude <= 0.05f))
             {
                 result = false;
             }
@@ -84,37 +84,37 @@ public class Dice : MonoBehaviour
         // Each local axis is tested against world up; a dot product of at least 0.97 (within about
         // 14 degrees) means that face is up.
         d = Vector3.Dot(transform.up, Vector3.up);
-        if (!(d < max))
+        if (!(d < minFaceUpDot))
         {
             result = 1;
         }
         else
         {
-            if (!(d > -max))
+            if (!(d > -minFaceUpDot))
             {
                 result = 6;
             }
             else
             {
                 d = Vector3.Dot(transform.right, Vector3.up);
-                if (!(d < max))
+                if (!(d < minFaceUpDot))
                 {
                     result = 5;
                 }
                 else
                 {
-                    if (!(d > -max))
+                    if (!(d > -minFaceUpDot))
                     {
                         result = 2;
                     }
                     else
                     {
                         d = Vector3.Dot(transform.forward, Vector3.up);
-                        if (d < max)
+                        if (d < minFaceUpDot)
                         {
                             // No axis is within the 0.97 tolerance, so the die is leaning on an
                             // edge or corner and 0 is returned as unreadable.
-                            result = d > -max ? 0 : 4;
+                            result = d > -minFaceUpDot ? 0 : 4;
                         }
                         else
                         {
