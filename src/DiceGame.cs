@@ -191,10 +191,10 @@ public class DiceGame : MonoBehaviour
 				buttonClose.SetActive (true);
 				// With two dice the total is 2..12. Any other total falls to the default case and
 				// gives nothing.
-				int d = 0;
+				int total = 0;
 			
-				foreach (Dice d1 in dice)
-						d += d1.Result ();
+				foreach (Dice die in dice)
+						total += die.Result ();
 			
 				text.text = Trl.Get("tRewardReceived") + " ";
 				
@@ -202,7 +202,7 @@ public class DiceGame : MonoBehaviour
 				// saved for a non-coin total.
 				DailyReward.rewardGold = 0;
 				
-				switch (d) {
+				switch (total) {
 				case 2:
 						text.text += Trl.Get("tTwoRepairKits");
 						DailyReward.rewardRepairKit = 2;
@@ -266,16 +266,16 @@ public class DiceGame : MonoBehaviour
 						button [i].renderer.material.SetColor ("_Color", new Color (0.5f, 1, 0.5f, 1));
 
 				}
-				int h = 0;
+				int held = 0;
 			
-				foreach (int b in result) {
-						if (b > 0)
-								h++;
+				foreach (int value in result) {
+						if (value > 0)
+								held++;
 				}
 			
 				// When every die is held, a rethrow would change nothing, so only Claim is
 				// offered.
-				if (h < result.Length) {
+				if (held < result.Length) {
 						text.text = Trl.Get("tRewardStage2");
 						text.gameObject.SendMessage ("TextChanged");
 						buttonThrow2.SetActive (true);
