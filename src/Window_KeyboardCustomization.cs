@@ -43,8 +43,8 @@ public class Window_KeyboardCustomization : MonoBehaviour
 		{
 			Vector3 pos = firstLine.transform.position;
 			pos.y += (nextLine.transform.position.y - firstLine.transform.position.y) * i;
-			var gameObject = (GameObject)Instantiate(firstLine.gameObject, pos, firstLine.transform.rotation);
-			var textMesh = (TextMesh)gameObject.GetComponent(typeof(TextMesh));
+			var lineObject = (GameObject)Instantiate(firstLine.gameObject, pos, firstLine.transform.rotation);
+			var textMesh = (TextMesh)lineObject.GetComponent(typeof(TextMesh));
 			textMesh.transform.parent = firstLine.transform.parent;
 			// The copy's own index goes to it, so its click handler reports which shortcut it
 			// stands for.
@@ -99,14 +99,14 @@ public class Window_KeyboardCustomization : MonoBehaviour
 
 	public virtual void UpdateLineText(int idx)
 	{
-		string getParam = "tKbdShortcut_" + Enum.GetName(typeof(KbdShortcut), KeyboardShortcuts.GetCustomShortcutKeys()[idx].shortcut);
+		string nameKey = "tKbdShortcut_" + Enum.GetName(typeof(KbdShortcut), KeyboardShortcuts.GetCustomShortcutKeys()[idx].shortcut);
 		if (idx == selectedIndex)
 		{
-			shortcutLines[idx].text = Trl.Get("tKeyboardEditingKey") + "  -  " + Trl.Get(getParam);
+			shortcutLines[idx].text = Trl.Get("tKeyboardEditingKey") + "  -  " + Trl.Get(nameKey);
 		}
 		else
 		{
-			shortcutLines[idx].text = KeyboardShortcuts.GetKeyName(KeyboardShortcuts.GetCustomShortcutKeys()[idx].shortcut) + "  -  " + Trl.Get(getParam);
+			shortcutLines[idx].text = KeyboardShortcuts.GetKeyName(KeyboardShortcuts.GetCustomShortcutKeys()[idx].shortcut) + "  -  " + Trl.Get(nameKey);
 		}
 	}
 
@@ -134,10 +134,10 @@ public class Window_KeyboardCustomization : MonoBehaviour
 
 		if (selectedIndex >= 0)
 		{
-			int copy = selectedIndex;
+			int cancelledIndex = selectedIndex;
 			selectedIndex = -1;
 			KeyboardShortcuts.UpdateBackShortcut();
-			UpdateLineText(copy);
+			UpdateLineText(cancelledIndex);
 		}
 		else if (firstClickIndex < 0 || Time.time - firstClickTime > 0.5f)
 		{
@@ -165,7 +165,6 @@ public class Window_KeyboardCustomization : MonoBehaviour
 		if (!Input.anyKeyDown)
 			return KeyCode.None;
 		KeyCode key;
-		key = default(KeyCode);
 		// Returns the first pressed key in enum order; if two go down in one frame, the lower
 		// value wins.
 		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(Enum.GetValues(typeof(KeyCode)));
