@@ -7,7 +7,7 @@ using UnityScript.Lang;
 public class CloudSave_Game : CloudSave_GameInterface {
 	public static bool IsCloudEnabled(){
 		// Cloud saving is on unless the platform is the test build without saves.
-		return !Platform.testVersionWithoutSaves ? true : false;
+		return !Platform.testVersionWithoutSaves;
 	}
 
 	[NonSerialized]
@@ -38,14 +38,14 @@ public class CloudSave_Game : CloudSave_GameInterface {
 
 	public override GameObject GetCloudStatusLineObject(){
 		GameObject cam = GameObject.Find("MUI_Camera");
-		if(!(bool)cam) return null;
+		if(!cam) return null;
 		Transform txtTr = cam.transform.Find("MainScreen/Anchor Center/Cloud_Status_Text");
-		return (bool)txtTr ? txtTr.gameObject : null;
+		return txtTr ? txtTr.gameObject : null;
 	}
 
 	public override bool CanSendChangedLocalSaveInCurrentLevel(){
 		// Changed local saves are not sent while the loading scene is active.
-		return !String.Equals(Application.loadedLevelName, "loading", StringComparison.OrdinalIgnoreCase) ? true : false;
+		return !String.Equals(Application.loadedLevelName, "loading", StringComparison.OrdinalIgnoreCase);
 	}
 
 	public override bool ShowCloudSavesConflictMessageBox(){
@@ -53,14 +53,14 @@ public class CloudSave_Game : CloudSave_GameInterface {
 		// otherwise false tells the caller nothing was shown.
 		if( !String.Equals(Application.loadedLevelName, "mainmenu", StringComparison.OrdinalIgnoreCase) ) return false;
 		GameObject cam = GameObject.Find("MUI_Camera");
-		if(!(bool)cam) return false;
+		if(!cam) return false;
 
 		Transform obj = cam.transform.Find("CloudConflictMessage");
-		if(!(bool)obj) return false;
+		if(!obj) return false;
 
-		Component Setup = cam.GetComponent("MUI_setup_ShowHide");
-		if ((bool)Setup)
-			Setup.SendMessage("MUISetupHideAll", true, SendMessageOptions.DontRequireReceiver);
+		Component setup = cam.GetComponent("MUI_setup_ShowHide");
+		if (setup)
+			setup.SendMessage("MUISetupHideAll", true, SendMessageOptions.DontRequireReceiver);
 
 		obj.gameObject.SetActive(true);
 		return true;
