@@ -141,14 +141,14 @@ public class MusicManager : MonoBehaviour
 	/// Only a real type change triggers a fade, so the 3.75 s poll doesn't restart the current
 	/// track.
 	/// </summary>
-	public static void SetTypeIfDifferent(MusicType i)
+	public static void SetTypeIfDifferent(MusicType type)
 	{
-		if (clipType != i)
-			SetType(i);
+		if (clipType != type)
+			SetType(type);
 	}
-	public static void SetType(MusicType i)
+	public static void SetType(MusicType type)
 	{
-		clipType = i;
+		clipType = type;
 
 		if (instance)
 			instance.UpdateClip();
