@@ -26,16 +26,16 @@ public class ChangedTexture : MonoBehaviour
         else
         {
             int i;
-            int j;
+            int underscore;
             string tex_language;
             if (localizedTextures != null && localizedTextures.Length > 0)
             {
                 for (i = 0; i < localizedTextures.Length; i++)
                 {
-                    j = localizedTextures[i].name.LastIndexOf("_".ToCharArray()[0]);
+                    underscore = localizedTextures[i].name.LastIndexOf("_".ToCharArray()[0]);
                     // Names without an underscore are skipped.
-                    if (j < 0) continue;
-                    tex_language = localizedTextures[i].name.Substring(j + 1);
+                    if (underscore < 0) continue;
+                    tex_language = localizedTextures[i].name.Substring(underscore + 1);
 
                     if (String.Equals(tex_language, Trl.GetLanguage(), StringComparison.OrdinalIgnoreCase))
                     {
@@ -49,9 +49,9 @@ public class ChangedTexture : MonoBehaviour
             {
                 for (i = 0; i < localizedMaterials.Length; i++)
                 {
-                    j = localizedMaterials[i].name.LastIndexOf("_".ToCharArray()[0]);
-                    if (j < 0) continue;
-                    tex_language = localizedMaterials[i].name.Substring(j + 1);
+                    underscore = localizedMaterials[i].name.LastIndexOf("_".ToCharArray()[0]);
+                    if (underscore < 0) continue;
+                    tex_language = localizedMaterials[i].name.Substring(underscore + 1);
 
                     if (String.Equals(tex_language, Trl.GetLanguage(), StringComparison.OrdinalIgnoreCase))
                     {
