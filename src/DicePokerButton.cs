@@ -3,7 +3,7 @@ using UnityEngine;
 [System.Serializable]
 public class DicePokerButton : MonoBehaviour {
 	private BoxCollider box;
-	private float time;
+	private float nextCheckTime;
 	
 	public  void  Start (){
 		box = (BoxCollider)GetComponent(typeof(BoxCollider));
@@ -11,12 +11,12 @@ public class DicePokerButton : MonoBehaviour {
 		box.enabled = false;
 		// Checks run at most once per second, so the button stays hidden for the first second
 		// after start.
-		time = Time.time + 1;	
+		nextCheckTime = Time.time + 1;	
 	}
 	
 	public  void  Update (){
-		if(time < Time.time){
-			time = Time.time + 1;
+		if(nextCheckTime < Time.time){
+			nextCheckTime = Time.time + 1;
 			bool show = Player.IsInTown() && Player.upgrade.Has(18);
 			renderer.enabled = show;
 			box.enabled = show;
