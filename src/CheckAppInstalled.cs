@@ -27,9 +27,9 @@ public class CheckAppInstalled : MonoBehaviour
         // Any Java or non-Android failure leaves isInstalled false.
         try
         {
-            AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-            AndroidJavaObject packManager = jo.Call<AndroidJavaObject>("getPackageManager");
+            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+            AndroidJavaObject packManager = activity.Call<AndroidJavaObject>("getPackageManager");
 
             appIntent = packManager.Call<AndroidJavaObject>("getLaunchIntentForPackage", bundleID);
         }
