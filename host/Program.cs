@@ -38,8 +38,8 @@ public static class Program
 		if (line.Length == 0 || line.StartsWith("#"))
 			return true;
 		Console.WriteLine("> " + line);
-		string[] w = line.Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
-		switch (w[0])
+		string[] words = line.Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
+		switch (words[0])
 		{
 		case "quit":
 			// Saves as the game does on its exit to the main menu (in port only), then quits.
@@ -48,25 +48,25 @@ public static class Program
 			Engine.Quit();
 			return false;
 		case "wait":
-			Run(w.Length > 1 ? int.Parse(w[1]) : FramesPerStep);
+			Run(words.Length > 1 ? int.Parse(words[1]) : FramesPerStep);
 			return true;
 		case "show":
 			shown.Clear();
 			break;
 		case "click":
 			// The button's SendMessage to its target: "click <object> [Method] [value]"; Method is Click by default.
-			GameObject target = Clickable(w.Length > 1 ? w[1] : "", w.Length > 2 ? w[2] : "Click");
+			GameObject target = Clickable(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : "Click");
 			if (target)
 			{
-				if (w.Length > 3)
-					target.SendMessage(w[2], Value(w[3]));
+				if (words.Length > 3)
+					target.SendMessage(words[2], Value(words[3]));
 				else
-					target.SendMessage(w.Length > 2 ? w[2] : "Click");
+					target.SendMessage(words.Length > 2 ? words[2] : "Click");
 			}
 			break;
 		case "dblclick":
 			// A double click: two clicks of the object 5 frames (1/6 s) apart.
-			GameObject twice = Clickable(w.Length > 1 ? w[1] : "", "Click");
+			GameObject twice = Clickable(words.Length > 1 ? words[1] : "", "Click");
 			if (twice)
 			{
 				twice.SendMessage("Click");
@@ -75,19 +75,19 @@ public static class Program
 			}
 			break;
 		case "type":
-			GameObject field = Find(w.Length > 1 ? w[1] : "");
+			GameObject field = Find(words.Length > 1 ? words[1] : "");
 			MUI_InputText input = field ? (MUI_InputText)field.GetComponent(typeof(MUI_InputText)) : null;
 			if (input)
-				input.text = line.Substring(line.IndexOf(w[1]) + w[1].Length).Trim();
+				input.text = line.Substring(line.IndexOf(words[1]) + words[1].Length).Trim();
 			else
-				Console.WriteLine("no input field " + (w.Length > 1 ? w[1] : ""));
+				Console.WriteLine("no input field " + (words.Length > 1 ? words[1] : ""));
 			break;
 		case "key":
-			Input.SetKeyDown((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true));
+			Input.SetKeyDown((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
 			break;
 		case "list":
 			foreach (GameObject go in Engine.AllGameObjects)
-				if (go.activeInHierarchy && (w.Length < 2 || Path(go).IndexOf(w[1], StringComparison.OrdinalIgnoreCase) >= 0))
+				if (go.activeInHierarchy && (words.Length < 2 || Path(go).IndexOf(words[1], StringComparison.OrdinalIgnoreCase) >= 0))
 					Console.WriteLine("  " + Path(go));
 			return true;
 		default:
@@ -166,17 +166,17 @@ public static class Program
 			Console.WriteLine("nothing to click at " + name);
 			return null;
 		}
-		Vector3 p = go.transform.position;
+		Vector3 position = go.transform.position;
 		Transform screen = Root(go);
-		foreach (GameObject o in Engine.AllGameObjects)
+		foreach (GameObject other in Engine.AllGameObjects)
 		{
-			BoxCollider box = (BoxCollider)o.GetComponent(typeof(BoxCollider));
-			if (!box || !box.enabled || !o.activeInHierarchy || Root(o) != screen)
+			BoxCollider box = (BoxCollider)other.GetComponent(typeof(BoxCollider));
+			if (!box || !box.enabled || !other.activeInHierarchy || Root(other) != screen)
 				continue;
-			Vector3 c = o.transform.TransformPoint(box.center), h = Vector3.Scale(box.size, o.transform.lossyScale) * 0.5f;
-			if (Mathf.Abs(p.x - c.x) <= h.x && Mathf.Abs(p.y - c.y) <= h.y && c.z + h.z < p.z)
+			Vector3 centre = other.transform.TransformPoint(box.center), half = Vector3.Scale(box.size, other.transform.lossyScale) * 0.5f;
+			if (Mathf.Abs(position.x - centre.x) <= half.x && Mathf.Abs(position.y - centre.y) <= half.y && centre.z + half.z < position.z)
 			{
-				Console.WriteLine("the click lands on " + Path(o));
+				Console.WriteLine("the click lands on " + Path(other));
 				return null;
 			}
 		}
