@@ -59,9 +59,9 @@ public class GameStart : MonoBehaviour
 		Engine.RegisterPrefab("CaptureAndSave/CaptureAndSave", () => Prefab("CaptureAndSave", typeof(CaptureAndSave)));
 
 		Engine.RegisterPrefab("Area/Area_Mission", AreaMission);
-		foreach (string[] w in Lines("Data/Locations"))
-			if (w[1] == "mission")
-				Engine.RegisterPrefab("Area/Area_" + w[0], AreaMission);
+		foreach (string[] fields in Lines("Data/Locations"))
+			if (fields[1] == "mission")
+				Engine.RegisterPrefab("Area/Area_" + fields[0], AreaMission);
 		Engine.RegisterPrefab("Area/Area_Town", () => AreaTown(false));
 		Engine.RegisterPrefab("Area/Area_Town_hidden", () => AreaTown(true));
 		Engine.RegisterPrefab("Area/Area_base", AreaBase);
@@ -72,16 +72,16 @@ public class GameStart : MonoBehaviour
 		Engine.RegisterPrefab("Multiplayer/MultiplayerGame", () =>
 		{
 			GameObject go = Prefab("MultiplayerGame", typeof(MultiplayerGame));
-			MultiplayerGame g = (MultiplayerGame)go.GetComponent(typeof(MultiplayerGame));
-			g.allowedAreaLimitObject = (GameObject)Resources.Load("Multiplayer/AllowedAreaLimit");
-			g.allowedAreaLimitObjectDist = 500;
+			MultiplayerGame game = (MultiplayerGame)go.GetComponent(typeof(MultiplayerGame));
+			game.allowedAreaLimitObject = (GameObject)Resources.Load("Multiplayer/AllowedAreaLimit");
+			game.allowedAreaLimitObjectDist = 500;
 			return go;
 		});
 
-		foreach (string[] w in Lines("Data/ShipData"))
+		foreach (string[] fields in Lines("Data/ShipData"))
 		{
 			int id;
-			if (int.TryParse(w[0], out id))
+			if (int.TryParse(fields[0], out id))
 				Engine.RegisterPrefab("Ships/Ship_" + id, () => ShipPrefab(id));
 		}
 		string[] balls = { "hull", "sail", "crew", "hull" };
@@ -164,19 +164,19 @@ public class GameStart : MonoBehaviour
 	static void BuildCloudScreens(GameObject cam)
 	{
 		GameObject signIn = Obj("CloudSignIn", cam, typeof(CloudSave_SignInScreen));
-		CloudSave_SignInScreen s = (CloudSave_SignInScreen)signIn.GetComponent(typeof(CloudSave_SignInScreen));
-		s.email = Input("email", signIn);
-		s.password = Input("password", signIn);
+		CloudSave_SignInScreen signInScreen = (CloudSave_SignInScreen)signIn.GetComponent(typeof(CloudSave_SignInScreen));
+		signInScreen.email = Input("email", signIn);
+		signInScreen.password = Input("password", signIn);
 		Button("Button_SignInOk", signIn, null, null, signIn, "SignIn");
 		Button("Button_SignInCancel", signIn, null, new[] { signIn });
 		signIn.SetActive(false);
 		Button("Button_SignIn", cam, new[] { signIn }, null);
 
 		GameObject box = Obj("CloudConflictMessage", cam, typeof(CloudSave_ConflictScreen));
-		CloudSave_ConflictScreen c = (CloudSave_ConflictScreen)box.GetComponent(typeof(CloudSave_ConflictScreen));
-		c.labels = Text("labels", box);
-		c.localSave = Text("localSave", box);
-		c.cloudSave = Text("cloudSave", box);
+		CloudSave_ConflictScreen conflict = (CloudSave_ConflictScreen)box.GetComponent(typeof(CloudSave_ConflictScreen));
+		conflict.labels = Text("labels", box);
+		conflict.localSave = Text("localSave", box);
+		conflict.cloudSave = Text("cloudSave", box);
 		Button("Button_UseCloudSave", box, null, null, box, "UseCloudSave");
 		Button("Button_KeepLocalSave", box, null, null, box, "KeepLocalSave");
 		box.SetActive(false);
@@ -297,12 +297,12 @@ public class GameStart : MonoBehaviour
 			((MUI_Check)Obj("Check_" + c, settings, typeof(MUI_Check)).GetComponent(typeof(MUI_Check))).setting = c;
 		Button("Button_Keyboard", settings, new[] { keyboard }, new[] { settings });
 
-		Window_KeyboardCustomization k = (Window_KeyboardCustomization)keyboard.GetComponent(typeof(Window_KeyboardCustomization));
-		k.firstLine = (TextMesh)Button("Line", keyboard, null, null, keyboard, "OnClickShortcut").AddComponent(typeof(TextMesh));
-		k.nextLine = (TextMesh)Obj("NextLine", keyboard, typeof(TextMesh)).GetComponent(typeof(TextMesh));
-		k.nextLine.transform.localPosition = new Vector3(0, -0.5f, 0);
-		k.buttonCloseToSettings = Button("Button_CloseToSettings", keyboard, new[] { settings }, new[] { keyboard });
-		k.buttonCloseToIngame = Button("Button_CloseToIngame", keyboard, hud ? new[] { hud } : null, new[] { keyboard }, pause, "PauseOff");
+		Window_KeyboardCustomization keyWindow = (Window_KeyboardCustomization)keyboard.GetComponent(typeof(Window_KeyboardCustomization));
+		keyWindow.firstLine = (TextMesh)Button("Line", keyboard, null, null, keyboard, "OnClickShortcut").AddComponent(typeof(TextMesh));
+		keyWindow.nextLine = (TextMesh)Obj("NextLine", keyboard, typeof(TextMesh)).GetComponent(typeof(TextMesh));
+		keyWindow.nextLine.transform.localPosition = new Vector3(0, -0.5f, 0);
+		keyWindow.buttonCloseToSettings = Button("Button_CloseToSettings", keyboard, new[] { settings }, new[] { keyboard });
+		keyWindow.buttonCloseToIngame = Button("Button_CloseToIngame", keyboard, hud ? new[] { hud } : null, new[] { keyboard }, pause, "PauseOff");
 		Button("Button_ResetKeys", keyboard, null, null, keyboard, "OnClickReset");
 		keyboard.SetActive(false);
 		settings.SetActive(false);
@@ -319,24 +319,24 @@ public class GameStart : MonoBehaviour
 		map.cargoIcon = Obj("CargoIcon", window, typeof(Renderer));
 		var parts = new List<GameObject>();
 		int islands = 0;
-		foreach (string[] w in Lines("Data/Locations"))
+		foreach (string[] fields in Lines("Data/Locations"))
 		{
-			int part = int.Parse(w[3]);
+			int part = int.Parse(fields[3]);
 			while (parts.Count <= part)
 				parts.Add(Obj("MapPart_" + parts.Count, map.scroll.gameObject));
-			string name = w[1] == "treasureIsland" ? "TreasureIsland_" + ++islands : "Location_" + w[0];
-			Location l = (Location)Obj(name, parts[part], typeof(Location), typeof(Renderer), typeof(BoxCollider)).GetComponent(typeof(Location));
-			l.tag = "Location";
-			l.area = int.Parse(w[0]);
-			l.type = (eLoc)Enum.Parse(typeof(eLoc), w[1]);
-			l.party = (eParty)Enum.Parse(typeof(eParty), w[2]);
-			l.transform.localPosition = new Vector3((float.Parse(w[5], CultureInfo.InvariantCulture) + 90) * 1.3f,
-				(float.Parse(w[4], CultureInfo.InvariantCulture) - 8) * 1.37f, 0);
-			l.lName = l.type == eLoc.treasureIsland ? "" : Trl.Get("tLocName_" + l.area);
-			for (int i = 6; i < w.Length; i++)
-				if (w[i] == "hidden") l.hiddenTown = true;
-				else if (w[i] == "premium") l.premium = true;
-				else l.size = (eLocSize)Enum.Parse(typeof(eLocSize), w[i]);
+			string name = fields[1] == "treasureIsland" ? "TreasureIsland_" + ++islands : "Location_" + fields[0];
+			Location location = (Location)Obj(name, parts[part], typeof(Location), typeof(Renderer), typeof(BoxCollider)).GetComponent(typeof(Location));
+			location.tag = "Location";
+			location.area = int.Parse(fields[0]);
+			location.type = (eLoc)Enum.Parse(typeof(eLoc), fields[1]);
+			location.party = (eParty)Enum.Parse(typeof(eParty), fields[2]);
+			location.transform.localPosition = new Vector3((float.Parse(fields[5], CultureInfo.InvariantCulture) + 90) * 1.3f,
+				(float.Parse(fields[4], CultureInfo.InvariantCulture) - 8) * 1.37f, 0);
+			location.lName = location.type == eLoc.treasureIsland ? "" : Trl.Get("tLocName_" + location.area);
+			for (int i = 6; i < fields.Length; i++)
+				if (fields[i] == "hidden") location.hiddenTown = true;
+				else if (fields[i] == "premium") location.premium = true;
+				else location.size = (eLocSize)Enum.Parse(typeof(eLocSize), fields[i]);
 		}
 		map.mapPart = parts.ToArray();
 		// The map lies behind the window's buttons.
@@ -352,12 +352,12 @@ public class GameStart : MonoBehaviour
 		// The way into the lobby: the multiplayer description (a login notice when signed out) and the
 		// enter buttons, which leave the port (Map.StartMulti) and load the lobby.
 		GameObject about = Obj("MultiplayerDescriptionWindow", window, typeof(MultiplayerDescriptionWindow));
-		MultiplayerDescriptionWindow d = (MultiplayerDescriptionWindow)about.GetComponent(typeof(MultiplayerDescriptionWindow));
-		d.description = (TextMesh)Obj("Description", about, typeof(TextMesh), typeof(ScenePlaceholder)).GetComponent(typeof(TextMesh));
-		d.description.text = Trl.Get("tMultiplayerStartInfo");
-		d.buttonClose = Button("Button_CloseDescription", about, null, new[] { about });
-		d.buttonEnter = EnterLobby("Button_EnterMultiplayer", about, window);
-		d.buttonCloseNotAvailable = Button("Button_CloseNotAvailable", about, null, new[] { about });
+		MultiplayerDescriptionWindow descriptionWindow = (MultiplayerDescriptionWindow)about.GetComponent(typeof(MultiplayerDescriptionWindow));
+		descriptionWindow.description = (TextMesh)Obj("Description", about, typeof(TextMesh), typeof(ScenePlaceholder)).GetComponent(typeof(TextMesh));
+		descriptionWindow.description.text = Trl.Get("tMultiplayerStartInfo");
+		descriptionWindow.buttonClose = Button("Button_CloseDescription", about, null, new[] { about });
+		descriptionWindow.buttonEnter = EnterLobby("Button_EnterMultiplayer", about, window);
+		descriptionWindow.buttonCloseNotAvailable = Button("Button_CloseNotAvailable", about, null, new[] { about });
 		about.SetActive(false);
 		map.buttonMultiplayerDescription = Button("Button_MultiplayerDescription", window, new[] { about }, null);
 		map.buttonMultiplayerEnter = EnterLobby("Button_MultiplayerEnter", window, window);
@@ -397,19 +397,19 @@ public class GameStart : MonoBehaviour
 	static void BuildSeaWindows(GameObject windows, GameObject hud)
 	{
 		Ship_UI_Abordage ab = Find<Ship_UI_Abordage>();
-		GameObject w = ab.gameObject;
+		GameObject window = ab.gameObject;
 		ab.mainScreen = hud;
-		ab.floatingCargoButton = Button("Button_Abordage", w, null, null, w, "Abordage");
-		ab.abordageScreen = Obj("abordageScreen", w);
+		ab.floatingCargoButton = Button("Button_Abordage", window, null, null, window, "Abordage");
+		ab.abordageScreen = Obj("abordageScreen", window);
 		Texts(ab, ab.abordageScreen, "title name1 name2 weight1 crew1 crew2 cannon1 cannon2");
 		ab.weight2 = (TextMesh)Obj("weight2", Obj("Weight2", ab.abordageScreen), typeof(TextMesh), typeof(ScenePlaceholder)).GetComponent(typeof(TextMesh));
 		ab.noSpaceWondow = Obj("noSpaceWondow", ab.abordageScreen);
 		Button("Button_Close", ab.noSpaceWondow, null, new[] { ab.noSpaceWondow });
 		ab.noSpaceWondow.SetActive(false);
-		ab.takeAllButton = Button("Button_AbordageTakeAll", ab.abordageScreen, null, null, w, "AbordageTakeAll");
-		ab.captureShipButton = Button("Button_AbordageCaptureShip", ab.abordageScreen, null, null, w, "AbordageCaptureShip");
-		Button("Button_EndAbordage", ab.abordageScreen, null, null, w, "EndAbordage");
-		ab.helper = (CargoHelper)Obj("helper", w, typeof(CargoHelper)).GetComponent(typeof(CargoHelper));
+		ab.takeAllButton = Button("Button_AbordageTakeAll", ab.abordageScreen, null, null, window, "AbordageTakeAll");
+		ab.captureShipButton = Button("Button_AbordageCaptureShip", ab.abordageScreen, null, null, window, "AbordageCaptureShip");
+		Button("Button_EndAbordage", ab.abordageScreen, null, null, window, "EndAbordage");
+		ab.helper = (CargoHelper)Obj("helper", window, typeof(CargoHelper)).GetComponent(typeof(CargoHelper));
 		ab.helper.weightText = (TextMesh)Obj("weightText", Obj("Weight", ab.helper.gameObject), typeof(TextMesh)).GetComponent(typeof(TextMesh));
 		MUI_Slider slider = (MUI_Slider)Obj("Slider_x1", ab.helper.gameObject, typeof(MUI_Slider)).GetComponent(typeof(MUI_Slider));
 		slider.isSetting = true;
@@ -440,14 +440,14 @@ public class GameStart : MonoBehaviour
 	// own Button_Close, which shows the HUD again.
 	static Dictionary<string, GameObject> HudWindows(GameObject windows, GameObject hud, string names)
 	{
-		var w = new Dictionary<string, GameObject>();
+		var opened = new Dictionary<string, GameObject>();
 		foreach (string n in names.Split(' '))
 		{
-			w[n] = windows.transform.Find(n).gameObject;
-			Button("Button_" + n, hud, new[] { w[n] }, new[] { hud });
-			Button("Button_Close", w[n], new[] { hud }, new[] { w[n] });
+			opened[n] = windows.transform.Find(n).gameObject;
+			Button("Button_" + n, hud, new[] { opened[n] }, new[] { hud });
+			Button("Button_Close", opened[n], new[] { hud }, new[] { opened[n] });
 		}
-		return w;
+		return opened;
 	}
 
 	// The named TextMesh fields of a window, on texts inside one of its screens.
@@ -469,22 +469,22 @@ public class GameStart : MonoBehaviour
 	// the crew buttons, the blueprint build button and the fleet list's row are the templates they use.
 	static void BuildShipWindows(GameObject windows, GameObject hud)
 	{
-		var w = HudWindows(windows, hud, "Ship_UI_Ships Ship_UI_Repairs Ship_UI_Repaint Ship_UI_Rename Ship_UI_SellShip Ship_UI_Recycle Window_Crew Window_ShipPlans Window_ShipTypes");
-		foreach (string n in w.Keys)
+		var hudWindows = HudWindows(windows, hud, "Ship_UI_Ships Ship_UI_Repairs Ship_UI_Repaint Ship_UI_Rename Ship_UI_SellShip Ship_UI_Recycle Window_Crew Window_ShipPlans Window_ShipTypes");
+		foreach (string n in hudWindows.Keys)
 		{
 			FieldInfo f = Type.GetType(n).GetField("buttonClose");
 			if (f != null)
-				f.SetValue(w[n].GetComponent(n), w[n].transform.Find("Button_Close").gameObject);
+				f.SetValue(hudWindows[n].GetComponent(n), hudWindows[n].transform.Find("Button_Close").gameObject);
 		}
 
-		Ship_UI_Repairs repairs = (Ship_UI_Repairs)w["Ship_UI_Repairs"].GetComponent(typeof(Ship_UI_Repairs));
+		Ship_UI_Repairs repairs = (Ship_UI_Repairs)hudWindows["Ship_UI_Repairs"].GetComponent(typeof(Ship_UI_Repairs));
 		repairs.buttonRepairHull = Button("Button_RepairHull", repairs.gameObject, null, null, repairs.gameObject, "OnRepairHull");
 		repairs.buttonRepairSails = Button("Button_RepairSails", repairs.gameObject, null, null, repairs.gameObject, "OnRepairSails");
 		repairs.buttonRepairGuns = Button("Button_RepairGuns", repairs.gameObject, null, null, repairs.gameObject, "OnRepairGuns");
 		repairs.buttonFullRepair = Button("Button_FullRepair", repairs.gameObject, null, null, repairs.gameObject, "OnFullRepair");
 
 		// Paints: six colours, each a material for the hull parts and the rig, and a sail colour.
-		Ship_UI_Repaint paint = (Ship_UI_Repaint)w["Ship_UI_Repaint"].GetComponent(typeof(Ship_UI_Repaint));
+		Ship_UI_Repaint paint = (Ship_UI_Repaint)hudWindows["Ship_UI_Repaint"].GetComponent(typeof(Ship_UI_Repaint));
 		Color[] colours = { new Color(0.45f, 0.3f, 0.15f), new Color(0.1f, 0.1f, 0.1f), new Color(0.95f, 0.95f, 0.9f),
 			new Color(0.6f, 0.1f, 0.1f), new Color(0.1f, 0.2f, 0.5f), new Color(0.85f, 0.7f, 0.2f) };
 		paint.hullMaterials = new Material[colours.Length];
@@ -507,17 +507,17 @@ public class GameStart : MonoBehaviour
 		Button("Button_NextColorType", paint.gameObject, null, null, paint.gameObject, "OnNextColorType");
 		Button("Button_PrevColorType", paint.gameObject, null, null, paint.gameObject, "OnPrevColorType");
 
-		Ship_UI_Rename rename = (Ship_UI_Rename)w["Ship_UI_Rename"].GetComponent(typeof(Ship_UI_Rename));
+		Ship_UI_Rename rename = (Ship_UI_Rename)hudWindows["Ship_UI_Rename"].GetComponent(typeof(Ship_UI_Rename));
 		rename.inputName = (MUI_InputText)Obj("inputName", rename.gameObject, typeof(TextMesh), typeof(MUI_InputText)).GetComponent(typeof(MUI_InputText));
 		rename.buttonRename = Button("Button_Rename", rename.gameObject, null, null, rename.gameObject, "OnRename");
 		Button("Button_GenerateShipName", rename.gameObject, null, null, rename.gameObject, "OnGenerateShipName");
 
-		Button("Button_SellShip", w["Ship_UI_SellShip"], null, null, w["Ship_UI_SellShip"], "OnSellShip");
-		((Ship_UI_Recycle)w["Ship_UI_Recycle"].GetComponent(typeof(Ship_UI_Recycle))).buttonRecycle =
-			Button("Button_Recycle", w["Ship_UI_Recycle"], null, null, w["Ship_UI_Recycle"], "OnRecycle");
+		Button("Button_SellShip", hudWindows["Ship_UI_SellShip"], null, null, hudWindows["Ship_UI_SellShip"], "OnSellShip");
+		((Ship_UI_Recycle)hudWindows["Ship_UI_Recycle"].GetComponent(typeof(Ship_UI_Recycle))).buttonRecycle =
+			Button("Button_Recycle", hudWindows["Ship_UI_Recycle"], null, null, hudWindows["Ship_UI_Recycle"], "OnRecycle");
 
 		// Hire 1, 10, 100 and dismiss 1, 10, 100; each button's label is the number it would move.
-		Window_Crew crew = (Window_Crew)w["Window_Crew"].GetComponent(typeof(Window_Crew));
+		Window_Crew crew = (Window_Crew)hudWindows["Window_Crew"].GetComponent(typeof(Window_Crew));
 		int[] moves = { 1, 10, 100, -1, -10, -100 };
 		crew.textB = new TextMesh[6];
 		for (int i = 0; i < 6; i++)
@@ -528,11 +528,11 @@ public class GameStart : MonoBehaviour
 			crew.textB[i] = (TextMesh)b.AddComponent(typeof(TextMesh));
 		}
 
-		Window_ShipPlans plans = (Window_ShipPlans)w["Window_ShipPlans"].GetComponent(typeof(Window_ShipPlans));
+		Window_ShipPlans plans = (Window_ShipPlans)hudWindows["Window_ShipPlans"].GetComponent(typeof(Window_ShipPlans));
 		plans.scroller = Obj("scroller", plans.gameObject);
 		plans.button = Button("Button_BuildShip", plans.gameObject, null, null, plans.gameObject, "BuildShip");
 
-		ShipsLine((Ship_UI_Ships)w["Ship_UI_Ships"].GetComponent(typeof(Ship_UI_Ships)));
+		ShipsLine((Ship_UI_Ships)hudWindows["Ship_UI_Ships"].GetComponent(typeof(Ship_UI_Ships)));
 
 		// The ship book, opened by the shipyard's BuyShipButton: next and previous ship, buy, close.
 		GameObject book = windows.transform.Find("Window_ShipBook").gameObject;
@@ -576,9 +576,9 @@ public class GameStart : MonoBehaviour
 	{
 		foreach (string n in "ChooseParty ChooseFlag Pirates".Split(' '))
 			Obj(n, windows, Type.GetType(n)).SetActive(false);
-		var w = HudWindows(windows, hud, "Ship_UI_Shop Ship_UI_Buildings Ship_UI_SkipDay Window_News ChooseParty ChooseFlag Window_UI_change_SP Window_Overview Pirates");
+		var hudWindows = HudWindows(windows, hud, "Ship_UI_Shop Ship_UI_Buildings Ship_UI_SkipDay Window_News ChooseParty ChooseFlag Window_UI_change_SP Window_Overview Pirates");
 
-		Ship_UI_Shop shop = (Ship_UI_Shop)w["Ship_UI_Shop"].GetComponent(typeof(Ship_UI_Shop));
+		Ship_UI_Shop shop = (Ship_UI_Shop)hudWindows["Ship_UI_Shop"].GetComponent(typeof(Ship_UI_Shop));
 		shop.helper = Obj("helper", shop.gameObject);
 		MUI_Slider slider = (MUI_Slider)Obj("Slider_quantity", shop.helper, typeof(MUI_Slider)).GetComponent(typeof(MUI_Slider));
 		slider.isSetting = true;
@@ -593,7 +593,7 @@ public class GameStart : MonoBehaviour
 		shop.nextButton = new[] { Button("Button_NextManifest", shop.gameObject, null, null, shop.gameObject, "NextManifest"),
 			Button("Button_PrevManifest", shop.gameObject, null, null, shop.gameObject, "PrevManifest") };
 
-		Ship_UI_Buildings buildings = (Ship_UI_Buildings)w["Ship_UI_Buildings"].GetComponent(typeof(Ship_UI_Buildings));
+		Ship_UI_Buildings buildings = (Ship_UI_Buildings)hudWindows["Ship_UI_Buildings"].GetComponent(typeof(Ship_UI_Buildings));
 		buildings.buildingButtons = new GameObject[(int)eBuilding.num];
 		for (int i = 0; i < buildings.buildingButtons.Length; i++)
 		{
@@ -623,17 +623,17 @@ public class GameStart : MonoBehaviour
 		Button("Button_Buy", iapShop.itemTemplate, null, null, iap, "OnBuy");
 		iapShop.itemTemplate.SetActive(false);
 
-		Ship_UI_SkipDay skip = (Ship_UI_SkipDay)w["Ship_UI_SkipDay"].GetComponent(typeof(Ship_UI_SkipDay));
-		skip.closeButton = w["Ship_UI_SkipDay"].transform.Find("Button_Close").gameObject;
+		Ship_UI_SkipDay skip = (Ship_UI_SkipDay)hudWindows["Ship_UI_SkipDay"].GetComponent(typeof(Ship_UI_SkipDay));
+		skip.closeButton = hudWindows["Ship_UI_SkipDay"].transform.Find("Button_Close").gameObject;
 		((ScenePlaceholder)Button("Button_Skip", skip.gameObject, null, null, skip.gameObject, "Skip").GetComponent(typeof(ScenePlaceholder))).MUI_SetParam(1);
-		((ScenePlaceholder)Button("Button_NextDay", w["Window_News"], null, null, w["Window_News"], "AddDay").GetComponent(typeof(ScenePlaceholder))).MUI_SetParam(1);
-		((ScenePlaceholder)Button("Button_PrevDay", w["Window_News"], null, null, w["Window_News"], "AddDay").GetComponent(typeof(ScenePlaceholder))).MUI_SetParam(-1);
+		((ScenePlaceholder)Button("Button_NextDay", hudWindows["Window_News"], null, null, hudWindows["Window_News"], "AddDay").GetComponent(typeof(ScenePlaceholder))).MUI_SetParam(1);
+		((ScenePlaceholder)Button("Button_PrevDay", hudWindows["Window_News"], null, null, hudWindows["Window_News"], "AddDay").GetComponent(typeof(ScenePlaceholder))).MUI_SetParam(-1);
 
-		ChooseParty party = (ChooseParty)w["ChooseParty"].GetComponent(typeof(ChooseParty));
+		ChooseParty party = (ChooseParty)hudWindows["ChooseParty"].GetComponent(typeof(ChooseParty));
 		party.buttonBuy = Button("Button_BuyLetter", party.gameObject, null, null, party.gameObject, "BuyLetter");
 		party.buttonFree = Button("Button_Freelancer", party.gameObject, null, null, party.gameObject, "Freelancer");
 		// Slot 0 is the own flag, slots 1-23 the flags of the pirates (parties pirate1 .. lastPirate).
-		ChooseFlag flag = (ChooseFlag)w["ChooseFlag"].GetComponent(typeof(ChooseFlag));
+		ChooseFlag flag = (ChooseFlag)hudWindows["ChooseFlag"].GetComponent(typeof(ChooseFlag));
 		flag.flags = new GameObject[24];
 		for (int i = 0; i < flag.flags.Length; i++)
 		{
@@ -641,7 +641,7 @@ public class GameStart : MonoBehaviour
 			((ScenePlaceholder)flag.flags[i].GetComponent(typeof(ScenePlaceholder))).MUI_SetParam(i);
 		}
 
-		GameObject sp = w["Window_UI_change_SP"];
+		GameObject sp = hudWindows["Window_UI_change_SP"];
 		Button("Button_ChangeForRK", sp, null, null, sp, "ChangeForRK");
 		Button("Button_ChangeForGold", sp, null, null, sp, "ChangeForGold");
 	}
@@ -654,8 +654,8 @@ public class GameStart : MonoBehaviour
 		GameObject tavern = Obj("MissionManager", windows);
 		tavern.SetActive(false);
 		MissionManager rumours = (MissionManager)tavern.AddComponent(typeof(MissionManager));
-		var w = HudWindows(windows, hud, "Window_Job Ship_UI_Tasks Window_TreasureMap MissionManager");
-		Then(Button("Button_DontTake", w["Window_Job"], null, null, w["Window_Job"], "DontTake"), new[] { hud }, new[] { w["Window_Job"] });
+		var hudWindows = HudWindows(windows, hud, "Window_Job Ship_UI_Tasks Window_TreasureMap MissionManager");
+		Then(Button("Button_DontTake", hudWindows["Window_Job"], null, null, hudWindows["Window_Job"], "DontTake"), new[] { hud }, new[] { hudWindows["Window_Job"] });
 
 		GameObject end = Obj("JobEnd", windows);
 		Job_Button job = Find<Job_Button>();
@@ -665,11 +665,11 @@ public class GameStart : MonoBehaviour
 		end.SetActive(false);
 
 		TaskManager tasks = Find<TaskManager>();
-		tasks.windowToOpen = new[] { w["Ship_UI_Tasks"] };
+		tasks.windowToOpen = new[] { hudWindows["Ship_UI_Tasks"] };
 		tasks.objectToHide = new[] { hud };
 
 		// The map is told where to look before it opens.
-		Window_TreasureMap treasure = (Window_TreasureMap)w["Window_TreasureMap"].GetComponent(typeof(Window_TreasureMap));
+		Window_TreasureMap treasure = (Window_TreasureMap)hudWindows["Window_TreasureMap"].GetComponent(typeof(Window_TreasureMap));
 		treasure.buttonShowOnMap = Then(Button("Button_ShowOnMap", treasure.gameObject, null, null, treasure.gameObject, "OnShowOnMap"),
 			new[] { mapWindow }, new[] { treasure.gameObject });
 
@@ -869,12 +869,12 @@ public class GameStart : MonoBehaviour
 	// its "+" ("MusicManager+AudioSource").
 	static void Root(string classes, GameObject parent = null)
 	{
-		foreach (string c in classes.Split(' '))
+		foreach (string entry in classes.Split(' '))
 		{
-			string[] w = c.Split('+');
-			GameObject go = Obj(w[0], parent, Type.GetType(w[0]));
-			for (int i = 1; i < w.Length; i++)
-				go.AddComponent(typeof(Object).Assembly.GetType("UnityEngine." + w[i]));
+			string[] parts = entry.Split('+');
+			GameObject go = Obj(parts[0], parent, Type.GetType(parts[0]));
+			for (int i = 1; i < parts.Length; i++)
+				go.AddComponent(typeof(Object).Assembly.GetType("UnityEngine." + parts[i]));
 		}
 	}
 
@@ -904,11 +904,11 @@ public class GameStart : MonoBehaviour
 			Obj("Wreck", null, typeof(Wreck)));
 		// A wreck off the island, out of looting reach of every start the island leaves the player.
 		go.transform.Find("Wreck").localPosition = new Vector3(0, 0, 450);
-		Location_GenerateIsland g = (Location_GenerateIsland)go.GetComponent(typeof(Location_GenerateIsland));
-		g.island = go.transform.Find("Island").gameObject;
-		g.startPlayer = go.transform.Find("Start_Player");
-		g.startEnemy = go.transform.Find("Start_Enemy");
-		g.startCargo = go.transform.Find("Start_Cargo");
+		Location_GenerateIsland generator = (Location_GenerateIsland)go.GetComponent(typeof(Location_GenerateIsland));
+		generator.island = go.transform.Find("Island").gameObject;
+		generator.startPlayer = go.transform.Find("Start_Player");
+		generator.startEnemy = go.transform.Find("Start_Enemy");
+		generator.startCargo = go.transform.Find("Start_Cargo");
 		return go;
 	}
 
@@ -927,13 +927,13 @@ public class GameStart : MonoBehaviour
 			Marker("Start_Player", 0, -400), Marker("Start_Enemy", 0, 200), Marker("Start_Player_AttackBase", 0, 500),
 			Marker("Start_ShipBook", 300, -400), Obj("Island", null, typeof(ScenePlaceholder)),
 			Cannons("FortGenerator", typeof(FortGenerator), 3));
-		Location_GenerateTownIsland g = (Location_GenerateTownIsland)go.GetComponent(typeof(Location_GenerateTownIsland));
-		g.island = go.transform.Find("Island").gameObject;
-		g.hmap = new Texture[] { new Texture() };
-		g.startPlayer = go.transform.Find("Start_Player");
-		g.startEnemy = go.transform.Find("Start_Enemy");
-		g.startPlayerAttack = go.transform.Find("Start_Player_AttackBase");
-		g.fort = (FortGenerator)go.transform.Find("FortGenerator").GetComponent(typeof(FortGenerator));
+		Location_GenerateTownIsland generator = (Location_GenerateTownIsland)go.GetComponent(typeof(Location_GenerateTownIsland));
+		generator.island = go.transform.Find("Island").gameObject;
+		generator.hmap = new Texture[] { new Texture() };
+		generator.startPlayer = go.transform.Find("Start_Player");
+		generator.startEnemy = go.transform.Find("Start_Enemy");
+		generator.startPlayerAttack = go.transform.Find("Start_Player_AttackBase");
+		generator.fort = (FortGenerator)go.transform.Find("FortGenerator").GetComponent(typeof(FortGenerator));
 		return go;
 	}
 
@@ -943,12 +943,12 @@ public class GameStart : MonoBehaviour
 			Marker("Start_Player", 0, -400), Marker("Start_Enemy", 0, 200), Marker("Start_Player_AttackBase", 0, 500),
 			Marker("Start_ShipBook", 300, -400), Obj("Island", null, typeof(ScenePlaceholder)),
 			Obj("BaseFort", null, typeof(BaseFort), Cannons("Fort_1", null, 2), Cannons("Fort_2", null, 3), Cannons("Fort_3", null, 4)));
-		Location_GenerateBase g = (Location_GenerateBase)go.GetComponent(typeof(Location_GenerateBase));
-		g.island = go.transform.Find("Island").gameObject;
-		g.hmap = new Texture[] { new Texture() };
-		g.startPlayer = go.transform.Find("Start_Player");
-		g.startEnemy = go.transform.Find("Start_Enemy");
-		g.startPlayerAttack = go.transform.Find("Start_Player_AttackBase");
+		Location_GenerateBase generator = (Location_GenerateBase)go.GetComponent(typeof(Location_GenerateBase));
+		generator.island = go.transform.Find("Island").gameObject;
+		generator.hmap = new Texture[] { new Texture() };
+		generator.startPlayer = go.transform.Find("Start_Player");
+		generator.startEnemy = go.transform.Find("Start_Enemy");
+		generator.startPlayerAttack = go.transform.Find("Start_Player_AttackBase");
 		BaseFort fort = (BaseFort)go.transform.Find("BaseFort").GetComponent(typeof(BaseFort));
 		fort.fort = new GameObject[3];
 		for (int i = 0; i < 3; i++)
@@ -976,8 +976,8 @@ public class GameStart : MonoBehaviour
 	// the water to above the gun deck, which balls cross on their way; the narrower sail zone stands over it.
 	static GameObject ShipPrefab(int id)
 	{
-		ShipDataElement d = ShipData.Get(id);
-		float length = 16 + 6 * (d ? ShipData.tier[(int)d.type] : 0), width = length / 3.5f, height = length / 4;
+		ShipDataElement data = ShipData.Get(id);
+		float length = 16 + 6 * (data ? ShipData.tier[(int)data.type] : 0), width = length / 3.5f, height = length / 4;
 		GameObject hullMesh = Obj("HullForDestruction", null, typeof(Renderer), typeof(MeshFilter));
 		((MeshFilter)hullMesh.GetComponent(typeof(MeshFilter))).mesh = new Mesh { bounds = new Bounds(Vector3.zero, new Vector3(width / 2, height, length)) };
 		GameObject go = Prefab("Ship_" + id, typeof(Ship), typeof(Rigidbody), typeof(ShipAI), typeof(AudioSource),
@@ -1026,10 +1026,10 @@ public class GameStart : MonoBehaviour
 	{
 		GameObject go = Obj("Ball", null, script, typeof(Rigidbody), typeof(SphereCollider));
 		((SphereCollider)go.GetComponent(typeof(SphereCollider))).isTrigger = true;
-		FieldInfo t = script.GetField("type"), d = script.GetField("damage"), sc = script.GetField("sc");
-		if (t != null) t.SetValue(go.GetComponent(script), type);
-		if (sc != null) sc.SetValue(go.GetComponent(script), go.GetComponent(typeof(SphereCollider)));
-		d.SetValue(go.GetComponent(script), damage);
+		FieldInfo typeField = script.GetField("type"), damageField = script.GetField("damage"), colliderField = script.GetField("sc");
+		if (typeField != null) typeField.SetValue(go.GetComponent(script), type);
+		if (colliderField != null) colliderField.SetValue(go.GetComponent(script), go.GetComponent(typeof(SphereCollider)));
+		damageField.SetValue(go.GetComponent(script), damage);
 		Wire(go, false);
 		return go;
 	}
