@@ -16,10 +16,10 @@ public class MultiplayerWaitForQuickStartScreen : MonoBehaviour
 	protected string dotsSuffix = " .";
 	protected float nextDotTime = 0.0f;
 	/// <summary>
-	/// Despite the name, true means the offer of other matches is over for this enabling; it stays
-	/// true until OnEnable resets it.
+	/// True once the offer of other matches is over for this enabling; it stays true until OnEnable
+	/// resets it.
 	/// </summary>
-	protected bool otherSessionsWereNotDisplayed = false;
+	protected bool otherSessionsOfferOver = false;
 	protected float showOtherSessionsStartTime = 0.0f;
 	protected bool otherSessionsMatchingTier = false;
 
@@ -38,7 +38,7 @@ public class MultiplayerWaitForQuickStartScreen : MonoBehaviour
 		// again.
 		dotsSuffix = " .";
 		nextDotTime = Time.time;
-		otherSessionsWereNotDisplayed = false;
+		otherSessionsOfferOver = false;
 		showOtherSessionsStartTime = 0;
 	}
 	
@@ -141,7 +141,7 @@ public class MultiplayerWaitForQuickStartScreen : MonoBehaviour
 
 		// The offer only appears while nobody else has joined and the first listed host carries
 		// the session config in its second custom parameter.
-		if (!otherSessionsWereNotDisplayed &&
+		if (!otherSessionsOfferOver &&
 			foundPlayers <= 1 &&
 			session.GetListHostsFromMaster() != null &&
 			session.GetListHostsFromMaster().Count > 0 &&
@@ -153,7 +153,7 @@ public class MultiplayerWaitForQuickStartScreen : MonoBehaviour
 			if (showOtherSessionsStartTime == 0)
 				showOtherSessionsStartTime = Time.time;
 			else if (Time.time - showOtherSessionsStartTime > showOtherSessionsMaxTimeSec)
-				otherSessionsWereNotDisplayed = true;
+				otherSessionsOfferOver = true;
 
 			MultiplayerGameConfig othersSessionConfig = session.GetSessionConfigFromCustomParams(session.GetListHostsFromMaster()[0].customParams[1]);
 
@@ -203,7 +203,7 @@ public class MultiplayerWaitForQuickStartScreen : MonoBehaviour
 
 			// With nothing listable the offer ends for good rather than retrying.
 			if (j == 0)
-				otherSessionsWereNotDisplayed = true;
+				otherSessionsOfferOver = true;
 			else
 			{
 				if (otherSessionsMatchingTier) {
@@ -220,7 +220,7 @@ public class MultiplayerWaitForQuickStartScreen : MonoBehaviour
 		}
 		else
 		{
-			otherSessionsWereNotDisplayed = true;
+			otherSessionsOfferOver = true;
 			
 			for (i = 0; i < sessionsButtonsTexts.Length; i++)
 				sessionsButtonsTexts[i].gameObject.transform.parent.gameObject.SetActive(false);
