@@ -157,11 +157,11 @@ public class MultiplayerWaitForQuickStartScreen : MonoBehaviour
 
 			MultiplayerGameConfig othersSessionConfig = session.GetSessionConfigFromCustomParams(session.GetListHostsFromMaster()[0].customParams[1]);
 
-			int fromShip = ShipData.tier[(int)othersSessionConfig.localPlayerShip.type];
-			int toShip = ShipData.tier[(int)session.GetGameConfig().localPlayerShip.type];
+			int otherSessionTier = ShipData.tier[(int)othersSessionConfig.localPlayerShip.type];
+			int localShipTier = ShipData.tier[(int)session.GetGameConfig().localPlayerShip.type];
 			// Tier matching is decided from the first listed host only and then applies to every
 			// listed match and to OnJoinOtherSession.
-			otherSessionsMatchingTier = Mathf.Abs(fromShip - toShip) <= MultiplayerConfig.shipsTierAllowedDifference;
+			otherSessionsMatchingTier = Mathf.Abs(otherSessionTier - localShipTier) <= MultiplayerConfig.shipsTierAllowedDifference;
 
 			int j = 0;
 			for ( i = 0; i < session.GetListHostsFromMaster().Count; i++)
