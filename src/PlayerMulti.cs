@@ -33,21 +33,21 @@ using System.Collections.Generic;
 			GameObject[] startGO = GameObject.FindGameObjectsWithTag("Start_"+Enum.GetName(typeof(eParty), p.party));
 			// Rand is seeded per network number, so every client picks the same start point index
 			// for a given player.
-			int di = MultiplayerGame.instance.Rand(p.networkNum);
+			int randIdx = MultiplayerGame.instance.Rand(p.networkNum);
 			Vector3 pos;
 			if(startGO!=null && startGO.Length>0)
 			{
-				pos = startGO[di%startGO.Length].transform.position;
-				DevConsole.Log("PlayerMulti networkNum="+p.networkNum+" startGO="+startGO[di%startGO.Length].name+" randIdx="+di+" idx="+(di%startGO.Length)+" pos="+pos);
+				pos = startGO[randIdx%startGO.Length].transform.position;
+				DevConsole.Log("PlayerMulti networkNum="+p.networkNum+" startGO="+startGO[randIdx%startGO.Length].name+" randIdx="+randIdx+" idx="+(randIdx%startGO.Length)+" pos="+pos);
 			}
 			else
 				pos = Vector3.zero;
 			// Ships sit on the water plane whatever the height of the start marker.
 			pos.y = 0;
 			//start positions for all player ships
-			int ki = 0;
-			int fi = 0;
-			int mi = 1;
+			int rowPos = 0;
+			int columnPos = 0;
+			int nextMultiplayerID = 1;
 
 			int spread = Player.spawnspread;
 			if(Player.IsInBaseOrTown()) spread = Player.spawnspreadport;
@@ -66,8 +66,8 @@ using System.Collections.Generic;
 
 				// IDs start at 1 per player and count only ships, so every client numbers a
 				// player's ships the same way; packets match ships by this ID.
-				m.multiplayerID = mi++;
-				Vector3 posS = pos + new Vector3(fi*spreadX, 0, ki*spread);
+				m.multiplayerID = nextMultiplayerID++;
+				Vector3 posS = pos + new Vector3(columnPos*spreadX, 0, rowPos*spread);
 
 				DevConsole.Log("PlayerMulti spawnShip typeID="+m.typeID+" posS="+posS+" multiID="+m.multiplayerID);
 				m.SpawnShip(posS, 30);	
@@ -87,8 +87,8 @@ using System.Collections.Generic;
 					}
 				}
 
-				ki++;
-				if(ki >= Player.maxspawninrow) {ki = 0; fi++;}
+				rowPos++;
+				if(rowPos >= Player.maxspawninrow) {rowPos = 0; columnPos++;}
 			}
 		}
 		
@@ -118,7 +118,7 @@ using System.Collections.Generic;
 		
 		//calculate average player ship tier
 		float tier = 0;
-		int ti = 0;
+		int tiersCount = 0;
 		for(int i=0; i<MultiplayerGame.instance.GetPlayers().Count; i++)
 		{
 			MultiplayerPlayer p = MultiplayerGame.instance.GetPlayers()[i];
@@ -126,13 +126,13 @@ using System.Collections.Generic;
 			for(int j=0; j<p.selectedShips.Count; j++)
 			{
 				tier += ShipData.tier[(int)p.selectedShips[j].type];
-				ti++;
+				tiersCount++;
 			}
 		}
 		
 		// With no selected ships the tier is 1; tiers 2 and 3 with two ships give 2.5, rounded to
 		// 2 or 3 by Mathf.Round.
-		int AItier = (int)(ti<=0 ? 1 : Mathf.Round(tier/ti)); //average player tier
+		int AItier = (int)(tiersCount<=0 ? 1 : Mathf.Round(tier/tiersCount)); //average player tier
 		List<eShipType> ships = new List<eShipType>();
 		for(int j=0;j<(int)eShipType.num;j++)
 		{
@@ -144,8 +144,8 @@ using System.Collections.Generic;
 		if(ships.Count == 0) ships.Add(eShipType.cutter);
 
 		// Every AI ship in the mission shares this one party.
-		eParty arty = Party.netAIparties[MultiplayerGame.instance.Rand() % Party.netAIparties.Length]; //one from unnamed parties
-		int mi = 1;
+		eParty aiParty = Party.netAIparties[MultiplayerGame.instance.Rand() % Party.netAIparties.Length]; //one from unnamed parties
+		int nextMultiplayerID = 1;
 
 		int aiShips = GetAIShipsCountForPlayersCount(MultiplayerGame.instance.GetPlayers().Count);
 		for(int i=0; i<(aiShips); i++)
@@ -175,13 +175,13 @@ using System.Collections.Generic;
 			Manifest m = new Manifest();
 			m.Init(eManifest.ship, typeID);
 			m.AddRandomUpgrades();
-			m.multiplayerID = mi++;
+			m.multiplayerID = nextMultiplayerID++;
 			
 			m.SpawnShip(pos, MultiplayerGame.instance.Rand()%360);
 			m.ship.InitMultiplayer(true, true);
-			m.ship.SetParty(arty);
+			m.ship.SetParty(aiParty);
 			m.ship.gameObject.SendMessage("SetBehaviour", eAI.attack);
-			m.ship.SetColor(Mission.GetMilitaryColor(arty, MultiplayerGame.instance.Rand()));
+			m.ship.SetColor(Mission.GetMilitaryColor(aiParty, MultiplayerGame.instance.Rand()));
 			DevConsole.Log("PlayerMulti spawnAIShip typeID="+m.typeID+" posS="+pos+" multiID="+m.multiplayerID);
 			createdAnyAIShip = true;
 		}
