@@ -548,10 +548,9 @@ public class MultiplayerGame : MonoBehaviour {
     }
     private void Event_hostMigrated(HomeNet.NetSession session, short newHostID) {
         DevConsole.Log("Game received Event_hostMigrated newHostID=" + newHostID);
-        int newHostId = (int)newHostID;
 
         MultiplayerPlayer player = GetLocalPlayer();
-        if (player != null && newHostId == player.networkNum) {
+        if (player != null && newHostID == player.networkNum) {
             this.isServer = true;
             DevConsole.Log("localPlayer is new server");
         }

@@ -43,8 +43,6 @@ public class MultiplayerManualLaunchSessionScreen : MonoBehaviour
 		int i;
 		int idx = 0;
 		MultiplayerPlayer localPlayer = null;
-	
-		idx = 0;
 
 		if (MultiplayerGame.instance)
 		{
@@ -156,8 +154,6 @@ public class MultiplayerManualLaunchSessionScreen : MonoBehaviour
 		
 		if (!MultiplayerGame.instance)
 			return -1;
-	
-		idx = 0;
 
 		for (i = 0; i < MultiplayerGame.instance.GetPlayers().Count; ++i)
 		if (MultiplayerGame.instance.GetPlayers()[i].networkNum == MultiplayerGame.instance.LocalPlayerNum())

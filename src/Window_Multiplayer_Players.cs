@@ -17,7 +17,6 @@ public class Window_Multiplayer_Players : MonoBehaviour
 	public virtual void Start()
 	{
 		int i;
-		i = default(int);
 		int row = 0;
 		playersUIDs.Clear();
 		if (MultiplayerGame.instance)
