@@ -112,7 +112,7 @@ public class MultiplayerManualSessionsListScreen : MonoBehaviour
         // The template stays in the scene only as a prototype, so its click function and collider
         // are removed before it is hidden.
         firstLine.SendMessage("MUI_SetFunction", string.Empty);
-        Destroy((BoxCollider)firstLine.GetComponent(typeof(BoxCollider)));
+        Destroy(firstLine.GetComponent(typeof(BoxCollider)));
         firstLine.SetActive(false);
 		
 		nextLine.SetActive(false);

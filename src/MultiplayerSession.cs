@@ -563,7 +563,7 @@ public class MultiplayerSession : MonoBehaviour
 		uint accountID = 0;
 		
 		// Check banned accountIDs
-		if (sessionInfo.customParams.Length >= 3 && uint.TryParse(sessionInfo.customParams[2], out accountID) && Player.IsNetBannedPlayerID((uint)accountID))
+		if (sessionInfo.customParams.Length >= 3 && uint.TryParse(sessionInfo.customParams[2], out accountID) && Player.IsNetBannedPlayerID(accountID))
 			return true;
 		
 		// Check kicked accountIDs
@@ -715,7 +715,7 @@ public class MultiplayerSession : MonoBehaviour
 		// difference, tiers mask, 1, quick-start flag. For example, ship type 2, map 5, 4 players,
 		// game type 1, tier 3, difference 1 and mask M give "2,5,4,1,3,1,M,1,1".
 		return "" + (int)gameConfig.localPlayerShip.type + "," + gameConfig.map + "," + gameConfig.playersCount + "," + (int)gameConfig.gameType + 
-			"," + (int)ShipData.tier[(int)gameConfig.localPlayerShip.type] + "," + MultiplayerConfig.shipsTierAllowedDifference + "," + 
+			"," + ShipData.tier[(int)gameConfig.localPlayerShip.type] + "," + MultiplayerConfig.shipsTierAllowedDifference + "," + 
 			Player.GetShipsTiersMasksAvailableForMultiplayer() + "," + 1 + "," + (quickStart ? 1 : 0);
 	}
 

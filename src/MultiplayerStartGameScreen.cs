@@ -156,7 +156,7 @@ public class MultiplayerStartGameScreen : MonoBehaviour {
 		if(gameConfig.localPlayerShip.uid<0){
 			selectedShipName.text = "";
 		}else{
-			selectedShipName.text = shipName+" - "+Trl.Get("tShipType_"+System.Enum.GetName(typeof(eShipType),(int)gameConfig.localPlayerShip.type));
+			selectedShipName.text = shipName+" - "+Trl.Get("tShipType_"+System.Enum.GetName(typeof(eShipType),gameConfig.localPlayerShip.type));
 		}
 		// TextChanged is sent only when active, since SendMessage needs an active receiver.
 		if(this.gameObject.activeSelf) selectedShipName.gameObject.SendMessage("TextChanged");
@@ -165,7 +165,7 @@ public class MultiplayerStartGameScreen : MonoBehaviour {
 			// teams, so 8 shows 4 and 4.
 			playersCntValue.text = Trl.GetFormat("tNetPlayerCountFormat", gameConfig.playersCount.ToString(), PlayerMulti.GetAIShipsCountForPlayersCount(gameConfig.playersCount).ToString());
 		}else{
-			playersCntValue.text = Trl.GetFormat("tNetPlayerCountFormat", ((int)gameConfig.playersCount/2).ToString(), ((int)gameConfig.playersCount/2).ToString());
+			playersCntValue.text = Trl.GetFormat("tNetPlayerCountFormat", (gameConfig.playersCount/2).ToString(), (gameConfig.playersCount/2).ToString());
 		}
 		gameTypeValue.text = Trl.Get("tNetGameType_"+System.Enum.GetName(typeof(eMultiGameType),gameConfig.gameType));
 		if(session.IsCurrQuickStartGameMode()) lanOnlyCheckbox.isChecked = gameConfig.onlyLANSession; else lanOnlyCheckbox.isChecked = false;

@@ -21,7 +21,7 @@ public class MultiplayerWWW  : UnityEngine.MonoBehaviour
 
 	public virtual IEnumerator Start()
 	{
-		if (!((UnityEngine.Object) CloudSave_GameInterface.instance))
+		if (!CloudSave_GameInterface.instance)
 		{
 			yield return null;
 			ErrorCallback(MultiplayerWWWErrorCode.CloudSaveNotInitialized);

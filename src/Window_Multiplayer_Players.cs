@@ -57,7 +57,7 @@ public class Window_Multiplayer_Players : MonoBehaviour
 
 	public virtual void OnEnable()
 	{
-		if ((bool)MultiplayerGame.instance && MultiplayerGame.instance.IsLocalPlayerVictoryOrDefeat())
+		if (MultiplayerGame.instance && MultiplayerGame.instance.IsLocalPlayerVictoryOrDefeat())
 		{
 			// After the local player wins or loses, closing leads to the finish-mission window
 			// instead.
