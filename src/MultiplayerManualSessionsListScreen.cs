@@ -140,13 +140,13 @@ public class MultiplayerManualSessionsListScreen : MonoBehaviour
 				lines[i].host.text = Trl.Get("tNetSessionsLabelHostName") + " " + hosts[firstHostIndex+i].customParams[0];
 				
                 MultiplayerGameConfig config = session.GetSessionConfigFromCustomParams(hosts[firstHostIndex + i].customParams[1]);
-                string gametype;
+                string playersCountText;
                 if (config.gameType == eMultiGameType.eMultiGameTypePvE)
-                    gametype = Trl.GetFormat("tNetPlayerCountFormat", config.playersCount.ToString(), PlayerMulti.GetAIShipsCountForPlayersCount(config.playersCount).ToString());
+                    playersCountText = Trl.GetFormat("tNetPlayerCountFormat", config.playersCount.ToString(), PlayerMulti.GetAIShipsCountForPlayersCount(config.playersCount).ToString());
                 else
-                    gametype = Trl.GetFormat("tNetPlayerCountFormat", (config.playersCount / 2).ToString(), (config.playersCount / 2).ToString());
+                    playersCountText = Trl.GetFormat("tNetPlayerCountFormat", (config.playersCount / 2).ToString(), (config.playersCount / 2).ToString());
 					
-				lines[i].gameType.text = Trl.Get("tNetSessionsLabelGameType") + " " + Trl.Get("tNetGameType_" + Enum.GetName(typeof(eMultiGameType), config.gameType)) + "   " + gametype;
+				lines[i].gameType.text = Trl.Get("tNetSessionsLabelGameType") + " " + Trl.Get("tNetGameType_" + Enum.GetName(typeof(eMultiGameType), config.gameType)) + "   " + playersCountText;
 				lines[i].playerCount.text = Trl.Get("tNetSessionsLabelPlayers") + " " + hosts[firstHostIndex+i].playersCount + "/" + hosts[firstHostIndex+i].maxPlayersCount;
 				lines[i].shipType.text = Trl.Get("tNetSessionsLabelShipType") + " " + Trl.Get("tShipType_" + Enum.GetName(typeof(eShipType), config.localPlayerShip.type)) + " - " + Trl.GetFormat("tNetTierInfoFormat", ShipData.tier[(int)config.localPlayerShip.type].ToString());
                    
