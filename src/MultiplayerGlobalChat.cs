@@ -30,12 +30,12 @@ public class MultiplayerGlobalChat : MonoBehaviour
 		chatLines.Clear();
 		playersOnChatCount = 0;
 		
-		MultiplayerGlobalChatScreenKeyboard chatKeyboardtouse = chatKeyboard;
+		MultiplayerGlobalChatScreenKeyboard chatKeyboardToUse = chatKeyboard;
 		// Only one of the two keyboards is activated, chosen by the static input-only flag.
 		if (ChatScreenKeyboard.showInputOnlyKeyboard)
-			chatKeyboardtouse = chatInputKeyboard;
+			chatKeyboardToUse = chatInputKeyboard;
 			
-		chatKeyboardtouse.gameObject.SetActive(true);
+		chatKeyboardToUse.gameObject.SetActive(true);
 		// Networking must exist before the instance below is used to connect.
 		session.CreateNetworking();
 		HomeNet.Networking.Instance.ConnectToChatRoom(currentRoomPort, CloudSave_UserSession.logged_account_id, CloudSave_UserSession.logged_player_name, ChangedPlayersCallback, ChatCallback);
