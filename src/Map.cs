@@ -133,12 +133,12 @@ public class Map : MonoBehaviour
 		GameObject[] prefabs = particlePrefab;
 		for (num = 0; num < prefabs.Length; num++)
 		{
-			GameObject gameObject = prefabs[num];
-			gameObject.SetActive(true);
+			GameObject prefab = prefabs[num];
+			prefab.SetActive(true);
 		}
 		// Label size follows the scroll zoom. All label offsets below are multiplied by this
 		// factor.
-		float num2 = scroll.transform.localScale.x * 0.6f;
+		float labelScale = scroll.transform.localScale.x * 0.6f;
 		num = 0;
 		while (num < Map.locations.Length)
 		{
@@ -195,8 +195,8 @@ public class Map : MonoBehaviour
                         particles[num] = (GameObject)UnityEngine.Object.Instantiate(particlePrefab[1], location.transform.position + new Vector3(0f, 0f, 0.5f), Quaternion.identity);
                         particles[num].transform.parent = location.transform;
                     }
-					texts[num] = (GameObject)UnityEngine.Object.Instantiate(textLocation, location.transform.position - new Vector3(0f, 0.26f, 0.5f) * num2, Quaternion.identity);
-					texts[num].transform.localScale = new Vector3(num2, num2, num2);
+					texts[num] = (GameObject)UnityEngine.Object.Instantiate(textLocation, location.transform.position - new Vector3(0f, 0.26f, 0.5f) * labelScale, Quaternion.identity);
+					texts[num].transform.localScale = new Vector3(labelScale, labelScale, labelScale);
 					texts[num].transform.parent = location.transform;
 					if (Player.job != null && Player.job.GetArea() == location.area)
 					{
@@ -208,10 +208,10 @@ public class Map : MonoBehaviour
 						text = RuntimeServices.op_Addition(text, RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("\n", Trl.Get("tShips")), ": "), numberOfShipsInArea));
 					}
 					((TextMesh)texts[num].GetComponent(typeof(TextMesh))).text = text;
-					// Background size is the text bounds plus padding scaled by num2. Its centre
+					// Background size is the text bounds plus padding scaled by labelScale. Its centre
 					// is moved down by half that height, so it sits behind the text.
-					Vector3 vector3 = texts[num].renderer.bounds.size + new Vector3(0.2f, 0.1f, 0.1f) * num2;
-					GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(textLocationBkg, texts[num].transform.position + new Vector3(0f, -vector3.y / 2 + 0.05f * num2, 0.5f), Quaternion.identity);
+					Vector3 labelBkgSize = texts[num].renderer.bounds.size + new Vector3(0.2f, 0.1f, 0.1f) * labelScale;
+					GameObject labelBkg = (GameObject)UnityEngine.Object.Instantiate(textLocationBkg, texts[num].transform.position + new Vector3(0f, -labelBkgSize.y / 2 + 0.05f * labelScale, 0.5f), Quaternion.identity);
 					// Colour priority, first match wins: locked next base or besieged base red,
 					// current area or any base white, unreachable red, job town green with
 					// particle, mission white, otherwise light blue.
@@ -258,37 +258,37 @@ public class Map : MonoBehaviour
                         }
                     }					
 					((TextMesh)texts[num].GetComponent(typeof(TextMesh))).color = color;
-					gameObject2.transform.localScale = vector3;
-					gameObject2.transform.parent = texts[num].transform;
+					labelBkg.transform.localScale = labelBkgSize;
+					labelBkg.transform.parent = texts[num].transform;
 					// A town shows one cargo icon at most. Expensive cargo wins over cheap cargo.
 					// eCargo.num means none.
 					if (location.type == eLoc.town)
 					{
-						float num3 = 0f;
+						float iconOffset = 0f;
 						Material material = null;
 						color = new Color(1f, 0.7f, 0.7f, 1f);
 						if (location.GetExpensiveCargo() != eCargo.num)
 						{
-							// num3 is only assigned here, and the icon position does not use it.
-							num3 = -0.44f * num2;
+							// iconOffset is only assigned here, and the icon position does not use it.
+							iconOffset = -0.44f * labelScale;
 							material = Cargo.GetIcon(location.GetExpensiveCargo());
 						}
 						else
 						{
 							if (location.GetCheapCargo() != eCargo.num)
 							{
-								num3 = 0.44f * num2;
+								iconOffset = 0.44f * labelScale;
 								material = Cargo.GetIcon(location.GetCheapCargo());
 								color = new Color(0.7f, 1f, 0.7f, 1f);
 							}
 						}
 						if (material != null)
 						{
-							GameObject gameObject3 = (GameObject)UnityEngine.Object.Instantiate(cargoIcon, location.transform.position + new Vector3(0f, 0.41f * num2, 0f), Quaternion.identity);
-							gameObject3.transform.localScale = gameObject3.transform.localScale * num2;
-							gameObject3.renderer.material = material;
-							gameObject3.renderer.material.SetColor("_Color", color);
-							gameObject3.transform.transform.parent = texts[num].transform;
+							GameObject icon = (GameObject)UnityEngine.Object.Instantiate(cargoIcon, location.transform.position + new Vector3(0f, 0.41f * labelScale, 0f), Quaternion.identity);
+							icon.transform.localScale = icon.transform.localScale * labelScale;
+							icon.renderer.material = material;
+							icon.renderer.material.SetColor("_Color", color);
+							icon.transform.transform.parent = texts[num].transform;
 						}
 					}
 				}
@@ -302,14 +302,14 @@ public class Map : MonoBehaviour
 			if (Player.HaveTreasureMap() && Player.currTreasureIslandId == treasureIslands[num].area)
 			{
 				treasureIslands[num].gameObject.SetActive(true);
-				textTreasureIsland = (GameObject)UnityEngine.Object.Instantiate(textLocation, treasureIslands[num].transform.position - new Vector3(0f, 0.26f, 0.5f) * num2, Quaternion.identity);
-				textTreasureIsland.transform.localScale = new Vector3(num2, num2, num2);
+				textTreasureIsland = (GameObject)UnityEngine.Object.Instantiate(textLocation, treasureIslands[num].transform.position - new Vector3(0f, 0.26f, 0.5f) * labelScale, Quaternion.identity);
+				textTreasureIsland.transform.localScale = new Vector3(labelScale, labelScale, labelScale);
 				textTreasureIsland.transform.parent = treasureIslands[num].transform;
 				((TextMesh)textTreasureIsland.GetComponent(typeof(TextMesh))).text = Trl.Get("tLocNameTreasureIsland");
-				Vector3 vector4 = textTreasureIsland.renderer.bounds.size + new Vector3(0.2f, 0.1f, 0.1f) * num2;
-				GameObject gameObject4 = (GameObject)UnityEngine.Object.Instantiate(textLocationBkg, textTreasureIsland.transform.position + new Vector3(0f, -vector4.y / 2 + 0.05f * num2, 0.5f), Quaternion.identity);
-				gameObject4.transform.localScale = vector4;
-				gameObject4.transform.parent = textTreasureIsland.transform;
+				Vector3 islandLabelBkgSize = textTreasureIsland.renderer.bounds.size + new Vector3(0.2f, 0.1f, 0.1f) * labelScale;
+				GameObject islandLabelBkg = (GameObject)UnityEngine.Object.Instantiate(textLocationBkg, textTreasureIsland.transform.position + new Vector3(0f, -islandLabelBkgSize.y / 2 + 0.05f * labelScale, 0.5f), Quaternion.identity);
+				islandLabelBkg.transform.localScale = islandLabelBkgSize;
+				islandLabelBkg.transform.parent = textTreasureIsland.transform;
 			}
 			else
 			{
@@ -322,8 +322,8 @@ public class Map : MonoBehaviour
 		GameObject[] prefabsToHide = particlePrefab;
 		for (num = 0; num < prefabsToHide.Length; num++)
 		{
-			GameObject gameObject = prefabsToHide[num];
-			gameObject.SetActive(false);
+			GameObject prefab = prefabsToHide[num];
+			prefab.SetActive(false);
 		}
 	}
 	public static float GetScrollScale()
@@ -436,20 +436,20 @@ public class Map : MonoBehaviour
 		GameObject[] particlesToDestroy = particles;
 		for (int i = 0; i < particlesToDestroy.Length; i++)
 		{
-			GameObject gameObject = particlesToDestroy[i];
-			if (gameObject)
+			GameObject particle = particlesToDestroy[i];
+			if (particle)
 			{
-				UnityEngine.Object.Destroy(gameObject);
+				UnityEngine.Object.Destroy(particle);
 			}
 		}
 		particles = null;
 		GameObject[] textsToDestroy = texts;
 		for (int i = 0; i < textsToDestroy.Length; i++)
 		{
-			GameObject gameObject2 = textsToDestroy[i];
-			if (gameObject2)
+			GameObject label = textsToDestroy[i];
+			if (label)
 			{
-				UnityEngine.Object.Destroy(gameObject2);
+				UnityEngine.Object.Destroy(label);
 			}
 		}
 		texts = null;
