@@ -352,12 +352,12 @@ public class Map : MonoBehaviour
 		Location[] allLocations = Map.locations;
 		for (int i = 0; i < allLocations.Length; i++)
 		{
-			Location location2 = allLocations[i];
-			float magnitude = (position - location2.transform.position).magnitude;
+			Location candidate = allLocations[i];
+			float magnitude = (position - candidate.transform.position).magnitude;
 			if (rangeInMiles > magnitude)
 			{
 				rangeInMiles = magnitude;
-				result = location2;
+				result = candidate;
 			}
 		}
 		return result;
@@ -375,19 +375,19 @@ public class Map : MonoBehaviour
 		Map.instance.myShipIcon.localPosition = Map.instance.myShipIcon.localPosition - playerMapOffset / location.transform.localScale.x;
 		Map.instance.myShipIcon.gameObject.SetActive(true);
 		Vector3 position = Map.instance.myShipIcon.position;
-		int num = 1000;
+		int bestDistance = 1000;
 		Location result = null;
 		Location[] allLocations = Map.locations;
 		for (int i = 0; i < allLocations.Length; i++)
 		{
-			Location location2 = allLocations[i];
-			float magnitude = (position - location2.transform.position).magnitude;
-			if (num > magnitude && location2.IsVisible() && (location2.type == eLoc.@base || location2.type == eLoc.town) && Player.CanAutoSailTo(location2.area, location2.party))
+			Location candidate = allLocations[i];
+			float magnitude = (position - candidate.transform.position).magnitude;
+			if (bestDistance > magnitude && candidate.IsVisible() && (candidate.type == eLoc.@base || candidate.type == eLoc.town) && Player.CanAutoSailTo(candidate.area, candidate.party))
 			{
 				// The best distance is stored truncated to int. A later candidate less than one
 				// unit further can still replace the current one.
-				num = (int)magnitude;
-				result = location2;
+				bestDistance = (int)magnitude;
+				result = candidate;
 			}
 		}
 		return result;
@@ -676,10 +676,10 @@ public class Map : MonoBehaviour
 		}
 		return string.Empty;
 	}
-	public static Vector3 GetLocationPos(int a1)
+	public static Vector3 GetLocationPos(int area)
 	{
-		Location a2 = Map.GetLocation(a1);
-		return Map.GetLocationPos(a2);
+		Location location = Map.GetLocation(area);
+		return Map.GetLocationPos(location);
 	}
 	public static Vector3 GetLocationPos(Location loc1)
 	{
@@ -694,11 +694,11 @@ public class Map : MonoBehaviour
 		}
 		return Vector3.zero;
 	}
-	public static int GetDistanceInMiles(int a1, int a2)
+	public static int GetDistanceInMiles(int area1, int area2)
 	{
-		Location a3 = Map.GetLocation(a1);
-		Location a4 = Map.GetLocation(a2);
-		return Map.GetDistanceInMiles(a3, a4);
+		Location loc1 = Map.GetLocation(area1);
+		Location loc2 = Map.GetLocation(area2);
+		return Map.GetDistanceInMiles(loc1, loc2);
 	}
 	/// <summary>
 	/// Truncates to whole miles. Returns 0 when either location is missing, so a missing one looks
@@ -734,26 +734,26 @@ public class Map : MonoBehaviour
 	/// </summary>
 	public static int[] GetFreeMissionLocationAround(int area, int dist)
 	{
-		int[] array = new int[Map.locations.Length];
-		int num = 0;
+		int[] areas = new int[Map.locations.Length];
+		int count = 0;
 		Location[] allLocations = Map.locations;
 		for (int i = 0; i < allLocations.Length; i++)
 		{
 			Location location = allLocations[i];
 			if (location.type == eLoc.mission && location.transform.parent.gameObject.activeSelf && !Player.HasMissionInArea(location.area) && Map.GetDistanceInMiles(area, location.area) < dist)
 			{
-				array[num] = location.area;
-				num++;
+				areas[count] = location.area;
+				count++;
 			}
 		}
-		if (num >= 1)
+		if (count >= 1)
 		{
-			int[] array2 = new int[num];
-			for (int i = 0; i < num; i++)
+			int[] result = new int[count];
+			for (int i = 0; i < count; i++)
 			{
-				array2[i] = array[i];
+				result[i] = areas[i];
 			}
-			return array2;
+			return result;
 		}
 		return null;
 	}
@@ -763,102 +763,100 @@ public class Map : MonoBehaviour
 	/// </summary>
 	public static int GetJobTown(int area)
 	{
-		Location location = Map.GetLocation(Player.area);
-		int[] array = new int[Map.locations.Length];
-		int[] array2 = new int[Map.locations.Length];
-		int num = 0;
-		int num2 = 0;
+		Location playerLocation = Map.GetLocation(Player.area);
+		int[] nearTowns = new int[Map.locations.Length];
+		int[] reachableTowns = new int[Map.locations.Length];
+		int nearCount = 0;
+		int reachableCount = 0;
 		Location[] allLocations = Map.locations;
 		for (int i = 0; i < allLocations.Length; i++)
 		{
-			Location location2 = allLocations[i];
-			if (location2.type == eLoc.town && location2.transform.parent.gameObject.activeSelf && location2.area != area && !location2.hiddenTown && (!location2.premium || Player.special.HasPremiumTowns()))
+			Location town = allLocations[i];
+			if (town.type == eLoc.town && town.transform.parent.gameObject.activeSelf && town.area != area && !town.hiddenTown && (!town.premium || Player.special.HasPremiumTowns()))
 			{
-				eParty party = location2.party;
-				if (Player.CanSailTo(location2.area, location2.party))
+				if (Player.CanSailTo(town.area, town.party))
 				{
-					array2[num2] = location2.area;
-					num2++;
-					if (Map.GetDistanceInMiles(location2, location) < 500)
+					reachableTowns[reachableCount] = town.area;
+					reachableCount++;
+					if (Map.GetDistanceInMiles(town, playerLocation) < 500)
 					{
-						array[num] = location2.area;
-						num++;
+						nearTowns[nearCount] = town.area;
+						nearCount++;
 					}
 				}
 			}
 		}
 		// Falls back to area 101 when no town is reachable.
-		if (num2 < 1)
+		if (reachableCount < 1)
 		{
 			UnityEngine.Debug.LogError("Town not found!!!!");
 			return 101;
 		}
 		// Towns within 500 miles of the player come first; with none, any reachable town.
-		if (num <= 0)
+		if (nearCount <= 0)
 		{
-			return array2[Player.day % num2];
+			return reachableTowns[Player.day % reachableCount];
 		}
-		return array[Player.day % num];
+		return nearTowns[Player.day % nearCount];
 	}
 	/// <summary>
 	/// Foreign nation towns, not the player's home party. Returns -1 when there are none.
 	/// </summary>
 	public static int GetJobAttackTown(int area)
 	{
-		Location location = Map.GetLocation(Player.area);
-		int[] array = new int[Map.locations.Length];
-		int num = 0;
+		int[] towns = new int[Map.locations.Length];
+		int count = 0;
 		Location[] allLocations = Map.locations;
 		for (int i = 0; i < allLocations.Length; i++)
 		{
-			Location location2 = allLocations[i];
-			if (location2.type == eLoc.town && location2.transform.parent.gameObject.activeSelf && location2.area != area && location2.party != Player.homeParty && Party.IsNation(location2.party) && !location2.hiddenTown && (!location2.premium || Player.special.HasPremiumTowns()))
+			Location town = allLocations[i];
+			if (town.type == eLoc.town && town.transform.parent.gameObject.activeSelf && town.area != area && town.party != Player.homeParty && Party.IsNation(town.party) && !town.hiddenTown && (!town.premium || Player.special.HasPremiumTowns()))
 			{
-				array[num] = location2.area;
-				num++;
+				towns[count] = town.area;
+				count++;
 			}
 		}
-		if (num >= 1)
+		if (count >= 1)
 		{
-			return array[Player.day % num];
+			return towns[Player.day % count];
 		}
 		return -1;
 	}
 	public static int[] GetFreeMissionLocationBetween(int area1, int area2)
 	{
-		int[] array = new int[Map.locations.Length];
-		int num = 0;
-		Location location = Map.GetLocation(area1);
-		if (location)
+		int[] areas = new int[Map.locations.Length];
+		int count = 0;
+		Location from = Map.GetLocation(area1);
+		if (from)
 		{
-			Location location2 = Map.GetLocation(area2);
-			if (location2)
+			Location to = Map.GetLocation(area2);
+			if (to)
 			{
 				// Keeps missions inside the circle that has the segment between the two areas as
 				// its diameter.
-				Vector3 vector = (location.Pos() + location2.Pos()) / 2f;
-				float num2 = (location.Pos() - location2.Pos()).magnitude / 2;
+				Vector3 center = (from.Pos() + to.Pos()) / 2f;
+				float radius = (from.Pos() - to.Pos()).magnitude / 2;
 				Location[] allLocations = Map.locations;
 				for (int i = 0; i < allLocations.Length; i++)
 				{
-					Location location3 = allLocations[i];
-					if (location3.type == eLoc.mission && location3.transform.parent.gameObject.activeSelf && !Player.HasMissionInArea(location3.area))
+					Location candidate = allLocations[i];
+					if (candidate.type == eLoc.mission && candidate.transform.parent.gameObject.activeSelf && !Player.HasMissionInArea(candidate.area))
 					{
-						if ((vector - location3.Pos()).magnitude < num2)
+						if ((center - candidate.Pos()).magnitude < radius)
 						{
-							array[num] = location3.area;
-							num++;
+							areas[count] = candidate.area;
+							count++;
 						}
 					}
 				}
-				if (num >= 1)
+				if (count >= 1)
 				{
-					int[] array2 = new int[num];
-					for (int i = 0; i < num; i++)
+					int[] result = new int[count];
+					for (int i = 0; i < count; i++)
 					{
-						array2[i] = array[i];
+						result[i] = areas[i];
 					}
-					return array2;
+					return result;
 				}
 			}
 		}
@@ -873,14 +871,14 @@ public class Map : MonoBehaviour
 	/// </summary>
 	public void PrintFreeTowns()
 	{
-		int[] array = new int[100];
+		int[] freeTowns = new int[100];
 		int num = 0;
 		while (num < 100)
 		{
-			array[num] = 0;
+			freeTowns[num] = 0;
 			num++;
 		}
-		int num2 = 0;
+		int freeCount = 0;
 		int i = 0;
 		while (i < 100)
 		{
@@ -896,16 +894,16 @@ public class Map : MonoBehaviour
 			}
 			if (!flag)
 			{
-				array[num2] = i + 100;
-				num2++;
+				freeTowns[freeCount] = i + 100;
+				freeCount++;
 			}
 			i++;
 		}
-		UnityEngine.Debug.Log("free towns " + num2);
+		UnityEngine.Debug.Log("free towns " + freeCount);
 		int k = 0;
-		while (k < num2)
+		while (k < freeCount)
 		{
-			UnityEngine.Debug.Log(array[k]);
+			UnityEngine.Debug.Log(freeTowns[k]);
 			k++;
 		}
 	}
@@ -992,20 +990,20 @@ public class Map : MonoBehaviour
 	/// </summary>
 	public static float GetPlayerDistanceInMilesToTreasureIsland(int tiId)
 	{
-		Location location = Map.FindTreasureIslandById(tiId);
-		if (!location)
+		Location island = Map.FindTreasureIslandById(tiId);
+		if (!island)
 		{
 			return 0f;
 		}
-		Location location2 = Map.GetLocation(Player.area);
+		Location playerLocation = Map.GetLocation(Player.area);
 		Vector3 playerMapOffset = OpenWorldGenerator.GetPlayerMapOffset();
-		Map.instance.myShipIcon.parent = location2.transform;
+		Map.instance.myShipIcon.parent = playerLocation.transform;
 		Map.instance.myShipIcon.localPosition = new Vector3(0f, 0f, -0.2f);
-		Map.instance.myShipIcon.localPosition = Map.instance.myShipIcon.localPosition - playerMapOffset / location2.transform.localScale.x;
+		Map.instance.myShipIcon.localPosition = Map.instance.myShipIcon.localPosition - playerMapOffset / playerLocation.transform.localScale.x;
 		Map.instance.myShipIcon.gameObject.SetActive(true);
 		Vector3 position = Map.instance.myShipIcon.position;
 		position.z = 0f;
-		return (location.Pos() - position).magnitude * Map.instance.mileMul / Map.instance.scroll.transform.localScale.x;
+		return (island.Pos() - position).magnitude * Map.instance.mileMul / Map.instance.scroll.transform.localScale.x;
 	}
 	public static Location FindTreasureIslandById(int islandId)
 	{
@@ -1026,9 +1024,9 @@ public class Map : MonoBehaviour
 	/// </summary>
 	public static bool IsValidTreasureIsland(int islandId, int townId)
 	{
-		Location location = Map.GetLocation(townId);
-		Location location2 = Map.FindTreasureIslandById(islandId);
-		return location && location2 && Map.GetDistanceInMilesFlt(location, location2) <= Map.maxTreasureIslandDistToTown;
+		Location town = Map.GetLocation(townId);
+		Location island = Map.FindTreasureIslandById(islandId);
+		return town && island && Map.GetDistanceInMilesFlt(town, island) <= Map.maxTreasureIslandDistToTown;
 	}
 	public void Main()
 	{
