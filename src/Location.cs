@@ -51,7 +51,7 @@ public class Location : MonoBehaviour
 			{
 				// With size left random, an even area gives 1 and an odd area gives 2, so the
 				// choice stays the same across loads.
-				this.size = (eLocSize)((int)(1 + this.area % 2));
+				this.size = (eLocSize)(1 + this.area % 2);
 			}
 		}
 	}
@@ -504,10 +504,9 @@ public class Location : MonoBehaviour
 			}
 			this.description = this.description + "\n\n\n" + Trl.Get("tShips") + ": " + shipsManifestsInArea.Length;
 			int i = 0;
-			Manifest[] array = shipsManifestsInArea;
-			while (i < array.Length)
+			while (i < shipsManifestsInArea.Length)
 			{
-				this.description = this.description + "\n" + ShipData.GetTypeName(array[i].typeID) + " - " + array[i].myName;
+				this.description = this.description + "\n" + ShipData.GetTypeName(shipsManifestsInArea[i].typeID) + " - " + shipsManifestsInArea[i].myName;
 				i++;
 			}
 		}
@@ -539,15 +538,15 @@ public class Location : MonoBehaviour
 		{
 			Location.checkbox = GameObject.Find("Checkbox_SailOptimal");
 		}
-		GameObject gameObject = GameObject.Find("LocationDescription");
-		if (gameObject)
+		GameObject label = GameObject.Find("LocationDescription");
+		if (label)
 		{
-			gameObject.SendMessage("PrepareText", this.description);
+			label.SendMessage("PrepareText", this.description);
 		}
-		gameObject = GameObject.Find("LocationName");
-		if (gameObject)
+		label = GameObject.Find("LocationName");
+		if (label)
 		{
-			((TextMesh)gameObject.GetComponent(typeof(TextMesh))).text = this.lName;
+			((TextMesh)label.GetComponent(typeof(TextMesh))).text = this.lName;
 		}
 		Location.checkbox.SetActive(this.type != eLoc.town && this.showOptimal);
 		if (this.area != Player.area && Player.GetNumberOfShipsInArea(this.area) > 0 && Player.IsInBaseOrTown() && this.area != Player.special.GetBaseUnderSiege())
@@ -591,49 +590,49 @@ public class Location : MonoBehaviour
 
 	public virtual void StartMissionMulti(int mType)
 	{
-		GameObject gameObject = (GameObject)Resources.Load("Area/Area_Multiplayer_" + mType);
-		if (gameObject)
+		GameObject areaObject = (GameObject)Resources.Load("Area/Area_Multiplayer_" + mType);
+		if (areaObject)
 		{
-			gameObject = (GameObject)UnityEngine.Object.Instantiate(gameObject, Vector3.zero, Quaternion.identity);
+			areaObject = (GameObject)UnityEngine.Object.Instantiate(areaObject, Vector3.zero, Quaternion.identity);
 			if (this.type == eLoc.town)
 			{
 				// Town arenas are turned 30 degrees per area, so each town faces its own way.
-				gameObject.transform.Rotate(0f, (float)(this.area * 30), 0f);
+				areaObject.transform.Rotate(0f, this.area * 30, 0f);
 			}
 		}
 	}
 
 	public virtual void StartMission()
 	{
-		GameObject gameObject;
+		GameObject areaObject;
 		if (this.hiddenTown)
 		{
-			gameObject = (GameObject)Resources.Load("Area/Area_Town_hidden");
+			areaObject = (GameObject)Resources.Load("Area/Area_Town_hidden");
 		}
 		else if (this.type == eLoc.town)
 		{
-			gameObject = (GameObject)Resources.Load("Area/Area_Town");
+			areaObject = (GameObject)Resources.Load("Area/Area_Town");
 		}
 		else if (this.type == eLoc.multiplayer)
 		{
-			gameObject = (GameObject)Resources.Load("Area/Area_Multiplayer");
+			areaObject = (GameObject)Resources.Load("Area/Area_Multiplayer");
 		}
 		else if (this.type == eLoc.@base)
 		{
-			gameObject = (GameObject)Resources.Load("Area/Area_base");
+			areaObject = (GameObject)Resources.Load("Area/Area_base");
 		}
 		else
 		{
-			gameObject = (GameObject)Resources.Load("Area/Area_" + this.area);
+			areaObject = (GameObject)Resources.Load("Area/Area_" + this.area);
 		}
 		// Missions with no area-specific prefab fall back to the generic mission area.
-		if (!gameObject)
+		if (!areaObject)
 		{
-			gameObject = (GameObject)Resources.Load("Area/Area_Mission");
+			areaObject = (GameObject)Resources.Load("Area/Area_Mission");
 		}
-		if (gameObject)
+		if (areaObject)
 		{
-			gameObject = (GameObject)UnityEngine.Object.Instantiate(gameObject, Vector3.zero, Quaternion.identity);
+			areaObject = (GameObject)UnityEngine.Object.Instantiate(areaObject, Vector3.zero, Quaternion.identity);
 		}
 	}
 }
