@@ -44,36 +44,35 @@ public class MissionManager : MonoBehaviour
 				{
 					// Each slot has a one-in-three chance; price is 2 + ax squared + 3 per maxMap,
 					// e.g. slot 3 with maxMap 2 costs 2 + 9 + 6 = 17.
-					if(UnityEngine.Random.Range(0, 3) == 0) price[ax] = +((((((2 +(ax* ax))))) +(Player.maxMap *3)));           
+					if(UnityEngine.Random.Range(0, 3) == 0) price[ax] = 2 + ax*ax + Player.maxMap*3;           
 					else price[ax] = 0;
 				}
 			}
 			lastDay = Player.day;
 		}
 
-		if(((((((((price[0] +(price[1] +price[2])) +price[3]) +price[4])) == 0))))) text.text = Trl.Get("tNoRumors");
+		if(price[0] + price[1] + price[2] + price[3] + price[4] == 0) text.text = Trl.Get("tNoRumors");
 		else text.text = Trl.Get("tRumors");
 
 
 		window[0].SetActive(true);
 		window[1].SetActive(false);
 
-		TextMesh uaa;
+		TextMesh button;
 		int b=0;
 		int i;
-		TextMesh[] uab=buttons;
-		for(int uac=((System.Array)uab).Length, uad=0; uad<uac; ++uad)
+		for(int count=buttons.Length, k=0; k<count; ++k)
 		{
-			uaa = uab[uad];
-			((Component)((Component)uaa).transform.parent).gameObject.SetActive(false);
+			button = buttons[k];
+			button.transform.parent.gameObject.SetActive(false);
 		}
 
 		// Stops at three buttons even if later slots have prices; type maps button index back to
 		// price slot.
-		for(i=0; ((i < 5) && (b < 3));++i)       
-			if(((   (( price[i] >0))))) 
+		for(i=0; i < 5 && b < 3;++i)       
+			if(price[i] > 0) 
 			{
-			((Component)((Component)buttons[b]).transform.parent).gameObject.SetActive(true);
+			buttons[b].transform.parent.gameObject.SetActive(true);
 			buttons[b].text = RuntimeServices.op_Addition( RuntimeServices.op_Addition( RuntimeServices.op_Addition( string.Empty, price[i]), " "), Trl.Get("tcoins"));
 			bText[b].text = Trl.Get(RuntimeServices.op_Addition("tRumors", i));
 			type[b] = i; 
@@ -100,7 +99,7 @@ public class MissionManager : MonoBehaviour
 			Mission mission;
 			if(type[b] == 0) mission = Player.GenerateMission(eMission.cargo);       
 			else if(type[b] == 4) mission = Player.GenerateMission(eMission.smuggler);       
-			else mission = Player.GenerateMission((eMission)((1 +((type[b] -1)))));
+			else mission = Player.GenerateMission((eMission)(1 + (type[b] - 1)));
 			if(mission == null) result.text = Trl.Get("tNoRumorsCheat");
 			else
 			{

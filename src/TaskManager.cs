@@ -29,8 +29,8 @@ public class TaskManager : MonoBehaviour
     {
         foreach (GameObject ui in inst.windowToOpen)
             ui.SetActive(true);
-        foreach (GameObject uaa in inst.objectToHide)
-            uaa.SetActive(false);
+        foreach (GameObject obj in inst.objectToHide)
+            obj.SetActive(false);
     }
 
     public  void  Update() {
