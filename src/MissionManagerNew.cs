@@ -11,7 +11,7 @@ public class MissionManagerNew : MonoBehaviour
 	{
 		int i = 0;
 		// Waits twelve frames so the scene and player state are in place before checking.
-		while(((i< 12)))
+		while(i < 12)
 		{
 			yield return null;
 			i+=1;
@@ -26,13 +26,13 @@ public class MissionManagerNew : MonoBehaviour
 		{
 			// Several branches can fire on the same day, so more than one mission may be
 			// generated.
-			if(((  ((( Player.GetLevel() >3)) && (((Player.day %4) ==1)))))) Rummors(6) ;
-			if(((   Player.upgrade.Has(26) &&  ((((Player.day %3) ==0))) ) ))  Rummors(4) ;
-			if(((( (((Player.day %3) ==1))))))  Rummors(0) ;
-			if((((  ((Player.GetLevel() >1) && (((Player.day %3) ==2)))))) )  Rummors(5) ;
+			if(Player.GetLevel() > 3 && Player.day % 4 == 1) Rummors(6) ;
+			if(Player.upgrade.Has(26) && Player.day % 3 == 0)  Rummors(4) ;
+			if(Player.day % 3 == 1)  Rummors(0) ;
+			if(Player.GetLevel() > 1 && Player.day % 3 == 2)  Rummors(5) ;
 			if(Player.GetLevel() == 1)   Rummors(1) ;
-			else if(Player.GetLevel() == 2)  Rummors(1 + ((((Player.area +Player.hour) +Player.day)) %2)) ;
-			else  Rummors(1 + ((((Player.area +Player.hour) +Player.day)) %3)) ;
+			else if(Player.GetLevel() == 2)  Rummors(1 + (Player.area + Player.hour + Player.day) % 2) ;
+			else  Rummors(1 + (Player.area + Player.hour + Player.day) % 3) ;
 		}
 	}
 

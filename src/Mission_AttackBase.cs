@@ -25,7 +25,7 @@ public class Mission_AttackBase : MonoBehaviour
 		{
 			yield return new WaitForSeconds(1);
 
-			if(((	(((IngameUI.IsVisible() && !ShipsManager.IsEnemyShip(eParty.player)))))))
+			if(IngameUI.IsVisible() && !ShipsManager.IsEnemyShip(eParty.player))
 			{
 				Message.Hide();
 				// Tutorial is stopped only at task 10; at lower tasks it keeps running after
@@ -45,7 +45,7 @@ public class Mission_AttackBase : MonoBehaviour
 
 		// Each step repeats its message every half second until the player does the action, with
 		// subTask set to the current step.
-		MUI_data.Set((eCheck)8, false);
+		MUI_data.Set(eCheck.autofire, false);
 		string text = Trl.Get("tTutorialAttack1");
 
 		bool loop = true;
@@ -54,7 +54,7 @@ public class Mission_AttackBase : MonoBehaviour
 		{
 			Message.Show(text);         
 			// Speed must rise above 2 to count as moving.
-			if(((    (((((ShipControl.GetShip()) && !((ShipControl.GetShip().GetSpeed()<= 2)))))))))  loop = false;
+			if(ShipControl.GetShip() && !(ShipControl.GetShip().GetSpeed()<= 2))  loop = false;
 			yield return new WaitForSeconds(0.5f);
 		}
 
@@ -65,7 +65,7 @@ public class Mission_AttackBase : MonoBehaviour
 		while(loop)
 		{
 			Message.Show(text);
-			if(((    (((((ShipControl.GetShip()) && (((ShipControl.GetShip().mode == eShipMode.guns))))))))))  loop = false;
+			if(ShipControl.GetShip() && ShipControl.GetShip().mode == eShipMode.guns)  loop = false;
 			yield return new WaitForSeconds(0.5f);
 		}
 
@@ -76,7 +76,7 @@ public class Mission_AttackBase : MonoBehaviour
 		while(loop)
 		{
 			Message.Show(text);
-			if(((   ((((ShipControl.GetBatteryDir() == 1)))))))  loop = false;
+			if(ShipControl.GetBatteryDir() == 1)  loop = false;
 			yield return new WaitForSeconds(0.5f);
 		}
 
@@ -97,7 +97,7 @@ public class Mission_AttackBase : MonoBehaviour
 
 		Message.Hide();
 		Player.subTask = 0;
-		yield return new WaitForSeconds((float)1);
+		yield return new WaitForSeconds(1);
 
 
 
@@ -110,17 +110,17 @@ public class Mission_AttackBase : MonoBehaviour
 		while(loop)
 		{
 			Message.Show(text);
-			yield return new WaitForSeconds((float)8);
+			yield return new WaitForSeconds(8);
 			Message.Hide();
-			yield return new WaitForSeconds((float)1);
+			yield return new WaitForSeconds(1);
 
 			Message.Show(text2);
-			yield return new WaitForSeconds((float)5);
+			yield return new WaitForSeconds(5);
 			Message.Show(text3);
-			yield return new WaitForSeconds((float)5);
+			yield return new WaitForSeconds(5);
 
 			Message.Hide();
-			yield return new WaitForSeconds((float)1);
+			yield return new WaitForSeconds(1);
 		}
 
 	}

@@ -19,13 +19,13 @@ public class Mission_AttackTown : MonoBehaviour
 
 		int i = 0;
 		// Waits fifty frames so the fort and player ship exist before searching.
-		while(((i< 50)))
+		while(i < 50)
 		{
 			yield return null;
 			i+=1;
 		}
 
-		yield return new WaitForSeconds((float)1);
+		yield return new WaitForSeconds(1);
 
 		GameObject fortGO = GameObject.Find("Fort");
 		if(fortGO) fort = (Fort) fortGO.GetComponent(typeof(Fort));
@@ -47,7 +47,7 @@ public class Mission_AttackTown : MonoBehaviour
 		{
 			yield return new WaitForSeconds(1.35f);
 
-			if(((	(((((IngameUI.IsVisible() && !ShipsManager.IsEnemyShip(eParty.player))) && fort) && !fort.IsAlive()))))) 
+			if(IngameUI.IsVisible() && !ShipsManager.IsEnemyShip(eParty.player) && fort && !fort.IsAlive())
 			{
 				StartCoroutine_Auto(MissionEnd());
 				yield break;
@@ -58,7 +58,7 @@ public class Mission_AttackTown : MonoBehaviour
 	private IEnumerator MissionEnd()
 	{
 		// Waits five seconds, then until the UI is visible again, before declaring victory.
-		yield return new WaitForSeconds((float)5);
+		yield return new WaitForSeconds(5);
 		while (!IngameUI.IsVisible()) yield return null;
 		if(Player.task == 27) TaskManager.AttackTown();
 
