@@ -465,7 +465,7 @@ public class Party : MonoBehaviour {
 	
 	public static string GetName(eParty p)
 	{
-		return Trl.Get(Boo.Lang.Runtime.RuntimeServices.op_Addition("tParty_", (object)p));
+		return Trl.Get(Boo.Lang.Runtime.RuntimeServices.op_Addition("tParty_", p));
 	}
 	
 	public virtual void Main()

@@ -44,7 +44,7 @@ public class Pirates : MonoBehaviour {
 	public virtual string GetText(int i)
 	{
 		// Entry i is captain i+1, which is party 22+i.
-		string s = Trl.Get(Boo.Lang.Runtime.RuntimeServices.op_Addition("tName_pirate", (object)(i + 1))) + " - ";
+		string s = Trl.Get(Boo.Lang.Runtime.RuntimeServices.op_Addition("tName_pirate", i + 1)) + " - ";
 		state = 0;
 		if (Party.IsPirateAlive((eParty)(22 + i)))
 		{
