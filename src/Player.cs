@@ -264,9 +264,9 @@ public partial class Player : MonoBehaviour
         reputation = null;
 
         netName = string.Empty;
-        manifest = (null as Manifest[]);
+        manifest = null;
 
-        mis = (null as Mission[]);
+        mis = null;
 
         task = 0;
         subTask = 0;
@@ -449,7 +449,7 @@ public partial class Player : MonoBehaviour
         // Marks duplicate non-ship manifests, meaning the same typeID in the same area. A marked
         // entry gets typeID -1 and is then never equal to its twin, so exactly one of each
         // duplicate group survives.
-        int multiCount = (int)0;
+        int multiCount = 0;
         foreach (Manifest m1 in manifest)
             foreach (Manifest m2 in manifest)
                 if (m1 != null && m2 != null && !Boo.Lang.Runtime.RuntimeServices.EqualityOperator(m1, m2))
@@ -462,8 +462,8 @@ public partial class Player : MonoBehaviour
                             }
         if (multiCount > 0)
         { // after confirming bug for duplicating buildings, remove damaged part of array
-            int i = ((System.Array)manifest).Length - 1;
-            for (int j = 0; j < ((System.Array)manifest).Length; j++)
+            int i = manifest.Length - 1;
+            for (int j = 0; j < manifest.Length; j++)
                 while (manifest[j] != null && manifest[j].typeID == -1)
                 {
                     manifest[j] = manifest[i];
@@ -472,7 +472,7 @@ public partial class Player : MonoBehaviour
                 }
             Manifest[] temp = manifest;
             manifest = new Manifest[i + 1];
-            for (int j = 0; j < ((System.Array)manifest).Length; j++)
+            for (int j = 0; j < manifest.Length; j++)
                 manifest[j] = temp[j];
         }
     }
@@ -484,7 +484,7 @@ public partial class Player : MonoBehaviour
     public static void AddManifest(Manifest ma)
     {
         Manifest[] temp = manifest;
-        manifest = new Manifest[((System.Array)temp).Length + 1];
+        manifest = new Manifest[temp.Length + 1];
         int i = 0;
         for (; temp.Length > i; i++)
             manifest[i] = temp[i];
@@ -497,18 +497,18 @@ public partial class Player : MonoBehaviour
     public static void RemoveManifest(Manifest ma)
     {
         bool ok = false;
-        for (int i = 0; i < ((System.Array)manifest).Length; i++)
+        for (int i = 0; i < manifest.Length; i++)
             if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(manifest[i], ma))
             {
                 Manifest temp = manifest[i];
-                manifest[i] = manifest[((System.Array)manifest).Length - 1];
+                manifest[i] = manifest[manifest.Length - 1];
                 ok = true;
                 break;
             }
 
         if (!ok) return;
         Manifest[] temp2 = manifest;
-        manifest = new Manifest[((System.Array)temp2).Length - 1];
+        manifest = new Manifest[temp2.Length - 1];
         int i2 = 0;
         for (; (i2) < temp2.Length - 1; i2++)
             manifest[i2] = temp2[i2];
@@ -704,8 +704,8 @@ public partial class Player : MonoBehaviour
     {
         unknownRestOfSave = string.Empty;
         string[] words = ss.Split(';');
-        int numWords = int.Parse(words[0]);
-        if (numWords != saveVersion) return false;
+        int version = int.Parse(words[0]);
+        if (version != saveVersion) return false;
 
         gold = int.Parse(words[1]);
         area = int.Parse(words[2]);
@@ -774,7 +774,7 @@ public partial class Player : MonoBehaviour
         special.LoadFromString(words[i]);
         i++;
 
-        if (((System.Array)words).Length <= i) return true; // conditions for favourable saves (feature post 1.38)
+        if (words.Length <= i) return true; // conditions for favourable saves (feature post 1.38)
 
         if (!int.TryParse(words[i], out num)) return true;  // conditions for favourable saves
 
@@ -789,7 +789,7 @@ public partial class Player : MonoBehaviour
             i += num;
         }
 
-        if (((System.Array)words).Length <= i) return true; // conditions for favourable saves (feature post 1.8.5d)
+        if (words.Length <= i) return true; // conditions for favourable saves (feature post 1.8.5d)
 
         if (!int.TryParse(words[i], out num)) return true;  // conditions for favourable saves
 
@@ -798,7 +798,7 @@ public partial class Player : MonoBehaviour
         reputationFerry = int.Parse(words[i]);
         i++;
 
-        if (((System.Array)words).Length <= i) return true; // conditions for favourable saves (feature post 1.9.1d)
+        if (words.Length <= i) return true; // conditions for favourable saves (feature post 1.9.1d)
 
         if (!int.TryParse(words[i], out num)) return true;  // conditions for favourable saves
 
@@ -814,7 +814,7 @@ public partial class Player : MonoBehaviour
         }
 
 
-        if (((System.Array)words).Length <= i) return true; // conditions for favourable saves (feature post 1.9.1w)
+        if (words.Length <= i) return true; // conditions for favourable saves (feature post 1.9.1w)
 
         if (int.TryParse(words[i], out num))
             currTreasureIslandId = num;
@@ -823,7 +823,7 @@ public partial class Player : MonoBehaviour
 
         i++;
 
-        if (((System.Array)words).Length <= i) return true; // conditions for favourable saves (feature post 1.9.2b)
+        if (words.Length <= i) return true; // conditions for favourable saves (feature post 1.9.2b)
 
         if (int.TryParse(words[i], out num))
             currTreasureIslandTownId = num;
@@ -834,7 +834,7 @@ public partial class Player : MonoBehaviour
 
         i++;
 
-        if (((System.Array)words).Length <= i) return true; // conditions for favourable saves (feature 1.9.9)
+        if (words.Length <= i) return true; // conditions for favourable saves (feature 1.9.9)
 
         // The marker must match exactly before the fields that follow it are read. If it does not,
         // the rest of the string is ignored and defaults stay in place.
@@ -842,7 +842,7 @@ public partial class Player : MonoBehaviour
 
         i++;
 
-        if (((System.Array)words).Length <= i) return true; // conditions for favourable saves (feature 1.9.9)
+        if (words.Length <= i) return true; // conditions for favourable saves (feature 1.9.9)
 
         if (!int.TryParse(words[i], out num)) return true;  // conditions for favourable saves
 
@@ -861,7 +861,7 @@ public partial class Player : MonoBehaviour
         // back into a base area, whether or not the fields after this one exist.
         FixMissingBuildings(); // because of bug in 1.9.8, better add missing buildings than require given player to complete a game
 
-        if (((System.Array)words).Length <= i) return true; // conditions for favourable saves (feature 1.9.8)
+        if (words.Length <= i) return true; // conditions for favourable saves (feature 1.9.8)
 
         if (!int.TryParse(words[i], out num)) return true;  // conditions for favourable saves
 
@@ -907,7 +907,7 @@ public partial class Player : MonoBehaviour
         reputationDominican = num;
         i++;
 
-        if (((System.Array)words).Length <= i) return true; // conditions for favourable saves (feature 1.9.10 - customized colors)
+        if (words.Length <= i) return true; // conditions for favourable saves (feature 1.9.10 - customized colors)
 
         if (!int.TryParse(words[i], out num)) return true;  // conditions for favourable saves
 
@@ -922,7 +922,7 @@ public partial class Player : MonoBehaviour
             i += num;
         }
 
-        if (((System.Array)words).Length <= i) return true; // conditions for favourable saves (feature 1.9.13)
+        if (words.Length <= i) return true; // conditions for favourable saves (feature 1.9.13)
 
         if (!int.TryParse(words[i], out num)) return true;  // conditions for favourable saves
 
@@ -933,11 +933,11 @@ public partial class Player : MonoBehaviour
             netBannedPlayersIDs = new uint[num];
             j2 = 0;
             for (; j2 < num; j2++)
-                netBannedPlayersIDs[j2] = (uint)uint.Parse(words[j2 + i]);
+                netBannedPlayersIDs[j2] = uint.Parse(words[j2 + i]);
             i += num;
         }
 
-        if (((System.Array)words).Length <= i) return true; // conditions for favourable saves
+        if (words.Length <= i) return true; // conditions for favourable saves
 
         if (!int.TryParse(words[i], out num)) return true;  // conditions for favourable saves
 
@@ -963,8 +963,8 @@ public partial class Player : MonoBehaviour
         // and empty words in the middle are kept so the field count stays the same.
         unknownRestOfSave = string.Empty;
         int d = 0;
-        for (; i < ((System.Array)words).Length; i++)
-            if (i < ((System.Array)words).Length - 1 || words[i].Length > 0)
+        for (; i < words.Length; i++)
+            if (i < words.Length - 1 || words[i].Length > 0)
             {
                 if (d > 0)
                     unknownRestOfSave = unknownRestOfSave + ";";
@@ -1023,7 +1023,7 @@ public partial class Player : MonoBehaviour
 
     public static void ClearReputation(eParty p)
     {
-        if (p >= 0 && (int)p < ((System.Array)reputation).Length)
+        if (p >= 0 && (int)p < reputation.Length)
             reputation[(int)p] = 50;
         if (p == eParty.portugal) reputationPortugal = 50;
         if (p == eParty.usa) reputationUSA = 50;
@@ -1040,7 +1040,7 @@ public partial class Player : MonoBehaviour
     /// </summary>
     public static float GetReputation(eParty p)
     {
-        if (reputation != null && p >= 0 && (int)p < ((System.Array)reputation).Length)
+        if (reputation != null && p >= 0 && (int)p < reputation.Length)
             return reputation[(int)p] * 0.01f;
         switch (p)
         {
@@ -1087,7 +1087,7 @@ public partial class Player : MonoBehaviour
     /// </summary>
     public static void AddReputation(int v, eParty p)
     {
-        if (p >= 0 && (int)p < ((System.Array)reputation).Length)
+        if (p >= 0 && (int)p < reputation.Length)
             reputation[(int)p] = Mathf.Clamp(reputation[(int)p] + v, 0, 100);
         else if (p == eParty.haiti && Party.IsAvailable(eParty.haiti))
             reputationHaiti = Mathf.Clamp(reputationHaiti + v, 0, 100);
@@ -1118,7 +1118,7 @@ public partial class Player : MonoBehaviour
 
     public static int TownsFound()
     {
-        return hiddenTowns != null ? ((System.Array)hiddenTowns).Length : (int)0;
+        return hiddenTowns != null ? hiddenTowns.Length : 0;
     }
 
     public static bool IsTownUncovered(int i)
@@ -1145,9 +1145,9 @@ public partial class Player : MonoBehaviour
         else
         {
             int[] temp = hiddenTowns;
-            hiddenTowns = new int[((System.Array)temp).Length + 1];
+            hiddenTowns = new int[temp.Length + 1];
             int i = 0;
-            for (; i < ((System.Array)temp).Length; i++)
+            for (; i < temp.Length; i++)
                 hiddenTowns[i] = temp[i];
             hiddenTowns[i] = t;
             RaiseChangesCounter();
@@ -1428,9 +1428,9 @@ public partial class Player : MonoBehaviour
         else
         {
             int[] temp = towns;
-            towns = new int[((System.Array)temp).Length + 1];
+            towns = new int[temp.Length + 1];
             int i = 0;
-            for (; i < ((System.Array)temp).Length; i++)
+            for (; i < temp.Length; i++)
                 towns[i] = temp[i];
             towns[i] = t;
         }
@@ -1442,7 +1442,7 @@ public partial class Player : MonoBehaviour
     public static int GetRandomConqueredTown()
     {
         if (towns != null)
-            return towns[UnityEngine.Random.Range(0, ((System.Array)towns).Length)];
+            return towns[UnityEngine.Random.Range(0, towns.Length)];
         return (-1);
     }
 
@@ -1452,25 +1452,25 @@ public partial class Player : MonoBehaviour
     public static void RemoveTown(int t)
     {
         if (towns == null) return;
-        if (((System.Array)towns).Length == 1)
+        if (towns.Length == 1)
         {
-            if (towns[0] == t) towns = (null as int[]);
+            if (towns[0] == t) towns = null;
         }
         else
         {
             int idx = -1;
-            for (int i = 0; i < ((System.Array)towns).Length; i++)
+            for (int i = 0; i < towns.Length; i++)
                 if (towns[i] == t)
                 {
                     idx = i;
                     break;
                 }
             if (idx < 0) return;
-            towns[idx] = towns[((System.Array)towns).Length - 1];
+            towns[idx] = towns[towns.Length - 1];
             int[] temp = towns;
-            towns = new int[((System.Array)temp).Length - 1];
+            towns = new int[temp.Length - 1];
             int i2 = 0;
-            for (; i2 < ((System.Array)towns).Length; i2++)
+            for (; i2 < towns.Length; i2++)
                 towns[i2] = temp[i2];
         }
     }
@@ -1533,8 +1533,8 @@ public partial class Player : MonoBehaviour
     { // return previously selected ships
         if (lastActiveShip != null)
         {
-            for (int i = 0; i < ((System.Array)lastActiveShip).Length; i++)
-                if (manifest != null && i < ((System.Array)manifest).Length)
+            for (int i = 0; i < lastActiveShip.Length; i++)
+                if (manifest != null && i < manifest.Length)
                     manifest[i].activeShip = lastActiveShip[i];
             lastActiveShip = null;
         }
@@ -1592,7 +1592,7 @@ public partial class Player : MonoBehaviour
             {
                 go.SetActive(false);
             }
-            pos = gos[UnityEngine.Random.Range(0, ((System.Array)gos).Length)].transform.position;
+            pos = gos[UnityEngine.Random.Range(0, gos.Length)].transform.position;
         }
         else pos = Vector3.zero;
         pos.y = 0;
@@ -1612,7 +1612,7 @@ public partial class Player : MonoBehaviour
             {
                 go.SetActive(false);
             }
-            currSpawnShipBookPos = gos[UnityEngine.Random.Range(0, ((System.Array)gos).Length)].transform.position;
+            currSpawnShipBookPos = gos[UnityEngine.Random.Range(0, gos.Length)].transform.position;
             currSpawnShipBookPos.y = 0;
         }
 
@@ -1682,8 +1682,8 @@ public partial class Player : MonoBehaviour
                             const int rotAngle = 270;
 
                             Vector3 vector = m.ship.transform.localEulerAngles;
-                            float num3 = vector.y = rotAngle;
-                            Vector3 vector3 = m.ship.transform.localEulerAngles = vector;
+                            vector.y = rotAngle;
+                            m.ship.transform.localEulerAngles = vector;
 
                             m.ship.anchored = true;
                         }
@@ -1692,8 +1692,8 @@ public partial class Player : MonoBehaviour
                             const int rotAngle = 90;
 
                             Vector3 vector = m.ship.transform.localEulerAngles;
-                            float num3 = vector.y = rotAngle;
-                            Vector3 vector3 = m.ship.transform.localEulerAngles = vector;
+                            vector.y = rotAngle;
+                            m.ship.transform.localEulerAngles = vector;
 
 
                         }
@@ -1762,8 +1762,8 @@ public partial class Player : MonoBehaviour
             {
                 const int rotAngle = 270;
                 Vector3 vector = m.ship.transform.localEulerAngles;
-                float num3 = vector.y = rotAngle;
-                Vector3 vector3 = m.ship.transform.localEulerAngles = vector;
+                vector.y = rotAngle;
+                m.ship.transform.localEulerAngles = vector;
 
 
                 m.ship.anchored = true;
@@ -1884,8 +1884,8 @@ public partial class Player : MonoBehaviour
     {
         Manifest m = null;
         int i;
-        lastActiveShip = new bool[((System.Array)manifest).Length];
-        for (i = 0; i < ((System.Array)manifest).Length; i++)
+        lastActiveShip = new bool[manifest.Length];
+        for (i = 0; i < manifest.Length; i++)
         {
             lastActiveShip[i] = manifest[i].activeShip;
             manifest[i].activeShip = false;
@@ -1905,7 +1905,7 @@ public partial class Player : MonoBehaviour
         // localIndex points into GetShipsManifestsAvailableForMultiplayer, so that list must be
         // built the same way as the list the player picked from.
         for (i = 0; i < player.selectedShips.Count; i++)
-            if (player.selectedShips[i].localIndex < 0 || player.selectedShips[i].localIndex >= ((System.Array)multiAvailableShips).Length)
+            if (player.selectedShips[i].localIndex < 0 || player.selectedShips[i].localIndex >= multiAvailableShips.Length)
                 Debug.LogError("invalic localIndex");
             else
             {
@@ -2071,7 +2071,7 @@ public partial class Player : MonoBehaviour
         }
         bool b = false;
         if (m1 == null) b = true;
-        for (int i = 0; i < ((System.Array)manifest).Length; i++)
+        for (int i = 0; i < manifest.Length; i++)
         {
             if (!b)
             {
@@ -2082,7 +2082,7 @@ public partial class Player : MonoBehaviour
                 if (manifest[i].type == eManifest.ship || manifest[i].typeID == 0)
                     return manifest[i];
         }
-        for (int i = 0; i < ((System.Array)manifest).Length; i++)
+        for (int i = 0; i < manifest.Length; i++)
         {
             if (manifest[i] != null && !Boo.Lang.Runtime.RuntimeServices.EqualityOperator(manifest[i], m2) && manifest[i].area == area)
                 if (manifest[i].type == eManifest.ship || manifest[i].typeID == 0)
@@ -2105,7 +2105,7 @@ public partial class Player : MonoBehaviour
         }
         bool b = false;
         if (m1 == null) b = true;
-        for (int i = ((System.Array)manifest).Length - 1; i >= 0; i--)
+        for (int i = manifest.Length - 1; i >= 0; i--)
         {
             Manifest m = manifest[i];
             if (!b)
@@ -2117,7 +2117,7 @@ public partial class Player : MonoBehaviour
                 if (m.type == eManifest.ship || m.typeID == 0)
                     return m;
         }
-        for (int i = ((System.Array)manifest).Length - 1; i >= 0; i--)
+        for (int i = manifest.Length - 1; i >= 0; i--)
         {
             Manifest m = manifest[i];
             if (!Boo.Lang.Runtime.RuntimeServices.EqualityOperator(m, null) && !Boo.Lang.Runtime.RuntimeServices.EqualityOperator(m, m2) && m.area == area)
@@ -2279,7 +2279,7 @@ public partial class Player : MonoBehaviour
     {
         int[] temp = Map.GetFreeMissionLocationAround(area, 160);
         if (temp == null) return null;
-        int randomA = temp[UnityEngine.Random.Range(0, ((System.Array)temp).Length)];
+        int randomA = temp[UnityEngine.Random.Range(0, temp.Length)];
 
         Mission m = new Mission();
         m.Generate(randomA, mType);
@@ -2297,7 +2297,7 @@ public partial class Player : MonoBehaviour
 
         int[] temp = Map.GetFreeMissionLocationBetween(area, nextLocation.area);
         if (temp == null) return null;
-        int randomA = temp[UnityEngine.Random.Range(0, ((System.Array)temp).Length)];
+        int randomA = temp[UnityEngine.Random.Range(0, temp.Length)];
         tmpMission = new Mission();
         tmpMission.Generate(randomA, eMission.meetPirates);
         return tmpMission;
@@ -2311,7 +2311,7 @@ public partial class Player : MonoBehaviour
 
         int[] temp = Map.GetFreeMissionLocationBetween(area, nextLocation.area);
         if (temp == null) return;
-        int randomA = temp[UnityEngine.Random.Range(0, ((System.Array)temp).Length)];
+        int randomA = temp[UnityEngine.Random.Range(0, temp.Length)];
         tmpMission = new Mission();
         tmpMission.Generate(randomA, eMission.meetPatrol);
         tmpMission.party = nextLocation.party;
@@ -2324,7 +2324,7 @@ public partial class Player : MonoBehaviour
 
         int[] temp = Map.GetFreeMissionLocationBetween(area, nextLocation.area);
         if (temp == null) return;
-        int randomA = temp[UnityEngine.Random.Range(0, ((System.Array)temp).Length)];
+        int randomA = temp[UnityEngine.Random.Range(0, temp.Length)];
 
         tmpMission = new Mission();
         tmpMission.Generate(randomA, eMission.meetPatrol);
@@ -2339,7 +2339,7 @@ public partial class Player : MonoBehaviour
     {
         if (mis == null) return;
         if (task == 0) return;
-        for (int i = 0; i < ((System.Array)mis).Length; i++)
+        for (int i = 0; i < mis.Length; i++)
             if (!Boo.Lang.Runtime.RuntimeServices.EqualityOperator(mis[i], null))
                 mis[i] = null;
     }
@@ -2350,7 +2350,7 @@ public partial class Player : MonoBehaviour
     {
         if (mission == null) return;
         if (task == 6) return;
-        for (int i = 0; i < ((System.Array)mis).Length; i++)
+        for (int i = 0; i < mis.Length; i++)
             if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(mis[i], mission))
             {
                 mis[i] = null;
@@ -2382,7 +2382,7 @@ public partial class Player : MonoBehaviour
         if (mis == null)
             mis = new Mission[8];
 
-        for (int i = 0; i < ((System.Array)mis).Length; i++)
+        for (int i = 0; i < mis.Length; i++)
             if (mis[i] == null)
             {
                 mis[i] = mission;
@@ -2390,9 +2390,9 @@ public partial class Player : MonoBehaviour
             }
 
         Mission[] temp = mis;
-        mis = new Mission[((System.Array)temp).Length + 1];
+        mis = new Mission[temp.Length + 1];
         int i2 = 0;
-        for (; i2 < ((System.Array)temp).Length; i2++)
+        for (; i2 < temp.Length; i2++)
             mis[i2] = temp[i2];
         mis[i2] = mission;
     }
@@ -2417,7 +2417,7 @@ public partial class Player : MonoBehaviour
                 n++;
         Ship[] temp = new Ship[n];
         int j = 0;
-        for (int i = 0; i < ((System.Array)manifest).Length; i++)
+        for (int i = 0; i < manifest.Length; i++)
         {
             Manifest m = manifest[i];
             if (m != null && m.ship)
@@ -2442,7 +2442,7 @@ public partial class Player : MonoBehaviour
                 n++;
         Manifest[] temp = new Manifest[n];
         int j = 0;
-        for (int i = 0; i < ((System.Array)manifest).Length; i++)
+        for (int i = 0; i < manifest.Length; i++)
         {
             Manifest m = manifest[i];
             if (m != null && m.type == eManifest.ship && m.In(area) && m.activeShip)
@@ -2459,7 +2459,7 @@ public partial class Player : MonoBehaviour
                 n++;
         Manifest[] temp = new Manifest[n];
         int j = 0;
-        for (int i = 0; i < ((System.Array)manifest).Length; i++)
+        for (int i = 0; i < manifest.Length; i++)
         {
             Manifest m = manifest[i];
             if (m != null && m.type == eManifest.ship && m.In(a))
@@ -2514,7 +2514,7 @@ public partial class Player : MonoBehaviour
     /// </summary>
     public static Manifest FindManifestByUID(int uid)
     {
-        for (int i = 0; i < ((System.Array)manifest).Length; i++)
+        for (int i = 0; i < manifest.Length; i++)
             if (manifest[i].uid == uid)
                 return manifest[i];
         return null;
@@ -2564,7 +2564,7 @@ public partial class Player : MonoBehaviour
             removedShips = manifestsRemovedInMultiplayer;
             if (removedShips == null)
                 removedShips = new List<Manifest>();
-            for (i = 0; i < ((System.Array)manifest).Length; i++)
+            for (i = 0; i < manifest.Length; i++)
                 if (manifest[i] != null && manifest[i].ship)
                     removedShips.Add(manifest[i]);
 
@@ -3025,7 +3025,7 @@ public partial class Player : MonoBehaviour
     /// </summary>
     public static void ChangeShipOrder(Manifest m1, Manifest m2)
     {
-        for (int i = 0; i < ((System.Array)manifest).Length; i++)
+        for (int i = 0; i < manifest.Length; i++)
             if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(manifest[i], m1))
                 manifest[i] = m2;
             else if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(manifest[i], m2))
@@ -3334,7 +3334,7 @@ public partial class Player : MonoBehaviour
     public static bool HaveUsedFreeBonusItem(int id)
     {
         if (usedFreeBonusItems == null) return false;
-        for (int i = 0; i < ((System.Array)usedFreeBonusItems).Length; i++)
+        for (int i = 0; i < usedFreeBonusItems.Length; i++)
             if (usedFreeBonusItems[i] == id) return true;
         return false;
     }
@@ -3348,9 +3348,9 @@ public partial class Player : MonoBehaviour
         if (usedFreeBonusItems != null)
         {
             int[] temp = usedFreeBonusItems;
-            usedFreeBonusItems = new int[((System.Array)temp).Length + 1];
+            usedFreeBonusItems = new int[temp.Length + 1];
             i = 0;
-            for (; i < ((System.Array)temp).Length; i++)
+            for (; i < temp.Length; i++)
                 usedFreeBonusItems[i] = temp[i];
         }
         else usedFreeBonusItems = new int[1];
@@ -3432,14 +3432,14 @@ public partial class Player : MonoBehaviour
     /// </summary>
     public static Color GetCustomizedShipColor(int i)
     {
-        if (customizedShipColors != null && i >= 0 && i < ((System.Array)customizedShipColors).Length)
+        if (customizedShipColors != null && i >= 0 && i < customizedShipColors.Length)
             return customizedShipColors[i];
         return new Color(1.0f, 1.0f, 1.0f, 1.0f); // White
     }
 
     public static void SetCustomizedShipColor(int i, Color col)
     {
-        if (customizedShipColors != null && i >= 0 && i < ((System.Array)customizedShipColors).Length)
+        if (customizedShipColors != null && i >= 0 && i < customizedShipColors.Length)
         {
             customizedShipColors[i] = col;
             RaiseChangesCounter();
@@ -3452,7 +3452,7 @@ public partial class Player : MonoBehaviour
     public static bool IsNetBannedPlayerID(uint uid)
     {
         if (netBannedPlayersIDs == null) return false;
-        for (int i = 0; i < ((System.Array)netBannedPlayersIDs).Length; i++)
+        for (int i = 0; i < netBannedPlayersIDs.Length; i++)
             if (netBannedPlayersIDs[i] == uid) return true;
         return false;
     }
@@ -3464,19 +3464,19 @@ public partial class Player : MonoBehaviour
     {
         uint[] tempIDs = Player.netBannedPlayersIDs;
         string[] tempNames = Player.netBannedPlayersNames;
-        if (!Boo.Lang.Runtime.RuntimeServices.EqualityOperator(tempIDs, null)) Player.netBannedPlayersIDs = new uint[((System.Array)tempIDs).Length + 1];
+        if (!Boo.Lang.Runtime.RuntimeServices.EqualityOperator(tempIDs, null)) Player.netBannedPlayersIDs = new uint[tempIDs.Length + 1];
         else Player.netBannedPlayersIDs = new uint[1];
-        if (!Boo.Lang.Runtime.RuntimeServices.EqualityOperator(tempNames, null)) Player.netBannedPlayersNames = new string[((System.Array)tempNames).Length + 1];
+        if (!Boo.Lang.Runtime.RuntimeServices.EqualityOperator(tempNames, null)) Player.netBannedPlayersNames = new string[tempNames.Length + 1];
         else Player.netBannedPlayersNames = new string[1];
         int i;
         if (tempIDs != null)
-            for (i = 0; i < ((System.Array)tempIDs).Length; i++)
+            for (i = 0; i < tempIDs.Length; i++)
                 Player.netBannedPlayersIDs[i] = tempIDs[i];
         if (tempNames != null)
-            for (i = 0; i < ((System.Array)tempNames).Length; i++)
+            for (i = 0; i < tempNames.Length; i++)
                 Player.netBannedPlayersNames[i] = tempNames[i];
-        Player.netBannedPlayersIDs[((System.Array)Player.netBannedPlayersIDs).Length - 1] = uid;
-        Player.netBannedPlayersNames[((System.Array)Player.netBannedPlayersNames).Length - 1] = name;
+        Player.netBannedPlayersIDs[Player.netBannedPlayersIDs.Length - 1] = uid;
+        Player.netBannedPlayersNames[Player.netBannedPlayersNames.Length - 1] = name;
         RaiseChangesCounter();
         netBannedPlayersChanged = true;
     }
