@@ -267,21 +267,21 @@ public class Ship : MonoBehaviour
 	/// </summary>
 	public virtual void InitBatteries ()
 	{
-		Component[] o = gameObject.GetComponentsInChildren(typeof(CannonBattery));
+		Component[] found = gameObject.GetComponentsInChildren(typeof(CannonBattery));
 		battery = new CannonBattery[4];
-		if(o.Length != 3)
-			Debug.LogError("Ilosc baterii !=3 na " + gameObject.name + " " + o.Length);
-		foreach (CannonBattery b in o) {
+		if(found.Length != 3)
+			Debug.LogError("Ilosc baterii !=3 na " + gameObject.name + " " + found.Length);
+		foreach (CannonBattery b in found) {
 			battery[(int)b.dir] = b;
 		}
 		if(battery[0])
 		{
 			GameObject go = battery[0].gameObject;
-			GameObject o2 = (GameObject)Instantiate(go, go.transform.position, go.transform.rotation);
-			o2.transform.parent = go.transform.parent;
-			o2.name = "Battery_left";
+			GameObject leftBattery = (GameObject)Instantiate(go, go.transform.position, go.transform.rotation);
+			leftBattery.transform.parent = go.transform.parent;
+			leftBattery.name = "Battery_left";
 			
-			battery[1] = (CannonBattery)(o2.GetComponent(typeof(CannonBattery)));
+			battery[1] = (CannonBattery)(leftBattery.GetComponent(typeof(CannonBattery)));
 			battery[1].FlipX();
 		}
 		for(int i=0; i<4; i++)
@@ -523,9 +523,9 @@ public class Ship : MonoBehaviour
 			}
 		}
 
-		Component[] a = gameObject.transform.GetComponentsInChildren(typeof(Transform));
+		Component[] children = gameObject.transform.GetComponentsInChildren(typeof(Transform));
 
-		foreach (Component c in a) 
+		foreach (Component c in children) 
 		{			
 			if(c.gameObject.name == "Rig" || c.gameObject.GetComponent(typeof(RigElement)))
 			{
@@ -550,15 +550,15 @@ public class Ship : MonoBehaviour
 		}
 		
 		
-		Component[] s = gameObject.GetComponentsInChildren(typeof(Sail));
+		Component[] sails = gameObject.GetComponentsInChildren(typeof(Sail));
 
-		foreach (Sail s1 in s) 
+		foreach (Sail sail in sails) 
 		{
-			if(s1.gameObject.renderer != null)
-				if(s1.gameObject.renderer.material)
-					s1.gameObject.renderer.material.color = colors[6];
-			if(s1.materialNormal)
-				s1.materialNormal.color = colors[6];
+			if(sail.gameObject.renderer != null)
+				if(sail.gameObject.renderer.material)
+					sail.gameObject.renderer.material.color = colors[6];
+			if(sail.materialNormal)
+				sail.materialNormal.color = colors[6];
 		}
 		
 		return;
@@ -576,10 +576,10 @@ public class Ship : MonoBehaviour
 			cl[3] = hullForDestruction.material.GetColor("_Color4");
 		}
 		
-		Component[] a = gameObject.transform.GetComponentsInChildren(typeof(Transform));
+		Component[] children = gameObject.transform.GetComponentsInChildren(typeof(Transform));
 		
 		bool emptyRig = false;
-		foreach (Component c in a) 
+		foreach (Component c in children) 
 		{	
 			if(c.gameObject.name == "Rig" || c.gameObject.GetComponent(typeof(RigElement)))
 			{
@@ -608,14 +608,14 @@ public class Ship : MonoBehaviour
 		}
 		
 		
-		Component[] s = gameObject.GetComponentsInChildren(typeof(Sail));
+		Component[] sails = gameObject.GetComponentsInChildren(typeof(Sail));
 
-		foreach (Sail s1 in s) 
+		foreach (Sail sail in sails) 
 		{
-			if(s1.gameObject.renderer != null)
-				if(s1.gameObject.renderer.material)
+			if(sail.gameObject.renderer != null)
+				if(sail.gameObject.renderer.material)
 			{
-				cl[6] = s1.gameObject.renderer.material.color;
+				cl[6] = sail.gameObject.renderer.material.color;
 				break;
 			}
 		}
@@ -660,9 +660,9 @@ public class Ship : MonoBehaviour
 		int rigsWood = 0;
 		int yards = 0;
 		int sails = 0;
-		Component[] aa = gameObject.transform.GetComponentsInChildren(typeof(Transform));
+		Component[] children = gameObject.transform.GetComponentsInChildren(typeof(Transform));
 
-		foreach (Component c in aa) 
+		foreach (Component c in children) 
 		{	
 			RigElement re = (RigElement)c.gameObject.GetComponent(typeof(RigElement));
 			if(re != null && !c.gameObject.GetComponent(typeof(Sail)))
@@ -840,8 +840,8 @@ public class Ship : MonoBehaviour
 
 			if(anchored)
 			{
-				float A = Weather.windAngle + 180;
-				transform.localEulerAngles = new Vector3(transform.localEulerAngles.x, A, transform.localEulerAngles.z);
+				float headToWind = Weather.windAngle + 180;
+				transform.localEulerAngles = new Vector3(transform.localEulerAngles.x, headToWind, transform.localEulerAngles.z);
 				rigidbody.velocity = Vector3.zero;
 			}
 			else
@@ -943,21 +943,21 @@ public class Ship : MonoBehaviour
 				rigidbody.velocity = transform.forward*newSpeed;
 			}
 
-			float ttt;
+			float realTimeMul;
 			// Scales the sway phase by 1/timeScale so the rocking keeps real-time speed when game
 			// time is slowed; timeScale 0 freezes it.
 			if(Time.timeScale > 0)
-				ttt = 1/Time.timeScale;
+				realTimeMul = 1/Time.timeScale;
 			else
-				ttt = 0;
+				realTimeMul = 0;
 
 			// Roll decays quadratically, so large tilts settle faster than small ones.
 			pitch -= Mathf.Abs(pitch)*pitch*pitchMul*Time.deltaTime;
 
 			float turn = Vector3.Dot(Weather.windDir, transform.right)*GetSailArea() - turnSpeed*currentSpeed*0.01f;
-			pitch -= (turn*10 + (1-Mathf.Abs(turn))* (Mathf.Sin(timeOffset+Time.time*ttt)*4))*Time.deltaTime*5/sizeV.x;
+			pitch -= (turn*10 + (1-Mathf.Abs(turn))* (Mathf.Sin(timeOffset+Time.time*realTimeMul)*4))*Time.deltaTime*5/sizeV.x;
 
-			float p = Mathf.Sin(timeOffset+Time.time*ttt*0.82f + currentSpeed*0.01f) * pitchMul * 400 / Mathf.Max(sizeV.z, 18f);
+			float p = Mathf.Sin(timeOffset+Time.time*realTimeMul*0.82f + currentSpeed*0.01f) * pitchMul * 400 / Mathf.Max(sizeV.z, 18f);
 			
 			hull.localEulerAngles = new Vector3(p, hull.localEulerAngles.y, pitch);
 		}
@@ -1343,7 +1343,7 @@ public class Ship : MonoBehaviour
 			{
 				soundTime = Time.time;
 				Destroy(
-					(GameObject)Instantiate(screams, transform.position, Quaternion.identity)
+					Instantiate(screams, transform.position, Quaternion.identity)
 					, 2);
 			}
 		}
@@ -1437,7 +1437,7 @@ public class Ship : MonoBehaviour
 			dam = 1;
 		else
 			dam = 0;
-		return (float) (dam + d);
+		return dam + d;
 	}
 	
 	public virtual void HitHull (float damage, eParty byParty)
@@ -1455,18 +1455,18 @@ public class Ship : MonoBehaviour
 		// case anyway.
 		int side = Random.Range(0, 1);
 		Vector3 pp = (CannonBall.hitPos-transform.position).normalized;
-		float f = Vector3.Dot(transform.forward, pp);
-		float f2 = Vector3.Dot(transform.right, pp);
+		float forwardDot = Vector3.Dot(transform.forward, pp);
+		float rightDot = Vector3.Dot(transform.right, pp);
 		
 		// Hits near the bow or stern (cosine above 0.9, within about 26 degrees) go to battery
 		// slot 2 or 3, and other hits go to the right (0) or left (1) battery. The hull HP side
 		// below uses only the right-vector sign, though.
-		if(f > 0.9f)
+		if(forwardDot > 0.9f)
 			side = 2;
-		else if(f < -0.9f)
+		else if(forwardDot < -0.9f)
 			side = 3;
 
-		else if(f2 > 0)
+		else if(rightDot > 0)
 			side = 0;
 		else
 			side = 1;		
@@ -1476,7 +1476,7 @@ public class Ship : MonoBehaviour
 		if(!isMultiplayer && battery[side] && Random.Range(0, 100) < 7)
 				HitBatteryCannons(side, byParty);
 		
-		if(f2 > 0)
+		if(rightDot > 0)
 		{
 			if(!isMultiplayer && party != Player.party)
 				Player.missionDamage += (int)Mathf.Min(manifest.hull, damage);
@@ -1574,7 +1574,6 @@ public class Ship : MonoBehaviour
 
 	public virtual void RepairCannons(int val)
 	{
-		ShipDataElement SD = ShipData.Get(manifest.typeID);
 		while(val > 0)
 		{
 			bool finishedOneRepair = false;
@@ -1636,7 +1635,7 @@ public class Ship : MonoBehaviour
 		// to the side it rolls toward.
 		Vector3 pos = transform.position + transform.forward*currentSpeed*3 - transform.right*3*sinkingRotation;
 		pos.y = 0.5f;
-		Destroy((GameObject) Instantiate(sinkingFX, pos, transform.rotation), 30);
+		Destroy(Instantiate(sinkingFX, pos, transform.rotation), 30);
 
 		if(!MultiplayerGame.instance)
 			StartCoroutine(CreateCargo(transform.position + transform.forward*5 + transform.right * 2 * sinkingRotation, 6.0f));
@@ -2101,13 +2100,12 @@ public class Ship : MonoBehaviour
 		{
 			netSetHP = false;
 
-			int temp = (int)netHitByParty;
 			res += ","+manifest.crew+
 				","+manifest.hull+
 					","+manifest.hullLeft+
 					","+manifest.sail+
 					","+manifest.sailBack+
-					","+temp;
+					","+(int)netHitByParty;
 
 			netHitByParty = eParty.num;
 		}
@@ -2170,12 +2168,12 @@ public class Ship : MonoBehaviour
 		string[] bitsList = bitsStr.Split(' ');
 		uint mask = 1;
 
-		for(int _i = 0; _i < bitsList.Length; _i++)
+		for(int i = 0; i < bitsList.Length; i++)
 		{
-			uint bits = uint.Parse(bitsList[_i]);
-			for(int _j = 0; _j < 32; _j++)
-				if((bits & (mask << _j)) != 0)
-					cannonsIdx.Add(_i*32 + _j);
+			uint bits = uint.Parse(bitsList[i]);
+			for(int j = 0; j < 32; j++)
+				if((bits & (mask << j)) != 0)
+					cannonsIdx.Add(i*32 + j);
 		}
 
 		return cannonsIdx;
@@ -2223,7 +2221,7 @@ public class Ship : MonoBehaviour
 
 		int dir = int.Parse(s[1]);
 		int netAmmo = int.Parse(s[2]);
-		int f = int.Parse(s[3]);
+		int fired = int.Parse(s[3]);
 
 		//decode the bitset used to transmit the list of cannons that shot
 		List<int> netFireCannons = GetNetFireCannons(s[4]);
@@ -2234,7 +2232,7 @@ public class Ship : MonoBehaviour
 		// Only the master applies damage (see Hit); here the remote shot is only replayed
 		// visually. The bounds check guards against a bad direction index in the packet.
 		if(battery != null && dir >= 0 && dir < battery.Length && battery[dir])
-			if(f > 0)
+			if(fired > 0)
 			battery[dir].NetFire(netFireCannons, netAmmo, dbl > 0);
 		if(mort != 0 && mortar)
 		{
