@@ -768,7 +768,7 @@ public class ShipControl : MonoBehaviour
 
 	public IEnumerator UpdatePlayerAndEnemyInfo()
 	{
-		string[] t = new string[] { Trl.Get("tSail") + " ",
+		string[] labels = new string[] { Trl.Get("tSail") + " ",
 			Trl.Get("tCrew") + " ",
 			Trl.Get("tHull") + " ",
 			Trl.Get("tDistance") + " ",
@@ -784,7 +784,7 @@ public class ShipControl : MonoBehaviour
 			// Polling runs about twice a second instead of every frame, because building these
 			// strings is slow.
 			yield return new WaitForSeconds(0.42f);
-			int i;
+			int yards;
 			Manifest m = null;
 			if (ship)
 			{
@@ -804,25 +804,25 @@ public class ShipControl : MonoBehaviour
 						m = enemy.manifest;
 						// The distance in world units is multiplied by 1.0936133 to show it in
 						// yards. For example, 100 units shows as 109.
-						i = (int)((enemy.transform.position - ship.transform.position).magnitude * 1.0936133f);
+						yards = (int)((enemy.transform.position - ship.transform.position).magnitude * 1.0936133f);
 						if (ShipData.IsCargo(m.typeID))
 						{
 							infoLuneta.text = ShipData.GetTypeName(m.typeID) + "\n";
-							infoLuneta.text += t[3] + i + " " + t[4] + "\n";
+							infoLuneta.text += labels[3] + yards + " " + labels[4] + "\n";
 						}
 						else
 						{
 							infoLuneta.text = m.myName + "\n" + ShipData.GetTypeName(m.typeID) + "\n\n";
-							infoLuneta.text += t[3] + i + " " + t[4] + "\n";
-							infoLuneta.text += t[5] + enemy.GetSpeedKNString() + " kn\n\n";
-							infoLuneta.text += t[0] + m.sail + " + " + m.sailBack + "\n";
-							infoLuneta.text += t[1] + m.crew + "\n";
-							infoLuneta.text += t[2] + m.hullLeft + " + " + m.hull;
+							infoLuneta.text += labels[3] + yards + " " + labels[4] + "\n";
+							infoLuneta.text += labels[5] + enemy.GetSpeedKNString() + " kn\n\n";
+							infoLuneta.text += labels[0] + m.sail + " + " + m.sailBack + "\n";
+							infoLuneta.text += labels[1] + m.crew + "\n";
+							infoLuneta.text += labels[2] + m.hullLeft + " + " + m.hull;
 							if (enemy.party != eParty.player && !MultiplayerGame.instance && enemy.manifest.crew > 0)
 							{
-								infoLuneta.text += "\n\n" + t[6] + "\n" + Trl.Get("tCaptainRank" + enemy.rank);
+								infoLuneta.text += "\n\n" + labels[6] + "\n" + Trl.Get("tCaptainRank" + enemy.rank);
 								if (enemy.rank > 0)
-									infoLuneta.text += "\n" + t[7] + (enemy.rank * 12) + "%\n" + t[8] + (enemy.rank * 5) + "%";
+									infoLuneta.text += "\n" + labels[7] + (enemy.rank * 12) + "%\n" + labels[8] + (enemy.rank * 5) + "%";
 							}
 						}
 					}
@@ -1372,36 +1372,36 @@ public class ShipControl : MonoBehaviour
 	public bool CastFire(batteryDirection d)
 	{
 		Vector3 dir = Vector3.zero;
-		Vector3 pos2 = Vector3.zero;
+		Vector3 startOffset = Vector3.zero;
 		Vector3 pos = ship.transform.position;
-		int br = 2;
+		int radius = 2;
 		if (d == batteryDirection.right)
 		{
 			dir = ship.transform.right;
-			pos2 = ship.transform.right * (ship.sizeV.x * 0.6f + br);
+			startOffset = ship.transform.right * (ship.sizeV.x * 0.6f + radius);
 		}
 		else if (d == batteryDirection.left)
 		{
 			dir = -ship.transform.right;
-			pos2 = ship.transform.right * (ship.sizeV.x * -0.6f - br);
+			startOffset = ship.transform.right * (ship.sizeV.x * -0.6f - radius);
 		}
 		else if (d == batteryDirection.front)
 		{
-			br = 1;
+			radius = 1;
 			dir = ship.transform.forward;
-			pos2 = ship.transform.forward * (ship.sizeV.z * 0.6f + br);
+			startOffset = ship.transform.forward * (ship.sizeV.z * 0.6f + radius);
 		}
 		else if (d == batteryDirection.back)
 		{
-			br = 1;
+			radius = 1;
 			dir = -ship.transform.forward;
-			pos2 = ship.transform.forward * (ship.sizeV.z * -0.6f - br);
+			startOffset = ship.transform.forward * (ship.sizeV.z * -0.6f - radius);
 		}
 		RaycastHit hit;
 		// The sphere cast starts just outside the hull (60% of the ship's half-extent plus the
 		// radius) so it cannot hit the firing ship's own colliders, and it reaches only as far as
 		// the battery's range. The ray radius is 2 for the sides and 1 for the bow and stern.
-		if (Physics.SphereCast(pos + pos2, br, dir, out hit, battery.GetRange(), layerMask))
+		if (Physics.SphereCast(pos + startOffset, radius, dir, out hit, battery.GetRange(), layerMask))
 		{
 			// A hit counts only when the collider sits two levels below a Ship component, so
 			// colliders of other objects on the mask are ignored.
@@ -1409,11 +1409,11 @@ public class ShipControl : MonoBehaviour
 			if (hit.collider.transform.parent.parent)
 			if (hit.collider.transform.parent.parent.GetComponent<Ship>())
 			{
-				Ship oth = hit.collider.transform.parent.parent.GetComponent<Ship>();
+				Ship target = hit.collider.transform.parent.parent.GetComponent<Ship>();
 				// In multiplayer the parties must also be enemies by the game's own rules. In both
 				// modes the target must belong to another party and must not show a white flag.
-				if (!MultiplayerGame.instance || MultiplayerGame.instance.ArePartiesEnemies(ship.party, oth.party))
-				if (oth.party != ship.party && oth.party != eParty.whiteFlag)
+				if (!MultiplayerGame.instance || MultiplayerGame.instance.ArePartiesEnemies(ship.party, target.party))
+				if (target.party != ship.party && target.party != eParty.whiteFlag)
 				{
 					return true;
 				}
