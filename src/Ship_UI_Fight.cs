@@ -1,5 +1,4 @@
 using System;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 /// <summary>
@@ -38,14 +37,14 @@ public class Ship_UI_Fight : MonoBehaviour
 			float turnStep = Time.deltaTime * 10;
 			myShip.transform.Rotate(0, -facing * turnStep, 0);
 			aShip.transform.Rotate(0, facing * turnStep, 0);
-			Vector3 vector = aShip.transform.position - myShip.transform.position;
-			float sqrMagnitude = vector.sqrMagnitude;
+			Vector3 gap = aShip.transform.position - myShip.transform.position;
+			float sqrMagnitude = gap.sqrMagnitude;
 			// Squared distances are compared so no square root is needed.
 			if (sqrMagnitude > this.fightDist * this.fightDist)
 			{
 				// Each frame moves both ships toward each other by one fourteenth of the gap.
-				myShip.PushTo(vector / 14f);
-				aShip.PushTo(-vector / 14f);
+				myShip.PushTo(gap / 14f);
+				aShip.PushTo(-gap / 14f);
 			}
 		}
 	}
@@ -63,14 +62,14 @@ public class Ship_UI_Fight : MonoBehaviour
 				this.time = Time.time + 2f;
 				this.falconet--;
 				aShip.HitCrewDirect(damage, myShip.party);
-				this.state.text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(Trl.Get("tFireFalconet"), " "), damage);
+				this.state.text = Trl.Get("tFireFalconet") + " " + damage;
 			}
 			else if (this.falconetEnemy > 0)
 			{
 				this.time = Time.time + 2f;
 				this.falconetEnemy--;
 				myShip.HitCrewDirect(damage, myShip.party);
-				this.state.text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(Trl.Get("tEnemyFireFalconet"), " "), damage);
+				this.state.text = Trl.Get("tEnemyFireFalconet") + " " + damage;
 			}
 			else
 			{
@@ -85,7 +84,7 @@ public class Ship_UI_Fight : MonoBehaviour
 					{
 						damage++;
 					}
-					this.state.text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(Trl.Get("tEnemyFire"), " "), damage);
+					this.state.text = Trl.Get("tEnemyFire") + " " + damage;
 					myShip.HitCrewDirect(damage, myShip.party);
 				}
 				else
@@ -107,7 +106,7 @@ public class Ship_UI_Fight : MonoBehaviour
 					{
 						damage++;
 					}
-					this.state.text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(Trl.Get("tWeFire"), " "), damage);
+					this.state.text = Trl.Get("tWeFire") + " " + damage;
 					aShip.HitCrewDirect(damage, myShip.party);
 				}
 				this.enemyTurn = !this.enemyTurn;
@@ -177,7 +176,7 @@ public class Ship_UI_Fight : MonoBehaviour
 			int enemyCrewCount = this.aShip.GetCrewCount();
 			// The AI boards only a clearly stronger crew. Against our 60, an enemy crew of 100
 			// qualifies because 100 > 90.
-			if ((float)enemyCrewCount > (float)crewCount * 1.5f || enemyCrewCount > crewCount + 50)
+			if (enemyCrewCount > crewCount * 1.5f || enemyCrewCount > crewCount + 50)
 			{
 				this.StartFight();
 			}
@@ -233,9 +232,9 @@ public class Ship_UI_Fight : MonoBehaviour
 				}
 				if (Ship_UI_Fight.fireOnWater)
 				{
-					GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Ship_UI_Fight.fireOnWater, this.aShip.transform.position, Quaternion.identity);
-					gameObject.SetActive(true);
-					UnityEngine.Object.Destroy(gameObject, 300);
+					GameObject fire = (GameObject)UnityEngine.Object.Instantiate(Ship_UI_Fight.fireOnWater, this.aShip.transform.position, Quaternion.identity);
+					fire.SetActive(true);
+					UnityEngine.Object.Destroy(fire, 300);
 				}
 				this.aShip.HitHull(5000, eParty.player);
 				Mission_UI.MessageBox("tGhostShipDisease", false, null);
@@ -294,26 +293,26 @@ public class Ship_UI_Fight : MonoBehaviour
 	public virtual void UpdateText()
 	{
 		Manifest manifest = myShip.manifest;
-		this.name1.text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(Trl.Get("tYourShip"), "\n"), this.StatusText(manifest));
+		this.name1.text = Trl.Get("tYourShip") + "\n" + this.StatusText(manifest);
 		this.crew1.gameObject.SetActive(true);
 		this.crew1.text = this.CrewText(manifest);
 		manifest = this.aShip.manifest;
 		this.crew2.gameObject.SetActive(true);
 		this.crew2.text = this.CrewText(manifest);
-		this.name2.text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(Trl.Get("tEnemyShip"), "\n"), this.StatusText(manifest));
+		this.name2.text = Trl.Get("tEnemyShip") + "\n" + this.StatusText(manifest);
 	}
 
 	public virtual string CrewText(Manifest m)
 	{
 		int minCrew = ShipData.GetMinCrew(m.typeID);
 		// Shows the crew above the type's minimum, which can be negative.
-		return RuntimeServices.op_Addition(string.Empty, m.crew - minCrew);
+		return string.Empty + (m.crew - minCrew);
 	}
 
 	public virtual string CrewTextEnemy(Manifest m)
 	{
 		int minCrew = ShipData.GetMinCrew(m.typeID);
-		return RuntimeServices.op_Addition(string.Empty, m.crew - minCrew);
+		return string.Empty + (m.crew - minCrew);
 	}
 
 	public virtual string StatusText(Manifest m)
