@@ -52,7 +52,7 @@ public class CannonBall : MonoBehaviour
     {
         var pos = this.transform.position;
         pos.y = 0.3f;
-        UnityEngine.Object.Destroy(UnityEngine.Object.Instantiate(waterExpl, pos, Quaternion.identity) as GameObject, 2.9f);
+        UnityEngine.Object.Destroy(UnityEngine.Object.Instantiate(waterExpl, pos, Quaternion.identity), 2.9f);
         UnityEngine.Object.Destroy(this.gameObject);
     }
 

@@ -21,7 +21,7 @@ public class CannonBall_Mortar : MonoBehaviour
     public virtual void Start()
     {
         // Moves the spawn point 5 units ahead before launch, at 45 units per second.
-        this.transform.position = this.transform.position + this.transform.forward * (float) 5;
+        this.transform.position = this.transform.position + this.transform.forward * 5;
         this.rigidbody.velocity = this.transform.forward * 45;
         this.transform.LookAt(CameraMovement.t);
     }
@@ -40,7 +40,7 @@ public class CannonBall_Mortar : MonoBehaviour
     {
         var pos = this.transform.position;
         pos.y = 0.3f;
-        UnityEngine.Object.Destroy(UnityEngine.Object.Instantiate(waterExpl, pos, Quaternion.identity) as GameObject, 2.9f);
+        UnityEngine.Object.Destroy(UnityEngine.Object.Instantiate(waterExpl, pos, Quaternion.identity), 2.9f);
         UnityEngine.Object.Destroy(this.gameObject);
     }
 

@@ -33,7 +33,7 @@ public class CannonFort : MonoBehaviour {
         renderer.enabled = true;
 			
         if (!cannonExpl) cannonExpl = (GameObject)Resources.Load("ExplCannon");
-        Destroy( (GameObject)Instantiate(cannonExpl, this.transform.position + Vector3.up, transform.rotation), 5 );
+        Destroy( Instantiate(cannonExpl, this.transform.position + Vector3.up, transform.rotation), 5 );
 		UnityEngine.Object.Destroy( gameObject );
 	}
 	
@@ -62,7 +62,7 @@ public class CannonFort : MonoBehaviour {
 	  	 	Quaternion rot = Quaternion.LookRotation(target.transform.position - transform.position + addPos); 
 			
 			Instantiate(ammoPrefab, pos.position, rot);
-			Destroy ( (GameObject)Instantiate(shootDistant, pos.position, rot), 11 );
+			Destroy ( Instantiate(shootDistant, pos.position, rot), 11 );
 			if (Player.area < 99) 
 			 yield return new WaitForSeconds(UnityEngine.Random.Range(7f, 12f));
 			else
