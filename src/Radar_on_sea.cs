@@ -61,11 +61,8 @@ using UnityEngine;
 
 			if(fort && fort.IsAlive())
 			{
-				int n;
 				// Prefab 4 is the fort icon, so prefab needs at least 5 entries.
-				n = 4;
-
-				GameObject go = (GameObject)GameObject.Instantiate(prefab[n], transform.position, Quaternion.identity);
+				GameObject go = (GameObject)GameObject.Instantiate(prefab[4], transform.position, Quaternion.identity);
 				go.SetActive(true);
 				go.transform.parent = transform;
 
@@ -131,10 +128,9 @@ using UnityEngine;
 				// the ring.
 				t.position = t.position + t.forward * lengths;
 				
-				int n = 90;
 				Vector3 r = t.localEulerAngles;
 				// x is set to 90 after LookAt to lay the icon flat on the sea.
-				r.x = n;
+				r.x = 90;
 				t.localEulerAngles = r;
 			}
 		}
@@ -167,9 +163,8 @@ using UnityEngine;
 
 			t.position = t.position + t.forward * 20;
 			
-			int n = 90;
 			Vector3 r = t.localEulerAngles;
-			r.x = n;
+			r.x = 90;
 			t.localEulerAngles = r;
 		}
 	}
