@@ -33,16 +33,16 @@ public class Boat : MonoBehaviour
 			// remain.
 			if (ship.manifest.hull < 1 || (ship.manifest.hullLeft < 1 && ship.manifest.crew > 3))
 			{
-				var ran = Random.Range(2, 5);
+				var crewLost = Random.Range(2, 5);
 				// The 2 to 4 crew removed matches the FloatingBoat prefab number loaded.
-				ship.manifest.crew -= ran;
+				ship.manifest.crew -= crewLost;
 
-				var obj = Resources.Load("FloatingBoat" + ran);
+				var boatPrefab = Resources.Load("FloatingBoat" + crewLost);
 				var pos = ship.transform.position + ship.transform.right * 10;
 				pos.y = 0;
 
-				if (obj)
-					Instantiate(obj, pos, Quaternion.identity);
+				if (boatPrefab)
+					Instantiate(boatPrefab, pos, Quaternion.identity);
 
 				Destroy(this.gameObject);
 			}

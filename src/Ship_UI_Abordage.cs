@@ -153,9 +153,9 @@ public virtual void Update() {
 
         circle.gameObject.SetActive(true);
         // The circle scale assumes a base model 30 units across, so a range of 30 gives scale 1.
-        float size6 = size / 30.0f;
+        float circleScale = size / 30.0f;
         circle.position   = aShip.transform.position;
-        circle.localScale = new Vector3( size6, 1.0f, size6 );                  // update abordage circle
+        circle.localScale = new Vector3( circleScale, 1.0f, circleScale );                  // update abordage circle
 
         // The button appears only inside the range and below speed 3.
         if (distance < size && s.GetSpeed() < 3) {
