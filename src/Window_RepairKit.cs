@@ -35,7 +35,7 @@ public class Window_RepairKit : MonoBehaviour
 		text[2].text = m.hold.GetCount(eCargo.sailCloth).ToString();
 		text[4].text = m.hold.GetCount(eCargo.cannon).ToString();
 		text[6].text = Player.special.GetRepairKitCount().ToString();
-		if ((bool)MultiplayerGame.instance && ship.usedWoodCraft >= MultiplayerConfig.maxUsedRepairWoodCraft)
+		if (MultiplayerGame.instance && ship.usedWoodCraft >= MultiplayerConfig.maxUsedRepairWoodCraft)
 		{
 			text[1].text = Trl.GetFormat("tRepairsWoodUsedLimitInMultiplayerGame", MultiplayerConfig.maxUsedRepairWoodCraft.ToString());
 		}
@@ -47,7 +47,7 @@ public class Window_RepairKit : MonoBehaviour
 		{
 			text[1].text = Trl.Get("tRepairsWoodNo");
 		}
-		if ((bool)MultiplayerGame.instance && ship.usedSailCraft >= MultiplayerConfig.maxUsedRepairSailCraft)
+		if (MultiplayerGame.instance && ship.usedSailCraft >= MultiplayerConfig.maxUsedRepairSailCraft)
 		{
 			text[3].text = Trl.GetFormat("tRepairsSailUsedLimitInMultiplayerGame", MultiplayerConfig.maxUsedRepairSailCraft.ToString());
 		}
@@ -67,7 +67,7 @@ public class Window_RepairKit : MonoBehaviour
 		{
 			text[5].text = Trl.Get("tRepairsCannonNo");
 		}
-		if ((bool)MultiplayerGame.instance && ship.usedRepairKits >= MultiplayerConfig.maxUsedRepairKits)
+		if (MultiplayerGame.instance && ship.usedRepairKits >= MultiplayerConfig.maxUsedRepairKits)
 		{
 			text[7].text = Trl.GetFormat("tRepairsRapairKitUsedLimitInMultiplayerGame", MultiplayerConfig.maxUsedRepairKits.ToString());
 		}
@@ -84,7 +84,7 @@ public class Window_RepairKit : MonoBehaviour
 	public virtual void RepairNow()
 	{
 		Ship ship = ShipControl.GetShip();
-		if (ship.manifest.hull >= 1 && ship.manifest.hullLeft >= 1 && Player.special.GetRepairKitCount() >= 1 && (!(bool)MultiplayerGame.instance || ship.usedRepairKits < MultiplayerConfig.maxUsedRepairKits))
+		if (ship.manifest.hull >= 1 && ship.manifest.hullLeft >= 1 && Player.special.GetRepairKitCount() >= 1 && (!MultiplayerGame.instance || ship.usedRepairKits < MultiplayerConfig.maxUsedRepairKits))
 		{
 			float condition = ship.HullCondition(right: true) + ship.HullCondition(right: false) + ship.SailConditionFront() + ship.SailConditionBack();
 			// Four conditions that are each at most 1 would sum to 4; below 3.95 means enough
@@ -93,7 +93,7 @@ public class Window_RepairKit : MonoBehaviour
 			{
 				Player.special.AddRepairKit(-1);
 				ship.usedRepairKits++;
-				if ((bool)MultiplayerGame.instance)
+				if (MultiplayerGame.instance)
 				{
 					MultiplayerGame.instance.OnUsedRepairKit(ship);
 				}
@@ -111,7 +111,7 @@ public class Window_RepairKit : MonoBehaviour
 	{
 		// The wood, the upgrade, a living hull and, in multiplayer, the per-ship wood limit are
 		// all required.
-		if ((bool)ship && Player.upgrade.Has(19) && m.hold.GetCount(eCargo.wood) >= 1 && ship.manifest.hull >= 1 && ship.manifest.hullLeft >= 1 && (!(bool)MultiplayerGame.instance || ship.usedWoodCraft < MultiplayerConfig.maxUsedRepairWoodCraft))
+		if (ship && Player.upgrade.Has(19) && m.hold.GetCount(eCargo.wood) >= 1 && ship.manifest.hull >= 1 && ship.manifest.hullLeft >= 1 && (!MultiplayerGame.instance || ship.usedWoodCraft < MultiplayerConfig.maxUsedRepairWoodCraft))
 		{
 			float frontCondition = ship.HullCondition(right: true);
 			float backCondition = ship.HullCondition(right: false);
@@ -120,7 +120,7 @@ public class Window_RepairKit : MonoBehaviour
 				// The counter and the multiplayer report happen before the wood is taken; each use
 				// costs exactly one wood.
 				ship.usedWoodCraft++;
-				if ((bool)MultiplayerGame.instance)
+				if (MultiplayerGame.instance)
 				{
 					MultiplayerGame.instance.OnUsedRepairWoodCraft(ship);
 				}
@@ -147,14 +147,14 @@ public class Window_RepairKit : MonoBehaviour
 
 	public virtual void RepairSail()
 	{
-		if ((bool)ship && Player.upgrade.Has(20) && m.hold.GetCount(eCargo.sailCloth) >= 1 && ship.manifest.hull >= 1 && ship.manifest.hullLeft >= 1 && (!(bool)MultiplayerGame.instance || ship.usedSailCraft < MultiplayerConfig.maxUsedRepairSailCraft))
+		if (ship && Player.upgrade.Has(20) && m.hold.GetCount(eCargo.sailCloth) >= 1 && ship.manifest.hull >= 1 && ship.manifest.hullLeft >= 1 && (!MultiplayerGame.instance || ship.usedSailCraft < MultiplayerConfig.maxUsedRepairSailCraft))
 		{
 			float frontCondition = ship.SailConditionFront();
 			float backCondition = ship.SailConditionBack();
 			if (frontCondition < 1f || backCondition < 1f)
 			{
 				ship.usedSailCraft++;
-				if ((bool)MultiplayerGame.instance)
+				if (MultiplayerGame.instance)
 				{
 					MultiplayerGame.instance.OnUsedRepairSailCraft(ship);
 				}
@@ -181,7 +181,7 @@ public class Window_RepairKit : MonoBehaviour
 	public virtual void MountCannon()
 	{
 		// Mounting cannons has no multiplayer use limit, unlike the other repairs.
-		if ((bool)ship && Player.upgrade.Has(21) && m.hold.GetCount(eCargo.cannon) >= 1 && ship.manifest.hull >= 1 && ship.manifest.hullLeft >= 1)
+		if (ship && Player.upgrade.Has(21) && m.hold.GetCount(eCargo.cannon) >= 1 && ship.manifest.hull >= 1 && ship.manifest.hullLeft >= 1)
 		{
 			ShipDataElement shipDataElement = ShipData.Get(m.typeID);
 			bool hasGunUpgrade1 = m.upgrade.Has(26);
