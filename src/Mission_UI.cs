@@ -124,7 +124,7 @@ public class Mission_UI : UnityEngine.MonoBehaviour
 		// returns early on the zero length.
 		if (!MultiplayerGame.instance) {
 			int i = 0;
-			while (i < ((Array)chatLines).Length) {
+			while (i < chatLines.Length) {
 				UnityEngine.Object.Destroy(chatLines[i].gameObject);
 				i++;
 			}
@@ -136,10 +136,10 @@ public class Mission_UI : UnityEngine.MonoBehaviour
 			if (freeBonusItemText)
 				freeBonusItemText.text = Trl.GetFormat("tIAPGetFreeBonusItemMessage", Trl.Get("tName_" + GameIAPShop.GetSkuForTrl(item)));
 			if (freeBonusItemIcon && iapShopScript) {
-				var isi = iapShopScript.gameCallbacks.FindIAPShopItemFromSku(item);
-				if (isi != null)
-					if (isi.iconMaterial && freeBonusItemIcon.renderer)
-						freeBonusItemIcon.renderer.material = isi.iconMaterial;
+				var shopItem = iapShopScript.gameCallbacks.FindIAPShopItemFromSku(item);
+				if (shopItem != null)
+					if (shopItem.iconMaterial && freeBonusItemIcon.renderer)
+						freeBonusItemIcon.renderer.material = shopItem.iconMaterial;
 			}
 		}
 		startTime = UnityEngine.Time.time;
@@ -147,9 +147,9 @@ public class Mission_UI : UnityEngine.MonoBehaviour
 		if (captureAndSaveInstance)
 			captureAndSave = captureAndSaveInstance.gameObject;
 		else {
-			var c = UnityEngine.Resources.Load("CaptureAndSave/CaptureAndSave");
-			if (c) {
-				captureAndSave = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(c, UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity);
+			var prefab = UnityEngine.Resources.Load("CaptureAndSave/CaptureAndSave");
+			if (prefab) {
+				captureAndSave = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(prefab, UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity);
 				if (captureAndSave)
 					if (captureAndSave.GetComponent(typeof(CaptureAndSave)))
 						((CaptureAndSave)captureAndSave.GetComponent(typeof(CaptureAndSave))).FILENAME_PREFIX = "ThePirate_Screenshot";
@@ -255,8 +255,7 @@ public class Mission_UI : UnityEngine.MonoBehaviour
 
 	public virtual void OnClickRewardForViewAds()
 	{
-		string t = null;
-		t = Trl.GetFormat("tMessageRewardForViewAds_video", GameIAPShop.GetWatchRewardVideoAdGold().ToString());
+		string t = Trl.GetFormat("tMessageRewardForViewAds_video", GameIAPShop.GetWatchRewardVideoAdGold().ToString());
 		MessageBoxNoTranslate(t, true, new BoolCallback(OnResultRewardForViewAds));
 	}
 
@@ -336,15 +335,15 @@ public class Mission_UI : UnityEngine.MonoBehaviour
 		// On defeat, the victory gold, the score and the victory labels are dimmed by halving
 		// their alpha, e.g. 1.0 to 0.5.
 		if (!victory) {
-			var c1 = inst.MultiplayerFinishMissionTexts[9].color.a / 2;
-			var color1 = inst.MultiplayerFinishMissionTexts[9].color;
-			color1.a = c1;
-			inst.MultiplayerFinishMissionTexts[9].color = color1;
-			var c2 = inst.MultiplayerFinishMissionTexts[12].color.a / 2;
-			var color2 = inst.MultiplayerFinishMissionTexts[12].color;
-			color2.a = c2;
-			inst.MultiplayerFinishMissionTexts[12].color = color2;
-			for (int i = 0; i < ((Array)inst.MultiplayerFinishMissionVictoryLabels).Length; i++) {
+			var goldAlpha = inst.MultiplayerFinishMissionTexts[9].color.a / 2;
+			var goldColor = inst.MultiplayerFinishMissionTexts[9].color;
+			goldColor.a = goldAlpha;
+			inst.MultiplayerFinishMissionTexts[9].color = goldColor;
+			var scoreAlpha = inst.MultiplayerFinishMissionTexts[12].color.a / 2;
+			var scoreColor = inst.MultiplayerFinishMissionTexts[12].color;
+			scoreColor.a = scoreAlpha;
+			inst.MultiplayerFinishMissionTexts[12].color = scoreColor;
+			for (int i = 0; i < inst.MultiplayerFinishMissionVictoryLabels.Length; i++) {
 				var c = inst.MultiplayerFinishMissionVictoryLabels[i].color.a / 2;
 				var color = inst.MultiplayerFinishMissionVictoryLabels[i].color;
 				color.a = c;
@@ -419,9 +418,8 @@ public class Mission_UI : UnityEngine.MonoBehaviour
 			if (blinkMultiplayerFinishMissionRevange == 0)
 				blinkMultiplayerFinishMissionRevange = UnityEngine.Time.time + 0.8f;
 			if (UnityEngine.Time.time > blinkMultiplayerFinishMissionRevange) {
-				var show = default(bool);
 				MultiplayerFinishButtonRevengeText.gameObject.renderer.enabled = !MultiplayerFinishButtonRevengeText.gameObject.renderer.enabled;
-				show = MultiplayerFinishButtonRevengeText.gameObject.renderer.enabled;
+				var show = MultiplayerFinishButtonRevengeText.gameObject.renderer.enabled;
 				blinkMultiplayerFinishMissionRevange = UnityEngine.Time.time + ((!show) ? 0.5f : 0.8f);
 			}
 		}
@@ -480,7 +478,7 @@ public class Mission_UI : UnityEngine.MonoBehaviour
 	/// </summary>
 	public static bool IsMapAvailable()
 	{
-		return (inst.mapButton.activeSelf && !inst.noMapButton.activeSelf && !inst.noMapPortButton.activeSelf) ? true : false;
+		return inst.mapButton.activeSelf && !inst.noMapButton.activeSelf && !inst.noMapPortButton.activeSelf;
 	}
 
 	public static void Defeat()
@@ -679,8 +677,8 @@ public class Mission_UI : UnityEngine.MonoBehaviour
 			list.Add(IngameUI.GetWindow());
 		chatKeyboard.hideShowWindows = list.ToArray();
 		chatInputKeyboard.hideShowWindows = list.ToArray();
-		var c = (!ChatScreenKeyboard.showInputOnlyKeyboard) ? chatKeyboard : chatInputKeyboard;
-		c.gameObject.SetActive(true);
+		var keyboard = (!ChatScreenKeyboard.showInputOnlyKeyboard) ? chatKeyboard : chatInputKeyboard;
+		keyboard.gameObject.SetActive(true);
 	}
 
 	public static void HideMultiplayerChat()
@@ -701,10 +699,10 @@ public class Mission_UI : UnityEngine.MonoBehaviour
 		// oldest entry is dropped. When short, it is padded with empty strings up to Length - 1 so
 		// the new line lands at the bottom. With 4 chat lines and an empty list: 3 blanks, then
 		// the message.
-		if (inst.scrolledChatLines.Count >= ((Array)inst.chatLines).Length)
+		if (inst.scrolledChatLines.Count >= inst.chatLines.Length)
 			inst.scrolledChatLines.RemoveAt(0);
 		else
-			while (inst.scrolledChatLines.Count < ((Array)inst.chatLines).Length - 1)
+			while (inst.scrolledChatLines.Count < inst.chatLines.Length - 1)
 				inst.scrolledChatLines.Add(string.Empty);
 		inst.scrolledChatLines.Add(chat);
 		inst.updateChatLines = true;
@@ -724,7 +722,7 @@ public class Mission_UI : UnityEngine.MonoBehaviour
 		// end so the next message starts a fresh 0.8 s delay.
 		if (blinkMultiplayerShowChatButtonsCount > 0 && UnityEngine.Time.time > blinkMultiplayerShowChatButtonsTime) {
 			var show = false;
-			for (int i = 0; i < ((Array)MultiplayerFinishShowChatButtonItems).Length; i++)
+			for (int i = 0; i < MultiplayerFinishShowChatButtonItems.Length; i++)
 				if (MultiplayerFinishShowChatButtonItems[i]) {
 					MultiplayerFinishShowChatButtonItems[i].renderer.enabled = !MultiplayerFinishShowChatButtonItems[i].renderer.enabled;
 					show = MultiplayerFinishShowChatButtonItems[i].renderer.enabled;
@@ -738,7 +736,7 @@ public class Mission_UI : UnityEngine.MonoBehaviour
 		}
 		if (scrolledChatLines.Count == 0)
 			return;
-		if (((Array)chatLines).Length == 0)
+		if (chatLines.Length == 0)
 			return;
 		// The refill waits until the chat lines are in the active hierarchy; updateChatLines stays
 		// set until then. Resetting the scroll timer gives a new message a full chatScrollSpeed
@@ -763,18 +761,18 @@ public class Mission_UI : UnityEngine.MonoBehaviour
 	{
 		if (!MultiplayerGame.instance)
 			return;
-		if (((Array)chatLines).Length == 0)
+		if (chatLines.Length == 0)
 			return;
 		var i = 0;
 		var widelines = new List<string>();
-		ChatScreenKeyboard.PrepareWrappedChatLines((UnityEngine.TextMesh)chatLines[0], ((Array)chatLines).Length, scrolledChatLines, widelines);
+		ChatScreenKeyboard.PrepareWrappedChatLines(chatLines[0], chatLines.Length, scrolledChatLines, widelines);
 		// Wrapped lines beyond the available chat lines are dropped, and unused lines are blanked.
 		for (i = 0; i < widelines.Count; i++) {
-			if (i >= ((Array)chatLines).Length)
+			if (i >= chatLines.Length)
 				break;
 			chatLines[i].text = widelines[i];
 		}
-		while (i < ((Array)chatLines).Length) {
+		while (i < chatLines.Length) {
 			chatLines[i].text = string.Empty;
 			i++;
 		}
