@@ -44,11 +44,11 @@ public class CameraFollow : MonoBehaviour
 			float verticalSpeed = 100f / Screen.height;
 			transform.Rotate(0, v.x * horizontalSpeed, 0, Space.World);
 
-			var v2 = this.transform.localEulerAngles;
+			var angles = this.transform.localEulerAngles;
 			// Pitch is held between 10 and 60 degrees so the view never flips or looks along the
 			// ground.
-			v2.x = Mathf.Clamp(this.transform.localEulerAngles.x - v.y * verticalSpeed, 10, 60);
-			this.transform.localEulerAngles = v2;
+			angles.x = Mathf.Clamp(this.transform.localEulerAngles.x - v.y * verticalSpeed, 10, 60);
+			this.transform.localEulerAngles = angles;
 			
 			UpdateDir();
 		}

@@ -124,7 +124,7 @@ public class Ship : MonoBehaviour
 		
 		if(hullForDestruction)
 		{
-			Mesh mesh = (Mesh)((MeshFilter)hullForDestruction.gameObject.GetComponent(typeof(MeshFilter))).mesh;
+			Mesh mesh = ((MeshFilter)hullForDestruction.gameObject.GetComponent(typeof(MeshFilter))).mesh;
 			sizeV = mesh.bounds.size;
 			sizeV.x *= 2 * hullForDestruction.transform.localScale.x;
 			sizeV.y *= hullForDestruction.transform.localScale.y;
@@ -1305,11 +1305,11 @@ public class Ship : MonoBehaviour
 		else
 			val *= sailsCount[0];
 	
-		Component[] a = gameObject.GetComponentsInChildren(typeof(Sail));
-		for(int i=0; i<a.Length && val > 0; i++)
+		Component[] sails = gameObject.GetComponentsInChildren(typeof(Sail));
+		for(int i=0; i<sails.Length && val > 0; i++)
 		{
-			if( ((Sail)a[i]).IsBack() == back)
-				val = ((Sail)a[i]).RepairSail(val);
+			if( ((Sail)sails[i]).IsBack() == back)
+				val = ((Sail)sails[i]).RepairSail(val);
 		}
 
 		netSetHP = true;

@@ -6,7 +6,7 @@ public class Weather : MonoBehaviour
 {
 	static public float windAngle;
 	static public Vector3 windDir = new Vector3(1,0,0);
-	float vol0 = 1f;
+	float baseVolume = 1f;
 	float change = 10f;
 	static public Vector3 sunDir = new Vector3(1,0,0);
 	static public float windStrength = 1f;
@@ -31,7 +31,7 @@ public class Weather : MonoBehaviour
 		change = 2;
 		// Keeps the source's own volume so the rain slider scales it instead of compounding each
 		// frame.
-		vol0 = audio.volume;
+		baseVolume = audio.volume;
 		
 		windDir = windDir.normalized;
 		// Wind follows this object's rotation; windDir and windAngle are always read back from the
@@ -110,7 +110,7 @@ public class Weather : MonoBehaviour
 		if(MUI_data.Get(eCheck.cRain))
 		{
 			float vol = MUI_data.GetFloat(eSlider.cRain);
-			if(audio.volume != vol * vol0) audio.volume = vol * vol0;
+			if(audio.volume != vol * baseVolume) audio.volume = vol * baseVolume;
 			if(!audio.isPlaying) audio.Play();
 		}
 		else
