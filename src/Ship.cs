@@ -1454,9 +1454,9 @@ public class Ship : MonoBehaviour
 		// Random.Range(0, 1) on ints always returns 0; the if-chain below overwrites side in every
 		// case anyway.
 		int side = Random.Range(0, 1);
-		Vector3 pp = (CannonBall.hitPos-transform.position).normalized;
-		float forwardDot = Vector3.Dot(transform.forward, pp);
-		float rightDot = Vector3.Dot(transform.right, pp);
+		Vector3 toHit = (CannonBall.hitPos-transform.position).normalized;
+		float forwardDot = Vector3.Dot(transform.forward, toHit);
+		float rightDot = Vector3.Dot(transform.right, toHit);
 		
 		// Hits near the bow or stern (cosine above 0.9, within about 26 degrees) go to battery
 		// slot 2 or 3, and other hits go to the right (0) or left (1) battery. The hull HP side
@@ -1685,13 +1685,13 @@ public class Ship : MonoBehaviour
 					Ship_Collision shipC = (Ship_Collision) contact.otherCollider.gameObject.GetComponent(typeof(Ship_Collision) );
 					if(shipC)
 						mul = shipC.GetShip().GetRamMul();
-					eParty pp = party;
+					eParty byParty = party;
 					if(shipC)
-						pp = shipC.GetShip().party;
+						byParty = shipC.GetShip().party;
 					
 					// In single player the player's own ship takes no ramming damage.
 					if(party != eParty.player || MultiplayerGame.instance)
-						Hit(velocity*mul, hpType.hull, pp);
+						Hit(velocity*mul, hpType.hull, byParty);
 				}
 			}
 			break;
