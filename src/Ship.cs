@@ -1810,7 +1810,7 @@ public class Ship : MonoBehaviour
 
 	public virtual void ThrowOil()
 	{
-		if(GetCargoCount(8) < 1)
+		if(GetCargoCount((int)eCargo.oil) < 1)
 			return;
 		
 		manifest.hold.Add(eCargo.oil, -1);
@@ -1852,7 +1852,7 @@ public class Ship : MonoBehaviour
 		
 		if(oil)
 		{
-			if(GetCargoCount(8) >= 1)
+			if(GetCargoCount((int)eCargo.oil) >= 1)
 				manifest.hold.Add(eCargo.oil, -1);
 
 			barr = (GameObject)Instantiate(BarrelTrap.PrefabOil(), pos, rot);
@@ -1877,7 +1877,7 @@ public class Ship : MonoBehaviour
 
 	public virtual void UseRum ()
 	{
-		if(usesRum || GetCargoCount(9) < 1)
+		if(usesRum || GetCargoCount((int)eCargo.rum) < 1)
 			return;
 
 		manifest.hold.Add(eCargo.rum, -1);
@@ -1893,7 +1893,7 @@ public class Ship : MonoBehaviour
 		if(usesRum)
 			return;
 
-		if(GetCargoCount(9) >= 1)
+		if(GetCargoCount((int)eCargo.rum) >= 1)
 			manifest.hold.Add(eCargo.rum, -1);
 
 		usesRum = true;

@@ -493,7 +493,7 @@ public class ShipControl : MonoBehaviour
 		{
 			// The mortar count is shown twice: once in the ammo row, which is slot 3, and once in
 			// its own label, which is slot 4.
-			count = ship.GetCargoCount(3);
+			count = ship.GetCargoCount((int)eCargo.explball);
 			ammoText[4].text = "" + count;
 			ammoText[4].gameObject.SetActive(true);
 		}
@@ -503,7 +503,7 @@ public class ShipControl : MonoBehaviour
 		// Ammo in cargo.
 		if (extraText[0])
 		{
-			count = ship.GetCargoCount(7);
+			count = ship.GetCargoCount((int)eCargo.barrelTrap);
 			// Barrels (cargo 7) need upgrade 1. Oil barrels (cargo 8) need upgrade 25.
 			if (count > 0 && Player.upgrade.Has(1))
 			{
@@ -515,7 +515,7 @@ public class ShipControl : MonoBehaviour
 		}
 		if (extraText[1])
 		{
-			count = ship.GetCargoCount(8);
+			count = ship.GetCargoCount((int)eCargo.oil);
 			if (count > 0 && Player.upgrade.Has(25))
 			{
 				extraText[1].gameObject.SetActive(true);
@@ -526,7 +526,7 @@ public class ShipControl : MonoBehaviour
 		}
 		if (extraText[5])
 		{
-			count = ship.GetCargoCount(9);
+			count = ship.GetCargoCount((int)eCargo.rum);
 			if (count > 0 && !ship.UsesRum())
 			{
 				extraText[5].gameObject.SetActive(true);
@@ -545,7 +545,7 @@ public class ShipControl : MonoBehaviour
 		}
 		
 		// Balls count on the back of the ship.
-		extraText[2].text = "" + ship.GetCargoCount(0);
+		extraText[2].text = "" + ship.GetCargoCount((int)eCargo.ball);
 	}
 
 	public void Fire(batteryDirection i)
