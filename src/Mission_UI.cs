@@ -611,9 +611,9 @@ public class Mission_UI : UnityEngine.MonoBehaviour
 		// The callback is cleared before it is called, so a callback that opens another message
 		// box (as the delete-save chain does) keeps its new callback.
 		if (messageBoxCallback != null) {
-			var t = messageBoxCallback;
+			var callback = messageBoxCallback;
 			messageBoxCallback = null;
-			t.Call(new object[] { true });
+			callback.Call(new object[] { true });
 		}
 	}
 
@@ -623,18 +623,18 @@ public class Mission_UI : UnityEngine.MonoBehaviour
 	public virtual void OnClickMessageBoxYes()
 	{
 		if (messageBoxCallback != null) {
-			var t = messageBoxCallback;
+			var callback = messageBoxCallback;
 			messageBoxCallback = null;
-			t.Call(new object[] { true });
+			callback.Call(new object[] { true });
 		}
 	}
 
 	public virtual void OnClickMessageBoxNo()
 	{
 		if (messageBoxCallback != null) {
-			var t = messageBoxCallback;
+			var callback = messageBoxCallback;
 			messageBoxCallback = null;
-			t.Call(new object[] { false });
+			callback.Call(new object[] { false });
 		}
 	}
 
