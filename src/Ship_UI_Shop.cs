@@ -22,7 +22,7 @@ public class Ship_UI_Shop : MonoBehaviour {
 	private int transactionValue;
 
 	bool manage;
-	Manifest m1;
+	Manifest manifest;
 	/// <summary>
 	/// Static, so the shop's manifest is created once and kept across every opening of this screen.
 	/// </summary>
@@ -67,7 +67,7 @@ public class Ship_UI_Shop : MonoBehaviour {
 		transactionValue = 0;
 		
 		CameraMovement.moveEnabled = true;
-		if (m1 != null) m1.hold.Hide();
+		if (manifest != null) manifest.hold.Hide();
 		if (m2 != null) m2.hold.Hide();
 	}
 	
@@ -86,24 +86,24 @@ public class Ship_UI_Shop : MonoBehaviour {
 		}
 		 
 		if (MultiplayerSession.instance)
-			m1 = MultiplayerSession.instance.GetSelectedShipManifestForShop();
+			manifest = MultiplayerSession.instance.GetSelectedShipManifestForShop();
 		else if (MultiplayerGame.instance)
-			m1 = MultiplayerGame.instance.GetSelectedShipManifestForShop();
+			manifest = MultiplayerGame.instance.GetSelectedShipManifestForShop();
 		else if (ShipControl.GetShip() != null)
-			m1 = ShipControl.GetShip().manifest;
+			manifest = ShipControl.GetShip().manifest;
 		else
-			m1 = Player.GetNextManifestInThisBase(null, null);
+			manifest = Player.GetNextManifestInThisBase(null, null);
 		
 		// With no manifest the screen stays empty and the slider refresh never starts.
-		if (m1 == null) { shipName.text = string.Empty; yield break; }
-		ShowName1();
+		if (manifest == null) { shipName.text = string.Empty; yield break; }
+		ShowManifestName();
 		
 		bool isShop = (Player.IsInTown(false) || (Player.IsInBase(false) && Player.IsShopInThisBase()));
 		noShopText.SetActive(!isShop);
 		if (isShop) {
 			if (m2 == null) {
 				m2 = new Manifest();
-				m2.Init(eManifest.building, 0);
+				m2.Init(eManifest.building, (int)eBuilding.Warehouse);
 			}
 			
 			m2.hold.StartShop();
@@ -111,47 +111,47 @@ public class Ship_UI_Shop : MonoBehaviour {
 			m2.hold.ResetShopButtons();
 		}
 		
-		m1.hold.Show(cargo1.position, gameObject, "SellCargo", true);
+		manifest.hold.Show(cargo1.position, gameObject, "SellCargo", true);
 		
 		StartCoroutine (SliderTextCo());
 	}
 	
 	public void NextManifest() {
 		if (MultiplayerSession.instance || MultiplayerGame.instance) return;
-		m1.hold.Hide();
-		m1 = Player.GetNextManifestInThisBase(m1, null);
-		m1.hold.Show(cargo1.position, gameObject, "SellCargo", true);
-		if (m1.ship != null)
-			ShipControl.SelectShip(m1.ship);
-		ShowName1();
+		manifest.hold.Hide();
+		manifest = Player.GetNextManifestInThisBase(manifest, null);
+		manifest.hold.Show(cargo1.position, gameObject, "SellCargo", true);
+		if (manifest.ship != null)
+			ShipControl.SelectShip(manifest.ship);
+		ShowManifestName();
 	}
 	
 	public void PrevManifest() {
 		if (MultiplayerSession.instance || MultiplayerGame.instance) return;
-		m1.hold.Hide();
-		m1 = Player.GetPrevManifestInThisBase(m1, null);
-		m1.hold.Show(cargo1.position, gameObject, "SellCargo", true);
-		if (m1.ship != null)
-			ShipControl.SelectShip(m1.ship);
-		ShowName1();
+		manifest.hold.Hide();
+		manifest = Player.GetPrevManifestInThisBase(manifest, null);
+		manifest.hold.Show(cargo1.position, gameObject, "SellCargo", true);
+		if (manifest.ship != null)
+			ShipControl.SelectShip(manifest.ship);
+		ShowManifestName();
 	}
 	
-	public void ShowName1() {
+	public void ShowManifestName() {
 		shipName.text = string.Empty;
-		if (m1.IsShip()) ramka.material = matShip;
+		if (manifest.IsShip()) ramka.material = matShip;
 		else ramka.material = matWarehouse;
-		shipName.text += (m1.myName);
+		shipName.text += (manifest.myName);
 		shipName.gameObject.SendMessage("TextChanged");
-		weightText.text = string.Empty + m1.hold.GetTotalWeight() + "/" + m1.hold.GetSize();
+		weightText.text = string.Empty + manifest.hold.GetTotalWeight() + "/" + manifest.hold.GetSize();
 	}
 	
 	public void BuyCargo(int type) {
-		if (m1 == null || m2 == null) return;
+		if (manifest == null || m2 == null) return;
 		StartHelper((eCargo)type, false);
 	}
 	
 	public void SellCargo(int type) {
-		if (m1 == null || m2 == null) return;
+		if (manifest == null || m2 == null) return;
 		StartHelper((eCargo)type, true);
 	}
 	
@@ -160,18 +160,18 @@ public class Ship_UI_Shop : MonoBehaviour {
 	public void StartHelper(eCargo i, bool sell) {
 		// The static shop manifest outlives the town it was stocked in: no trade where there is no shop.
 		if (m2 == null || noShopText.activeSelf) return;
-		// True means selling: cargo moves from m1 to the shop manifest m2.
+		// True means selling: cargo moves from manifest to the shop manifest m2.
 		moveDown = sell;
 		 
 		cargoType = i;
 		
 		Manifest source, destination;
 		if (moveDown) {
-			source = m1;
+			source = manifest;
 			destination = m2;
 		} else {
 			source = m2;
-			destination = m1;
+			destination = manifest;
 		}
 		
 		// If there is no room for even one unit, the no-space window opens instead of the slider.
@@ -240,12 +240,12 @@ public class Ship_UI_Shop : MonoBehaviour {
 		
 		Player.RaiseChangesCounter();
 		
-		m1.hold.Add(cargoType, moveAmount);
-		m1.hold.ResetButtons(true);
+		manifest.hold.Add(cargoType, moveAmount);
+		manifest.hold.ResetButtons(true);
 		m2.hold.Add(cargoType, -moveAmount);
 		m2.hold.ResetShopButtons();
 		
-		ShowName1();
+		ShowManifestName();
 		
 		madeTransaction = true;
 	}
@@ -260,16 +260,16 @@ public class Ship_UI_Shop : MonoBehaviour {
 		int g = Cargo.SellPrice((int)cargoType)*moveAmount;
 		if (Player.IsInTown(false)) transactionValue += g;
 		
-		m1.hold.Add(cargoType, -moveAmount);
+		manifest.hold.Add(cargoType, -moveAmount);
 		
 		Player.AddGold(g);
 		
-		m1.hold.ResetButtons(true);
+		manifest.hold.ResetButtons(true);
 		
 		m2.hold.Add(cargoType, moveAmount);
 		m2.hold.ResetShopButtons();
 		
-		ShowName1();
+		ShowManifestName();
 		
 		
 		Player.RaiseChangesCounter();
