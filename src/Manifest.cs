@@ -94,13 +94,13 @@ public class Manifest
 			
 			// Front and back batteries exist only if the type has the matching upgrade; otherwise
 			// their guns are zeroed so price and gun totals ignore them.
-			if(data.HasUpgrade(eUpgrade.cannonFront)) upgrade.Add(26);
+			if(data.HasUpgrade(eUpgrade.cannonFront)) upgrade.Add((int)eUpgrade.cannonFront);
 			else guns[2] = 0;
-			if(data.HasUpgrade(eUpgrade.cannonBack)) upgrade.Add(27);
+			if(data.HasUpgrade(eUpgrade.cannonBack)) upgrade.Add((int)eUpgrade.cannonBack);
 			else guns[3] = 0;
 			
 			// Copies every upgrade the type has from hp1 up to id 29 into this manifest.
-			for(eUpgrade e = eUpgrade.hp1; (int)e < 30; e++) if(data.HasUpgrade(e)) upgrade.Add( (int)e );
+			for(eUpgrade e = eUpgrade.hp1; e < eUpgrade.num; e++) if(data.HasUpgrade(e)) upgrade.Add( (int)e );
 			
 			myName = NameGenerator.Get ();
 			hold = new CargoHold ();
@@ -162,10 +162,10 @@ public class Manifest
 	}
 	
 	public virtual void AddRandomUpgrades() {
-		if(UnityEngine.Random.Range(0, 100) < 30) upgrade.Add(11);
-		if(UnityEngine.Random.Range(0, 100) < 30) upgrade.Add(10);
-		if(UnityEngine.Random.Range(0, 100) < 20) upgrade.Add(26);
-		if(UnityEngine.Random.Range(0, 100) < 20) upgrade.Add(27);
+		if(UnityEngine.Random.Range(0, 100) < 30) upgrade.Add((int)eUpgrade.stay_Sail);
+		if(UnityEngine.Random.Range(0, 100) < 30) upgrade.Add((int)eUpgrade.yard_Sail);
+		if(UnityEngine.Random.Range(0, 100) < 20) upgrade.Add((int)eUpgrade.cannonFront);
+		if(UnityEngine.Random.Range(0, 100) < 20) upgrade.Add((int)eUpgrade.cannonBack);
 	}
 	
 	public virtual void SpawnShip(Vector3 pos, float heading) {
@@ -389,7 +389,7 @@ public class Manifest
 	/// </summary>
 	public virtual bool HasBattery(batteryDirection b)
 	{
-		return ( (int)b < 2 || ((b == batteryDirection.front && upgrade.Has (26)) || (b == batteryDirection.back && upgrade.Has (27))) );
+		return ( (int)b < 2 || ((b == batteryDirection.front && upgrade.Has ((int)eUpgrade.cannonFront)) || (b == batteryDirection.back && upgrade.Has ((int)eUpgrade.cannonBack))) );
 	}
 	
 	/// <summary>
@@ -474,7 +474,7 @@ public class Manifest
 		int totalHp = hull + hullLeft + sail + sailBack + GetTotalGunsCount();
 		// Full health counts both hull and both sail sides at maximum plus the guns of the
 		// available batteries.
-		int maxHp = ShipData.GetHull(this) * 2 + ShipData.GetSail(this) * 2 + data.GetTotalGunsCount(upgrade.Has(26), upgrade.Has (27));
+		int maxHp = ShipData.GetHull(this) * 2 + ShipData.GetSail(this) * 2 + data.GetTotalGunsCount(upgrade.Has((int)eUpgrade.cannonFront), upgrade.Has ((int)eUpgrade.cannonBack));
 		return totalHp < maxHp;
 	}
 	
