@@ -68,7 +68,7 @@ public class Manifest
 		if(type == eManifest.building) {
 			RestoreBuildingName();
 			
-			if(typeID == 0) {
+			if(typeID == (int)eBuilding.Warehouse) {
 				hold = new CargoHold();
 				hold.Init(4);
 			}
@@ -289,7 +289,7 @@ public class Manifest
 		b_level = int.Parse (s[3]);
 		b_day = int.Parse (s[4]);
 		b_slot = int.Parse (s[5]);
-		if(typeID == 0) {
+		if(typeID == (int)eBuilding.Warehouse) {
 			hold = new CargoHold ();
 			hold.LoadFromStringTable( s, 6);
 			// A warehouse's capacity comes from its level, e.g. level 3 gives 6000, overriding the
