@@ -398,7 +398,7 @@ public class Manifest
 	/// </summary>
 	public virtual bool AddCannon()
 	{
-		bool hasCrew = false;
+		bool added = false;
 		int[] allGuns = new int[4];
 		ShipDataElement data = ShipData.Get (typeID);
 		for(int i = 0; i < 4; ++i) {
@@ -408,27 +408,27 @@ public class Manifest
 		for(int i = 0; i < 4; ++i) {
 			if(guns[i] < allGuns[i]) {
 				guns[i]++;
-				hasCrew = true;
+				added = true;
 				break;
 			}
 		}
 	
-		return hasCrew;
+		return added;
 	}
 	
 	public virtual bool AddCannon(batteryDirection b)
 	{
-		bool hasCrew = false;
+		bool added = false;
 		int allGuns = 0;
 		ShipDataElement data = ShipData.Get (typeID);
 		if(HasBattery(b)) allGuns = data.GetGunsCount ((int)b);
 		
-		if(guns[(int)b] < allGuns) { //hasCrew
+		if(guns[(int)b] < allGuns) {
 			guns[(int)b]++;
-			hasCrew = true;
+			added = true;
 		}
 		
-		return hasCrew;
+		return added;
 	}
 	
 	
