@@ -222,10 +222,10 @@ public class CargoHold
         Add(eCargo.chainball, n);
         eCargo cargoType = Cargo.GetRandomCivilCargo();
         int count = GetSize() / Cargo.weight[(int)cargoType];
-        Add(cargoType, (int)UnityEngine.Random.Range(count / 4, count / 2));
+        Add(cargoType, UnityEngine.Random.Range(count / 4, count / 2));
         cargoType = Cargo.GetRandomCivilCargo();
         count = GetSize() / Cargo.weight[(int)cargoType];
-        Add(cargoType, (int)UnityEngine.Random.Range(1, count / 4));
+        Add(cargoType, UnityEngine.Random.Range(1, count / 4));
     }
 
     /// <summary>
@@ -241,16 +241,16 @@ public class CargoHold
         Add(eCargo.chainball, n);
         eCargo cargoType = Cargo.GetRandomCivilCargo();
         int count = GetSize() / Cargo.weight[(int)cargoType];
-        Add(cargoType, (int)UnityEngine.Random.Range(count / 4, count / 2));
+        Add(cargoType, UnityEngine.Random.Range(count / 4, count / 2));
         cargoType = Cargo.GetRandomCivilCargo();
         count = GetSize() / Cargo.weight[(int)cargoType];
-        Add(cargoType, (int)UnityEngine.Random.Range(1, count / 4));
+        Add(cargoType, UnityEngine.Random.Range(1, count / 4));
         cargoType = Cargo.GetRandomCivilCargo();
         count = GetSize() / Cargo.weight[(int)cargoType];
-        Add(cargoType, (int)UnityEngine.Random.Range(1, count / 4));
+        Add(cargoType, UnityEngine.Random.Range(1, count / 4));
         cargoType = Cargo.GetRandomCivilCargo();
         count = GetSize() / Cargo.weight[(int)cargoType];
-        Add(cargoType, (int)UnityEngine.Random.Range(1, count / 4));
+        Add(cargoType, UnityEngine.Random.Range(1, count / 4));
     }
 
     /// <summary>
@@ -268,22 +268,22 @@ public class CargoHold
 
         eCargo cargoType = Cargo.GetRandomCivilCargo();
         int count = GetSize() / Cargo.weight[(int)cargoType];
-        Add(cargoType, (int)UnityEngine.Random.Range(count / 4, count / 2));
+        Add(cargoType, UnityEngine.Random.Range(count / 4, count / 2));
         cargoType = Cargo.GetRandomCivilCargo();
         count = GetSize() / Cargo.weight[(int)cargoType];
-        Add(cargoType, (int)UnityEngine.Random.Range(count / 4, count / 2));
+        Add(cargoType, UnityEngine.Random.Range(count / 4, count / 2));
         cargoType = Cargo.GetRandomCivilCargo();
         count = GetSize() / Cargo.weight[(int)cargoType];
-        Add(cargoType, (int)UnityEngine.Random.Range(count / 4, count / 2));
+        Add(cargoType, UnityEngine.Random.Range(count / 4, count / 2));
         cargoType = Cargo.GetRandomCivilCargo();
         count = GetSize() / Cargo.weight[(int)cargoType];
-        Add(cargoType, (int)UnityEngine.Random.Range(count / 4, count / 2));
+        Add(cargoType, UnityEngine.Random.Range(count / 4, count / 2));
     }
 
     public virtual string CargoText()
     {
         string s = string.Empty;
-        for (eCargo c = eCargo.ball; (int)c < (int)eCargo.num; c++)
+        for (eCargo c = eCargo.ball; c < eCargo.num; c++)
             if (GetHold((int)c) > 0)
                 s += c + " " + hold[(int)c] + ", ";
         return s;
