@@ -414,7 +414,7 @@ public class CargoHold
     /// Number of columns for l items: l/2 rounded up below 19 items, l/3 rounded up from 19 on. For
     /// example, 7 gives 4 and 20 gives 7.
     /// </summary>
-    public virtual int GetL(int l)
+    public virtual int GetColumnCount(int l)
     {
         int r;
         if (l < 19)
@@ -436,7 +436,7 @@ public class CargoHold
     /// </summary>
     public virtual float GetX(int i, int l)
     {
-        l = GetL(l);
+        l = GetColumnCount(l);
         if (l % 2 <= 0)
             return -l / 2 + i % l + 0.5f;
         else
@@ -445,7 +445,7 @@ public class CargoHold
 
     public virtual float GetY(int i, int l)
     {
-        return i / GetL(l);
+        return i / GetColumnCount(l);
     }
 
     public virtual void Hide()
