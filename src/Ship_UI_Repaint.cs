@@ -53,10 +53,10 @@ public class Ship_UI_Repaint : MonoBehaviour
         if (IsCustomizeModeEnabled())
             InitPlayerCustomizedColors();
         i = 0;
-        for (; i < ((Array)customizeModeShowItems).Length; i++)
+        for (; i < customizeModeShowItems.Length; i++)
             customizeModeShowItems[i].SetActive(IsCustomizeModeEnabled());
         i = 0;
-        for (; i < ((Array)customizeModeHideItems).Length; i++)
+        for (; i < customizeModeHideItems.Length; i++)
             customizeModeHideItems[i].SetActive(!IsCustomizeModeEnabled());
         SetManifest(ShipControl.GetShip().manifest);
         if (IsCustomizeModeEnabled())
@@ -65,7 +65,7 @@ public class Ship_UI_Repaint : MonoBehaviour
         if (!(bool)customizePaletteTexture)
         {
             customizePaletteTexture = CreateCustomizePaletteTexture();
-            customizePaletteColor.renderer.material.mainTexture = (Texture)customizePaletteTexture;
+            customizePaletteColor.renderer.material.mainTexture = customizePaletteTexture;
         }
     }
 
@@ -87,9 +87,9 @@ public class Ship_UI_Repaint : MonoBehaviour
         ShipControl.SelectShip(m.ship);
         if (m.customColors != null)
         {
-            colors = new Color[((Array)m.customColors).Length];
+            colors = new Color[m.customColors.Length];
             i = 0;
-            for (; i < ((Array)colors).Length; i++)
+            for (; i < colors.Length; i++)
             {
                 colors[i] = m.customColors[i];
             }
@@ -100,9 +100,9 @@ public class Ship_UI_Repaint : MonoBehaviour
             colors = new Color[7];
         // A separate copy is kept so later edits to colors, which is shown live on the ship, can
         // be priced against and rolled back to the starting state.
-        initialColors = new Color[((Array)colors).Length];
+        initialColors = new Color[colors.Length];
         i = 0;
-        for (; i < ((Array)colors).Length; i++)
+        for (; i < colors.Length; i++)
         {
             initialColors[i] = colors[i];
         }
@@ -124,14 +124,14 @@ public class Ship_UI_Repaint : MonoBehaviour
         int i;
         i = 0;
         if (currType == RepaintColorType.Hull)
-            i = ((Array)hullMaterials).Length;
+            i = hullMaterials.Length;
         else if (currType == RepaintColorType.Rig)
-            i = ((Array)rigMaterials).Length;
+            i = rigMaterials.Length;
         else
-            i = ((Array)sailColors).Length;
+            i = sailColors.Length;
         // Never sets up more swatches than there are buttons; spare buttons are hidden below.
-        if (i > ((Array)colorButtons).Length)
-            i = ((Array)colorButtons).Length;
+        if (i > colorButtons.Length)
+            i = colorButtons.Length;
         int i2 = 0;
         for (; i2 < i; i2++)
         {
@@ -143,12 +143,12 @@ public class Ship_UI_Repaint : MonoBehaviour
                 colorButtons[i2].SetType(currType, null, currColorIndex, sailColors[i2], false);
             colorButtons[i2].transform.parent.gameObject.SetActive(true);
         }
-        for (; i2 < ((Array)colorButtons).Length; i2++)
+        for (; i2 < colorButtons.Length; i2++)
             colorButtons[i2].transform.parent.gameObject.SetActive(false);
         if (IsCustomizeModeEnabled())
         {
             i2 = 0;
-            for (; i2 < ((Array)colorCustomizedButtons).Length; i2++)
+            for (; i2 < colorCustomizedButtons.Length; i2++)
                 colorCustomizedButtons[i2].SetType(currType, null, currColorIndex, Player.GetCustomizedShipColor(i2), true);
         }
     }
@@ -201,7 +201,7 @@ public class Ship_UI_Repaint : MonoBehaviour
     {
         // Counts changed slots by exact Color comparison with the starting colours.
         changedColorsCnt = 0;
-        for (int i = 0; i < ((Array)colors).Length; i++)
+        for (int i = 0; i < colors.Length; i++)
             if (colors[i] != initialColors[i])
                 changedColorsCnt++;
         if ((bool)m.ship)
@@ -298,7 +298,7 @@ public class Ship_UI_Repaint : MonoBehaviour
     {
         // Writes the colour only when the clicked object carries a Ship_UI_Repaint_Color, but
         // still refreshes selection, ship and price.
-        if ((bool)((Ship_UI_Repaint_Color)(object)obj.GetComponent(typeof(Ship_UI_Repaint_Color))))
+        if ((bool)obj.GetComponent(typeof(Ship_UI_Repaint_Color)))
         {
             colors[GetManifestColorIndexFromType(currType, currColorIndex)] = obj.renderer.material.color;
         }
@@ -331,20 +331,20 @@ public class Ship_UI_Repaint : MonoBehaviour
             return;
         if (Player.customizedShipColors == null)
         {
-            Player.customizedShipColors = new Color[((Array)defaultCustomizedColors).Length];
+            Player.customizedShipColors = new Color[defaultCustomizedColors.Length];
             i = 0;
-            for (; i < ((Array)Player.customizedShipColors).Length; i++)
+            for (; i < Player.customizedShipColors.Length; i++)
             {
                 Player.customizedShipColors[i] = defaultCustomizedColors[i];
             }
         }
-        else if (((Array)Player.customizedShipColors).Length != ((Array)defaultCustomizedColors).Length)
+        else if (Player.customizedShipColors.Length != defaultCustomizedColors.Length)
         {
             Color[] colors = Player.customizedShipColors;
-            Player.customizedShipColors = new Color[((Array)defaultCustomizedColors).Length];
+            Player.customizedShipColors = new Color[defaultCustomizedColors.Length];
             i = 0;
-            for (; i < ((Array)Player.customizedShipColors).Length; i++)
-                if (i < ((Array)colors).Length)
+            for (; i < Player.customizedShipColors.Length; i++)
+                if (i < colors.Length)
                 {
                     Player.customizedShipColors[i] = colors[i];
                 }
@@ -357,7 +357,7 @@ public class Ship_UI_Repaint : MonoBehaviour
 
     public virtual void OnSetCustomColor(GameObject obj)
     {
-        for (int i = 0; i < ((Array)colorCustomizedButtons).Length; i++)
+        for (int i = 0; i < colorCustomizedButtons.Length; i++)
             if (obj == colorCustomizedButtons[i].gameObject)
             {
                 currCustomizeIndex = i;
