@@ -121,35 +121,35 @@ public class Ship_UI_Repaint : MonoBehaviour
 
     public virtual void UpdateColorButtons()
     {
-        int i;
-        i = 0;
+        int count;
+        count = 0;
         if (currType == RepaintColorType.Hull)
-            i = hullMaterials.Length;
+            count = hullMaterials.Length;
         else if (currType == RepaintColorType.Rig)
-            i = rigMaterials.Length;
+            count = rigMaterials.Length;
         else
-            i = sailColors.Length;
+            count = sailColors.Length;
         // Never sets up more swatches than there are buttons; spare buttons are hidden below.
-        if (i > colorButtons.Length)
-            i = colorButtons.Length;
-        int i2 = 0;
-        for (; i2 < i; i2++)
+        if (count > colorButtons.Length)
+            count = colorButtons.Length;
+        int i = 0;
+        for (; i < count; i++)
         {
             if (currType == RepaintColorType.Hull)
-                colorButtons[i2].SetType(currType, hullMaterials[i2], currColorIndex, new Color(0, 0, 0), false);
+                colorButtons[i].SetType(currType, hullMaterials[i], currColorIndex, new Color(0, 0, 0), false);
             else if (currType == RepaintColorType.Rig)
-                colorButtons[i2].SetType(currType, rigMaterials[i2], currColorIndex, new Color(0, 0, 0), false);
+                colorButtons[i].SetType(currType, rigMaterials[i], currColorIndex, new Color(0, 0, 0), false);
             else
-                colorButtons[i2].SetType(currType, null, currColorIndex, sailColors[i2], false);
-            colorButtons[i2].transform.parent.gameObject.SetActive(true);
+                colorButtons[i].SetType(currType, null, currColorIndex, sailColors[i], false);
+            colorButtons[i].transform.parent.gameObject.SetActive(true);
         }
-        for (; i2 < colorButtons.Length; i2++)
-            colorButtons[i2].transform.parent.gameObject.SetActive(false);
+        for (; i < colorButtons.Length; i++)
+            colorButtons[i].transform.parent.gameObject.SetActive(false);
         if (IsCustomizeModeEnabled())
         {
-            i2 = 0;
-            for (; i2 < colorCustomizedButtons.Length; i2++)
-                colorCustomizedButtons[i2].SetType(currType, null, currColorIndex, Player.GetCustomizedShipColor(i2), true);
+            i = 0;
+            for (; i < colorCustomizedButtons.Length; i++)
+                colorCustomizedButtons[i].SetType(currType, null, currColorIndex, Player.GetCustomizedShipColor(i), true);
         }
     }
 
