@@ -39,7 +39,7 @@ public class Ship_UI_Building : MonoBehaviour
 		type = btype;
 		m = bm;
 		
-		bool IsBuilt = false;
+		bool canBuild = false;
 		
 		bDescr.text = BuildingDescription(type, m);
 		// DontRequireReceiver avoids an error when nothing listens for TextChanged.
@@ -80,7 +80,7 @@ public class Ship_UI_Building : MonoBehaviour
 			bLevel.text = string.Empty;
 			// Setting this keeps the gold check below from hiding the button in this branch;
 			// OnBuild still refuses the purchase when gold is short.
-			IsBuilt = true;
+			canBuild = true;
 			buttonDemolish.SetActive(false);
 			
 		} else {																	// there are prev building requirements - dont show
@@ -89,7 +89,7 @@ public class Ship_UI_Building : MonoBehaviour
 			bName.text = BData.GetName(type);
 			button.SetActive (false);
 			bLevel.text = string.Empty;
-			IsBuilt = false;
+			canBuild = false;
 			buttonDemolish.SetActive(false);
 			
 		}
@@ -98,7 +98,7 @@ public class Ship_UI_Building : MonoBehaviour
 		if (price > 0) bPrice.text = Trl.Get("tPrice") + " " + price;
 		else bPrice.text = string.Empty;
 		
-		if (Player.GetGold() < price && !IsBuilt) button.SetActive (false);
+		if (Player.GetGold() < price && !canBuild) button.SetActive (false);
 		
 	}
 
