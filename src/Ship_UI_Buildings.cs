@@ -43,7 +43,7 @@ public virtual void CheckAllBuildingButtonsPresent() {
       Debug.LogError( "Invalid building name " + buildingButtons[i].name + " - must be name from enum eBuilding" );
 
   // test if all buttons are present
-  for( int i = 0; i < 13; i++ ) {
+  for( int i = 0; i < (int)eBuilding.num; i++ ) {
     var b = (eBuilding)i;
     if( !GetBuildingButton( b ) ) Debug.LogError( "Missing button for building " + b );
     }
