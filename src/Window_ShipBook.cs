@@ -26,7 +26,7 @@ public class Window_ShipBook : MonoBehaviour
 	{
 		book = new List<ShipBookItem>();
 		// Ship type ids are the class number × 100 + variant.
-		for (int t = (int)eShipType.sloop; t < 22; t++)
+		for (int t = (int)eShipType.sloop; t < (int)eShipType.num; t++)
 			for (int id = t * 100 + 1; id < t * 100 + 100; id++)
 				if (ShipData.Get(id))
 				{

@@ -23,8 +23,7 @@ public class Window_ShipTypes : MonoBehaviour
     {
         nameText.text = string.Empty;
         shipsText.text = string.Empty;
-        // Walks class values from sloop up to 21; 22 is the exclusive upper bound.
-        for (var shipType = eShipType.sloop; (int) shipType < 22; shipType = (eShipType) ((int) shipType + 1))
+        for (var shipType = eShipType.sloop; shipType < eShipType.num; shipType++)
         {
             nameText.text = RuntimeServices.op_Addition(nameText.text, RuntimeServices.op_Addition(ShipData.GetClassName(shipType), "\n"));
             var count = Player.CountShipOfType(shipType);
