@@ -195,8 +195,7 @@ public class Cargo
 		int r = UnityEngine.Random.Range (0, 100);
 		// Of 100 rolls, 0-2 give cloth, 3-5 spices, 6-20 tools, 21-35 jewelry, and 36-99 a uniform
 		// pick from barrelRum to jewelry inclusive.
-		eCargo civilCargo = (r >= 3) ? ((r >= 6) ? ((r >= 21) ? ((r >= 36) ? ((eCargo)UnityEngine.Random.Range ((int)eCargo.barrelRum, (int)eCargo.jewelry + 1)) : eCargo.jewelry) : eCargo.tools) : eCargo.spices) : eCargo.cloth;
-		return civilCargo;
+		return (r >= 3) ? ((r >= 6) ? ((r >= 21) ? ((r >= 36) ? ((eCargo)UnityEngine.Random.Range ((int)eCargo.barrelRum, (int)eCargo.jewelry + 1)) : eCargo.jewelry) : eCargo.tools) : eCargo.spices) : eCargo.cloth;
 	}
 
 	public static int BuyPrice (eCargo type)
@@ -303,8 +302,7 @@ public class Cargo
 		// Areas 0-1 of every 8 give cloth, 2-3 spices, 4 tea, 5 tobacco, 6 gunpowder and 7
 		// chocolate.
 		int r = area % 8;
-		eCargo c = (r <= 1) ? eCargo.cloth : ((r <= 3) ? eCargo.spices : ((r == 4) ? eCargo.tea : ((r == 5) ? eCargo.tobacco : ((r == 6) ? eCargo.gunpowder : eCargo.chocolate))));
-		return c;
+		return (r <= 1) ? eCargo.cloth : ((r <= 3) ? eCargo.spices : ((r == 4) ? eCargo.tea : ((r == 5) ? eCargo.tobacco : ((r == 6) ? eCargo.gunpowder : eCargo.chocolate))));
 	}
 
 	public static eCargo GetEventExpensiveCargo ()
