@@ -66,10 +66,10 @@ public class Ship_UI_Rename : MonoBehaviour
 		}
 		// After truncation to maxNameLength, each of these characters is replaced by a space. The
 		// length does not change.
-		string text2 = "%&*()+|\\[]{};:,/?<>";
-		for (int i = 0; i < text2.Length; i++)
+		string forbiddenChars = "%&*()+|\\[]{};:,/?<>";
+		for (int i = 0; i < forbiddenChars.Length; i++)
 		{
-			text = text.Replace(text2[i], " "[0]);
+			text = text.Replace(forbiddenChars[i], " "[0]);
 		}
 		return text;
 	}
