@@ -105,12 +105,12 @@ public class Ship_UI_Repairs : MonoBehaviour
 
 		buttonRepairSails.SendMessage("SetEnabled", repair_sails);
 		int totalGunsCount = m.GetTotalGunsCount();
-		int totalGunsCount2 = shipData.GetTotalGunsCount(upgradeLampBowspritLadder, upgradeLampBowspritMainmastLadder);
+		int maxGunsCount = shipData.GetTotalGunsCount(upgradeLampBowspritLadder, upgradeLampBowspritMainmastLadder);
 		// Throws a divide-by-zero if the ship type reports zero gun slots. For example, 6 mounted
 		// of 8 slots gives 75.
-		condition = totalGunsCount * 100 / totalGunsCount2;
+		condition = totalGunsCount * 100 / maxGunsCount;
 		price = Cargo.cannonMountPrice;
-		statusGuns.text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(Trl.Get("tGunsE"), "  "), totalGunsCount), "/"), totalGunsCount2);
+		statusGuns.text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(Trl.Get("tGunsE"), "  "), totalGunsCount), "/"), maxGunsCount);
 
 		statusCannons.text = RuntimeServices.op_Addition(string.Empty, price);
 
