@@ -41,13 +41,13 @@ public class Window_Crew : MonoBehaviour
             crew = (int) (crew*Player.HireCrewMul());
         }
         Ship[] ships = Player.GetSpawnedShipsInThisArea();
-        foreach (Ship ui in ships)
+        foreach (Ship s in ships)
         {
             // Only the first ship below its minimum crew is considered; the pool is raised to at
             // least that ship's shortfall.
-            if (ui.manifest.crew < ShipData.GetMinCrew(ui.manifest.typeID))
+            if (s.manifest.crew < ShipData.GetMinCrew(s.manifest.typeID))
             {
-                crew = Mathf.Max(crew, ShipData.GetMinCrew(ui.manifest.typeID) - ui.manifest.crew);
+                crew = Mathf.Max(crew, ShipData.GetMinCrew(s.manifest.typeID) - s.manifest.crew);
                 break;
             }
         }
