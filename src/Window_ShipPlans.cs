@@ -42,7 +42,7 @@ public class Window_ShipPlans : MonoBehaviour
         var plans = Player.GetShipPlans();
         // Plans come as flat pairs: ship id at even index, completion percent at the odd index
         // after it. Fewer than two entries means no pair at all.
-        if (plans == null || ((Array) plans).Length < 2)
+        if (plans == null || plans.Length < 2)
         {
             button.SetActive(false);
             return;
@@ -70,8 +70,8 @@ public class Window_ShipPlans : MonoBehaviour
         // The template is enabled only so clones start active; it is hidden again after the loop.
         button.SetActive(true);
         // Sized to the full flat array, so only even slots ever hold a button.
-        tmpB = new GameObject[((Array) plans).Length];
-        for (var i = 0; i < ((Array) plans).Length; i +=2)
+        tmpB = new GameObject[plans.Length];
+        for (var i = 0; i < plans.Length; i +=2)
         {
             var shipDataElement = ShipData.Get(plans[i]);
             if (!shipDataElement)
