@@ -26,7 +26,7 @@ public class Window_ShipPlans : MonoBehaviour
 
     public float spaceY;
 
-    private UnityEngine.GameObject[] tmpB;
+    private UnityEngine.GameObject[] planButtons;
 
     public Window_ShipPlans() => spaceY = 0.9f;
 
@@ -70,7 +70,7 @@ public class Window_ShipPlans : MonoBehaviour
         // The template is enabled only so clones start active; it is hidden again after the loop.
         button.SetActive(true);
         // Sized to the full flat array, so only even slots ever hold a button.
-        tmpB = new GameObject[plans.Length];
+        planButtons = new GameObject[plans.Length];
         for (var i = 0; i < plans.Length; i +=2)
         {
             var shipDataElement = ShipData.Get(plans[i]);
@@ -86,10 +86,10 @@ public class Window_ShipPlans : MonoBehaviour
             // A plan is buildable only at a shipyard, with enough gold and at 100 percent or more.
             if (canBuild && Player.GetGold() >= price && plans[i + 1] >= 100)
             {
-                tmpB[i] = (GameObject)Instantiate(button, position, button.transform.rotation);
-                tmpB[i].SendMessage("MUI_SetParam", plans[i]);
-                tmpB[i].transform.localScale *= MUI_data.scale;
-                tmpB[i].transform.parent = scroller.transform;
+                planButtons[i] = (GameObject)Instantiate(button, position, button.transform.rotation);
+                planButtons[i].SendMessage("MUI_SetParam", plans[i]);
+                planButtons[i].transform.localScale *= MUI_data.scale;
+                planButtons[i].transform.parent = scroller.transform;
                 // Buildable rows leave the percent column blank so the button takes its place.
                 shipsText.text = RuntimeServices.op_Addition(shipsText.text, "\n");
             }
@@ -112,8 +112,8 @@ public class Window_ShipPlans : MonoBehaviour
     public virtual void OnDisable()
     {
         // Clones are destroyed on disable because OnEnable creates a fresh set each time.
-        if (tmpB == null) return;
-        foreach (var gameObject in tmpB)
+        if (planButtons == null) return;
+        foreach (var gameObject in planButtons)
         {
             if (gameObject) Destroy(gameObject);
         }
