@@ -214,10 +214,10 @@ public class Ship_UI_ShipLine : MonoBehaviour
 		{
 			for (int i = 0; i < parent.line.Length; i++)
 			{
-				Ship_UI_ShipLine ship_UI_ShipLine = (Ship_UI_ShipLine)parent.line[i].GetComponent(typeof(Ship_UI_ShipLine));
-				if ((UnityEngine.Object)ship_UI_ShipLine != (UnityEngine.Object)this)
+				Ship_UI_ShipLine line = (Ship_UI_ShipLine)parent.line[i].GetComponent(typeof(Ship_UI_ShipLine));
+				if (line != this)
 				{
-					ship_UI_ShipLine.SetStayInPort();
+					line.SetStayInPort();
 				}
 			}
 		}
@@ -249,7 +249,7 @@ public class Ship_UI_ShipLine : MonoBehaviour
 		// Truncated to int, so the refresh runs roughly once per second rather than every 0.2 s.
 		time = (int)(Time.time + 0.2f);
 		Color color = new Color(1f, 1f, 1f, 1f);
-		if ((UnityEngine.Object)m.ship != (UnityEngine.Object)ShipControl.GetShip())
+		if (m.ship != ShipControl.GetShip())
 		{
 			// Rows of ships other than the one being viewed get a dimmer background.
 			color = new Color(0.84f, 0.82f, 0.78f, 1f);
