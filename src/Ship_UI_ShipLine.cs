@@ -79,22 +79,22 @@ public class Ship_UI_ShipLine : MonoBehaviour
 		// Shorter rows dim their text instead.
 		if (button != null && Extensions.get_length(button) > 2)
 		{
-			bool bothCrewIsNotEmpty;
+			bool hasSailCrew;
 			if ((bool)button[3])
 			{
-				bothCrewIsNotEmpty = m.HasSailCrew();
+				hasSailCrew = m.HasSailCrew();
 			}
 			else
 			{
-				bothCrewIsNotEmpty = true;
+				hasSailCrew = true;
 			}
 			// button[3] appears only when the ship lacks sail crew, and in that case both sail and
 			// stay buttons are hidden.
-			if ((bool)button[3]) button[3].SetActive(!bothCrewIsNotEmpty);
+			if ((bool)button[3]) button[3].SetActive(!hasSailCrew);
 			// Shown when the ship is active and has crew.
-			button[0].SetActive(!(!(!GetIsActiveShip()) || !bothCrewIsNotEmpty));
+			button[0].SetActive(!(!(!GetIsActiveShip()) || !hasSailCrew));
 			// Shown when the ship is not active and has crew.
-			button[1].SetActive(!(!GetIsActiveShip() || !bothCrewIsNotEmpty));
+			button[1].SetActive(!(!GetIsActiveShip() || !hasSailCrew));
 			if ((bool)button[2]) button[2].SetActive(!RuntimeServices.EqualityOperator(changeShip, null));
 		}
 		else
