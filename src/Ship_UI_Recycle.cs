@@ -22,8 +22,8 @@ public class Ship_UI_Recycle : MonoBehaviour
 	public virtual void SetManifest(Manifest mi)
 	{
 		this.m = mi;
-		this.mw = Player.GetWarehouseManifestInThisBase();
-		this.msy = Player.GetShipyardManifestInThisBase();
+		this.warehouse = Player.GetWarehouseManifestInThisBase();
+		this.shipyard = Player.GetShipyardManifestInThisBase();
 		// The ship's own yield is kept so the labels can show it apart from any extra.
 		int shipWood = this.wood = 0;
 		int shipSailcloth = this.sailcloth = 0;
@@ -36,11 +36,11 @@ public class Ship_UI_Recycle : MonoBehaviour
 				shipSailcloth = (this.sailcloth = this.m.ship.GetSailClothCountForRecycle());
 				this.guns = this.m.ship.GetGunsCountForRecycle();
 			}
-			if (!RuntimeServices.EqualityOperator(this.msy, null))
+			if (!RuntimeServices.EqualityOperator(this.shipyard, null))
 			{
 				// A shipyard in this base may change the wood and sailcloth yield.
-				this.wood = BData.GetShipyardRecycleCargoCount(this.msy, eCargo.wood, this.wood);
-				this.sailcloth = BData.GetShipyardRecycleCargoCount(this.msy, eCargo.sailCloth, this.sailcloth);
+				this.wood = BData.GetShipyardRecycleCargoCount(this.shipyard, eCargo.wood, this.wood);
+				this.sailcloth = BData.GetShipyardRecycleCargoCount(this.shipyard, eCargo.sailCloth, this.sailcloth);
 			}
 			// Cargo in the ship's hold is added on top and goes to the warehouse as well.
 			this.wood += this.m.hold.GetCount(eCargo.wood);
@@ -69,7 +69,7 @@ public class Ship_UI_Recycle : MonoBehaviour
 			this.valueSailcloth.text = RuntimeServices.op_Addition(string.Empty, this.sailcloth);
 		}
 		this.valueGuns.text = RuntimeServices.op_Addition(string.Empty, this.guns);
-		if (this.m == null || this.mw == null)
+		if (this.m == null || this.warehouse == null)
 		{
 			this.buttonRecycle.SendMessage("SetEnabled", false);
 			return;
@@ -77,8 +77,8 @@ public class Ship_UI_Recycle : MonoBehaviour
 		// The combined weight of all three materials must fit the warehouse's free space.
 		// Otherwise the warehouse notice replaces the shipyard info.
 		int recycleWeight = Cargo.GetWeight(eCargo.wood, this.wood) + Cargo.GetWeight(eCargo.sailCloth, this.sailcloth) + Cargo.GetWeight(eCargo.cannon, this.guns);
-		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition((object)recycleWeight, "  warehouse "), this.mw.hold.GetFreeSpace()));
-		if (recycleWeight > this.mw.hold.GetFreeSpace())
+		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition((object)recycleWeight, "  warehouse "), this.warehouse.hold.GetFreeSpace()));
+		if (recycleWeight > this.warehouse.hold.GetFreeSpace())
 		{
 			this.buttonRecycle.SendMessage("SetEnabled", false);
 			this.shipyardInfo.gameObject.SetActive(false);
@@ -92,19 +92,19 @@ public class Ship_UI_Recycle : MonoBehaviour
 
 	public virtual void OnRecycle()
 	{
-		if (this.mw != null)
+		if (this.warehouse != null)
 		{
 			if (this.wood > 0)
 			{
-				this.mw.hold.Add(eCargo.wood, this.wood);
+				this.warehouse.hold.Add(eCargo.wood, this.wood);
 			}
 			if (this.sailcloth > 0)
 			{
-				this.mw.hold.Add(eCargo.sailCloth, this.sailcloth);
+				this.warehouse.hold.Add(eCargo.sailCloth, this.sailcloth);
 			}
 			if (this.guns > 0)
 			{
-				this.mw.hold.Add(eCargo.cannon, this.guns);
+				this.warehouse.hold.Add(eCargo.cannon, this.guns);
 			}
 		}
 		if (this.m != null)
@@ -136,9 +136,9 @@ public class Ship_UI_Recycle : MonoBehaviour
 
 	private Manifest m;
 
-	private Manifest mw;
+	private Manifest warehouse;
 
-	private Manifest msy;
+	private Manifest shipyard;
 
 	private int wood;
 
