@@ -161,7 +161,7 @@ public class BData : MonoBehaviour
 	public static Manifest Process(Manifest m)
 	{
 		// Skip Warehouse | Shipyard | Fort
-		if (m.typeID == 0 || m.typeID == 1 || m.typeID == 12)
+		if (m.typeID == (int)eBuilding.Warehouse || m.typeID == (int)eBuilding.Shipyard || m.typeID == (int)eBuilding.Fort)
 			return null;
 
 		// Clamps a start day in the future so the elapsed count never goes negative.
