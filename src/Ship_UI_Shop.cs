@@ -157,13 +157,13 @@ public class Ship_UI_Shop : MonoBehaviour {
 	
 	private int maxCargoAmount = 1;
 	
-	public void StartHelper(eCargo i, bool sell) {
+	public void StartHelper(eCargo type, bool sell) {
 		// The static shop manifest outlives the town it was stocked in: no trade where there is no shop.
 		if (m2 == null || noShopText.activeSelf) return;
 		// True means selling: cargo moves from manifest to the shop manifest m2.
 		moveDown = sell;
 		 
-		cargoType = i;
+		cargoType = type;
 		
 		Manifest source, destination;
 		if (moveDown) {
@@ -195,7 +195,7 @@ public class Ship_UI_Shop : MonoBehaviour {
 			
 			button[0].SetActive(moveDown);
 			button[1].SetActive(!moveDown);
-			button[2].renderer.material = Cargo.GetIcon(i);
+			button[2].renderer.material = Cargo.GetIcon(type);
 			
 			Print();
 
