@@ -143,8 +143,7 @@ public class Manifest
 		
 		Location l = Map.GetLocation(Player.area);
 		if(l) {
-			int siz = (int)l.size;
-			lvlMul *= 0.3f + 0.2f * siz;
+			lvlMul *= 0.3f + 0.2f * (int)l.size;
 		}
 				
 		return (int)(GetFlatSellPrice() * lvlMul);
