@@ -466,10 +466,10 @@ public class Ship_UI_Repaint : MonoBehaviour
         float y = Mathf.Clamp(customizeGradientMarker.transform.localPosition.y + 0.5f, 0, 1f);
         // y sets brightness and x sets saturation. With full colour (1,0.5,0) at x=0, y=1 the
         // result is white; at x=1, y=1 it is the full colour; at y=0 it is black whatever x is.
-        Color _val = currCustomizeFullColorForGradient * y + (new Color(1f, 1f, 1f, 1f) - currCustomizeFullColorForGradient) * y * (1 - x);
+        Color color = currCustomizeFullColorForGradient * y + (new Color(1f, 1f, 1f, 1f) - currCustomizeFullColorForGradient) * y * (1 - x);
         // false keeps the gradient's full colour and marker where they are, so a gradient pick
         // does not reset itself.
-        SetCurrCustomColor(_val, false);
+        SetCurrCustomColor(color, false);
     }
 
     public virtual Texture2D CreateCustomizePaletteTexture()
@@ -491,39 +491,39 @@ public class Ship_UI_Repaint : MonoBehaviour
             int blue = 0;
             // Splits the width into six hue bands (red to yellow, green, cyan, blue, magenta, back
             // to red), each ramping one channel. Where width is not a multiple of 6, the last
-            // columns give val 6 and stay black.
-            int val = i / (width / 6);
-            if (val == 0)
+            // columns give band 6 and stay black.
+            int band = i / (width / 6);
+            if (band == 0)
             {
                 red = 255;
                 green = (int)(255 * (i / (width / 6f)));
                 blue = 0;
             }
-            else if (val == 1)
+            else if (band == 1)
             {
                 red = (int)(255 - 255 * ((i - width / 6f) / (width / 6f)));
                 green = 255;
                 blue = 0;
             }
-            else if (val == 2)
+            else if (band == 2)
             {
                 red = 0;
                 green = 255;
                 blue = (int)(255 * ((i - width / 6f * 2) / (width / 6f)));
             }
-            else if (val == 3)
+            else if (band == 3)
             {
                 red = 0;
                 green = (int)(255 - 255 * ((i - width / 6f * 3) / (width / 6f)));
                 blue = 255;
             }
-            else if (val == 4)
+            else if (band == 4)
             {
                 red = (int)(255 * ((i - width / 6f * 4) / (width / 6f)));
                 green = 0;
                 blue = 255;
             }
-            else if (val == 5)
+            else if (band == 5)
             {
                 red = 255;
                 green = 0;
@@ -533,14 +533,14 @@ public class Ship_UI_Repaint : MonoBehaviour
             for (int j = 0; j < height; j++)
             {
                 // Rows are written bottom-up, so j=0 is the top of the image.
-                int param = (height - j - 1) * width + i;
-                Color _val = default(Color);
+                int pixel = (height - j - 1) * width + i;
+                Color pixelColor = default(Color);
                 float val2 = j / (height / 2f);
                 // The top half fades from white to the pure hue on a square-root curve, so it
                 // reaches near-full hue sooner. The bottom half fades linearly to black.
-                if (j >= height / 2) _val = c + (new Color(0, 0, 0, 1f) - c) * (val2 - 1f);
-                else _val = c + (new Color(1f, 1f, 1f, 1f) - c) * (1f - Mathf.Sqrt(val2));
-                px[param] = _val;
+                if (j >= height / 2) pixelColor = c + (new Color(0, 0, 0, 1f) - c) * (val2 - 1f);
+                else pixelColor = c + (new Color(1f, 1f, 1f, 1f) - c) * (1f - Mathf.Sqrt(val2));
+                px[pixel] = pixelColor;
             }
         }
         texture.SetPixels(px);
