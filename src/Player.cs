@@ -1246,9 +1246,12 @@ public partial class Player : MonoBehaviour
         return diff / d;
     }
 
+    /// <summary>
+    /// Compresses the mission's damage in place, as the experience from it counts.
+    /// </summary>
     public static int ProcessMissionDamage()
     {
-        return ProcessMissionDamage(missionDamage);
+        return missionDamage = ProcessMissionDamage(missionDamage);
     }
 
     /// <summary>
@@ -1278,7 +1281,7 @@ public partial class Player : MonoBehaviour
     {
         Mission m = GetMission(area);
         if (m == null) return;
-        missionDamage = ProcessMissionDamage();
+        ProcessMissionDamage();
         missionDamage += 30;
         missionDamage += captureExp;
         captureExp = 0;
@@ -1302,7 +1305,7 @@ public partial class Player : MonoBehaviour
     {
         Mission m = GetMission(area);
         if (m == null) return;
-        missionDamage = ProcessMissionDamage();
+        ProcessMissionDamage();
         missionDamage += 30;
         missionDamage += captureExp;
         captureExp = 0;
@@ -1326,7 +1329,7 @@ public partial class Player : MonoBehaviour
         Mission m = GetMission(area);
         if (m == null) return;
         if (m.type == eMission.cargo) return;
-        missionDamage = ProcessMissionDamage();
+        ProcessMissionDamage();
         missionDamage += 10;
         missionDamage += captureExp;
         captureExp = 0;
@@ -1349,7 +1352,7 @@ public partial class Player : MonoBehaviour
         Mission m = GetMission(area);
         if (m == null) return;
         if (m.type == eMission.cargo) return;
-        missionDamage = ProcessMissionDamage();
+        ProcessMissionDamage();
         missionDamage += 10;
         missionDamage += captureExp;
         captureExp = 0;
@@ -2625,7 +2628,7 @@ public partial class Player : MonoBehaviour
 
         if (missionDamage > 0)
         {
-            missionDamage = ProcessMissionDamage();
+            ProcessMissionDamage();
             AddExperience(missionDamage);
         }
         missionDamage = 0;
@@ -2672,7 +2675,7 @@ public partial class Player : MonoBehaviour
 
         if (missionDamage > 0)
         {
-            missionDamage = ProcessMissionDamage();
+            ProcessMissionDamage();
             AddExperience(missionDamage);
         }
         missionDamage = 0;
